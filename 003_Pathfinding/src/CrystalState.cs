@@ -1,0 +1,8 @@
+/// <summary>
+/// Plugged is 0, so a default CrystalState is Plugged.
+/// </summary>
+public enum CrystalState
+{
+    Plugged,
+    Unplugged
+}

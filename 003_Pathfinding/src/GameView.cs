@@ -1,0 +1,42 @@
+using Cyrotor;
+using Cyrotor.Unity.Event;
+using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Gui;
+using Cyrotor.Unity.Game;
+using Cyrotor.Unity.Localization;
+using Cyrotor.Unity.Session;
+using Cyrotor.Unity.View;
+using UnityEngine;
+
+public class GameView:Cyrotor.Unity.View.View
+{
+	[SerializeField]
+	private string mainMenuScreenName;
+	
+    public GameView()
+    {
+        // Marked static in the constructor, before any focus call.
+        base.Static = true;
+    }
+	
+	public override void Focus(bool focused)
+	{
+		base.Focus(focused);
+		
+		IGuiService guiService = Services.GetService<IGuiService>();
+		
+		if(guiService!=null)
+        {
+			if(focused)
+			{
+				// Shows the screen while focused and hides it when focus is lost; nothing happens
+				// without a GUI service.
+				guiService.Show(this.mainMenuScreenName);
+				}
+			else
+			{
+				guiService.Hide(this.mainMenuScreenName);
+			}
+        }
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base hover behaviour unchanged.
+/// </summary>
+public class HeroCursorTarget : CursorTarget {
+
+}

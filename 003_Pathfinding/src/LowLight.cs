@@ -1,0 +1,10 @@
+using UnityEngine;
+using Cyrotor;
+using Cyrotor.Unity.Framework;
+
+/// <summary>
+/// Adds nothing; it exists as its own component type.
+/// </summary>
+public class LowLight : DirtyLight
+{
+}
