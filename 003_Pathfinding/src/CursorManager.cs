@@ -84,11 +84,11 @@ public class DungeonCursor : Cyrotor.Unity.View.Cursor
     {
         // Only these layers are tested for cursor hover.
         base.LayerMask =
-          1 << LayerMask.NameToLayer("Hero") |
-          1 << LayerMask.NameToLayer("CamDragSupport") |
-          1 << LayerMask.NameToLayer("MajorModule") |
-          1 << LayerMask.NameToLayer("MinorModule") |
-          1 << LayerMask.NameToLayer("Door");
+          1 << UnityEngine.LayerMask.NameToLayer("Hero") |
+          1 << UnityEngine.LayerMask.NameToLayer("CamDragSupport") |
+          1 << UnityEngine.LayerMask.NameToLayer("MajorModule") |
+          1 << UnityEngine.LayerMask.NameToLayer("MinorModule") |
+          1 << UnityEngine.LayerMask.NameToLayer("Door");
 
         // TraverseAll is set, so the cursor test is not limited to the first hit.
         base.TraverseAll = true;

@@ -365,7 +365,7 @@ public class InputManager : Manager, IInputService
 
             switch (this.mode)
             {
-                case InputMode.Desktop:
+                case InputMode.MouseKeyboard:
 
                     if (GetControlKeyDown(this.registryRoomPowerToggleKey))
                     {

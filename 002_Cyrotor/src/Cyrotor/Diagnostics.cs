@@ -10,7 +10,7 @@ namespace Cyrotor {
 	/// Update, which is hooked to Application.OnApplicationUpdate, so AssertionFailed and
 	/// MessageLogged are raised from that update and not from the thread that logged.
 	/// </summary>
-	public static class Diagnostics {
+	public static partial class Diagnostics {
 		/// <summary>
 		/// Maps each tag name to one bit in the low 24 bits of a flags value. Bits 24 and 25 are
 		/// reserved for LogType.

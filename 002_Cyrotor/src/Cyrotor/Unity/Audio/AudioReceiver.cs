@@ -9,7 +9,7 @@ namespace Cyrotor.Unity.Audio
     /// back up when the object jumps faster than MaximumVelocityMagnitude.
     /// </summary>
     [Diagnostics.Tag("Audio")]
-    public class AudioReceiver : Behaviour
+    public class AudioReceiver : Cyrotor.Unity.Framework.Behaviour
     {
         public bool AutoFade = true;
 

@@ -8,7 +8,7 @@ namespace Cyrotor.Unity.Framework
 	/// <summary>
 	/// Stays disabled from Awake until Ignite completes, and Release disables it again.
 	/// </summary>
-	public class Manager : Behaviour
+	public partial class Manager : Behaviour
 	{
 		public bool HasBeenIgnited
 		{

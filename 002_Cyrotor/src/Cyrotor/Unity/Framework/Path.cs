@@ -14,7 +14,7 @@ namespace Cyrotor.Unity.Framework
 		{
 			// This is the parent of the data folder, not normalised: "C:/G/G_Data" gives
 			// "C:/G/G_Data/..".
-			Path.FullPath = Application.dataPath + "/..";
+			Path.FullPath = UnityEngine.Application.dataPath + "/..";
 		}
 
 		public static string GetFullPath(string path)

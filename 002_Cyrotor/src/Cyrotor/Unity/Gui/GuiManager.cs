@@ -423,7 +423,7 @@ namespace Cyrotor.Unity.Gui {
             global::AgeManager.AutoInit = false;
 
             this.SetLastError(0, "Loading the gui scene '{0}'...", this.GuiScene);
-            AsyncOperation operation = Application.LoadLevelAdditiveAsync(this.GuiScene);
+            AsyncOperation operation = UnityEngine.Application.LoadLevelAdditiveAsync(this.GuiScene);
             if (operation == null) {
                 Diagnostics.LogError("The gui scene cannot be loaded");
                 this.SetLastError(1, "The gui scene cannot be loaded.");

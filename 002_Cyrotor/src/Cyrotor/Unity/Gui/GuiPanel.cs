@@ -3,7 +3,7 @@ using System.Collections;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Game;
 using UnityEngine;
-using Diagnostics = Cyrotor.Unity.Framework.Diagnostics;
+using Diagnostics = Cyrotor.Diagnostics;
 
 namespace Cyrotor.Unity.Gui
 {
@@ -290,7 +290,7 @@ namespace Cyrotor.Unity.Gui
 			this.LastError = error;
 
 			if (error != 0)
-				Cyrotor.Unity.Framework.Diagnostics.LogError(message);
+				Cyrotor.Diagnostics.LogError(message);
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 using System.Xml;
 using System.Xml.Serialization;
 using Cyrotor.Unity.Framework.Modding;
-using Diagnostics = Cyrotor.Unity.Framework.Diagnostics;
+using Diagnostics = Cyrotor.Diagnostics;
 using StaticString = Cyrotor.StaticString;
 
 namespace Cyrotor.Unity.Gui

@@ -8,7 +8,7 @@ using WorldPosition = Cyrotor.Unity.Game.WorldPosition;
 using WorldPositionningService = Cyrotor.Unity.Game.WorldPositionningService;
 using EconomyPanelDescriptor = Cyrotor.Unity.Gui.Descriptors.EconomyPanelDescriptor;
 using EconomyElement = Cyrotor.Unity.Gui.Descriptors.EconomyElement;
-using Diagnostics = Cyrotor.Unity.Framework.Diagnostics;
+using Diagnostics = Cyrotor.Diagnostics;
 
 namespace Cyrotor.Unity.Gui
 {

@@ -3,7 +3,7 @@ using StaticString = Cyrotor.StaticString;
 using System.Xml;
 using System.Xml.Serialization;
 using Cyrotor.Unity.Framework;
-using Diagnostics = Cyrotor.Unity.Framework.Diagnostics;
+using Diagnostics = Cyrotor.Diagnostics;
 
 
 namespace Cyrotor.Unity.Gui

@@ -82,7 +82,7 @@ namespace Cyrotor.Unity.Simulation {
         /// structure.
         /// </remarks>
         [XmlAttribute("Name")]
-        public String XmlSerializableName {
+        public System.String XmlSerializableName {
             get {
                 return this.Name.ToString();
             }
@@ -102,7 +102,7 @@ namespace Cyrotor.Unity.Simulation {
         /// structure.
         /// </remarks>
         [XmlAttribute("Type")]
-        public String XmlSerializableType {
+        public System.String XmlSerializableType {
             get {
                 return this.Type.ToString();
             }

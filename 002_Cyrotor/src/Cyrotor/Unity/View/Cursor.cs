@@ -201,7 +201,7 @@ namespace Cyrotor.Unity.View
             {
                 // The position is read from Input when the event is raised, not from the frame the
                 // button changed.
-                Click(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Click, mouseButton, Input.mousePosition));
+                Click(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Click, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -209,7 +209,7 @@ namespace Cyrotor.Unity.View
         {
             if (Down != null)
             {
-                Down(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Down, mouseButton, Input.mousePosition));
+                Down(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Down, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -217,7 +217,7 @@ namespace Cyrotor.Unity.View
         {
             if (Drag != null)
             {
-                Drag(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Drag, mouseButton, Input.mousePosition));
+                Drag(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Drag, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -241,7 +241,7 @@ namespace Cyrotor.Unity.View
         {
             if (Up != null)
             {
-                Up(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Up, mouseButton, Input.mousePosition));
+                Up(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Up, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 

@@ -393,7 +393,7 @@ namespace Cyrotor.Unity.View
                     return;
                 }
 
-                float mouseDelta = Vector3.Distance(Input.mousePosition, this.cursorInfos[(int)mouseButton].MousePositionOnDown);
+                float mouseDelta = Vector3.Distance(UnityEngine.Input.mousePosition, this.cursorInfos[(int)mouseButton].MousePositionOnDown);
                 if (mouseDelta > DragDelta)
                 {
                     this.cursorInfos[(int)mouseButton].HasDrag = true;
@@ -439,7 +439,7 @@ namespace Cyrotor.Unity.View
 
             if (this.CursorTargetClick != null)
             {
-                this.CursorTargetClick(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Click, mouseButton, Input.mousePosition));
+                this.CursorTargetClick(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Click, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -465,11 +465,11 @@ namespace Cyrotor.Unity.View
             this.cursorInfos[(int)mouseButton].HighlightedTargetsOnDown.AddRange(cursorTargets);
             // Vector3 is converted to Vector2 here, so only x and y are kept for the drag
             // distance.
-            this.cursorInfos[(int)mouseButton].MousePositionOnDown = Input.mousePosition;
+            this.cursorInfos[(int)mouseButton].MousePositionOnDown = UnityEngine.Input.mousePosition;
 
             if (this.CursorTargetDown != null)
             {
-                this.CursorTargetDown(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Down, mouseButton, Input.mousePosition));
+                this.CursorTargetDown(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Down, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -485,7 +485,7 @@ namespace Cyrotor.Unity.View
 
             if (this.CursorTargetDrag != null)
             {
-                this.CursorTargetDrag(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Drag, mouseButton, Input.mousePosition));
+                this.CursorTargetDrag(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Drag, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -583,7 +583,7 @@ namespace Cyrotor.Unity.View
 
             if (this.CursorTargetUp != null)
             {
-                this.CursorTargetUp(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Up, mouseButton, Input.mousePosition));
+                this.CursorTargetUp(this, new CursorTargetMouseEventArgs(cursorTargets, CursorAction.Up, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -630,7 +630,7 @@ namespace Cyrotor.Unity.View
                 this.exitedTargets.Clear();
                 this.enteredTargets.Clear();
 
-                var ray = cameraService.Camera.ScreenPointToRay(Input.mousePosition);
+                var ray = cameraService.Camera.ScreenPointToRay(UnityEngine.Input.mousePosition);
                 RaycastHit[] raycastHits = null;
                 if (!AgeManager.IsMouseCovered)
                 {
@@ -726,44 +726,44 @@ namespace Cyrotor.Unity.View
 
                 // Down takes precedence over Up for the same button in one frame. Buttons 0, 1 and
                 // 2 map to Left, Right and Middle.
-                if (Input.GetMouseButtonDown(0))
+                if (UnityEngine.Input.GetMouseButtonDown(0))
                 {
                     OnCursorDown(MouseButton.Left, HoveredCursorTargets.ToArray());
                 }
-                else if (Input.GetMouseButtonUp(0))
+                else if (UnityEngine.Input.GetMouseButtonUp(0))
                 {
                     OnCursorUp(MouseButton.Left, HoveredCursorTargets.ToArray());
                 }
 
-                if (Input.GetMouseButtonDown(1))
+                if (UnityEngine.Input.GetMouseButtonDown(1))
                 {
                     OnCursorDown(MouseButton.Right, HoveredCursorTargets.ToArray());
                 }
-                else if (Input.GetMouseButtonUp(1))
+                else if (UnityEngine.Input.GetMouseButtonUp(1))
                 {
                     OnCursorUp(MouseButton.Right, HoveredCursorTargets.ToArray());
                 }
 
-                if (Input.GetMouseButtonDown(2))
+                if (UnityEngine.Input.GetMouseButtonDown(2))
                 {
                     OnCursorDown(MouseButton.Middle, HoveredCursorTargets.ToArray());
                 }
-                else if (Input.GetMouseButtonUp(2))
+                else if (UnityEngine.Input.GetMouseButtonUp(2))
                 {
                     OnCursorUp(MouseButton.Middle, HoveredCursorTargets.ToArray());
                 }
 
                 // Only one drag is tracked per frame, the first held button in the order left,
                 // right, middle.
-                if (Input.GetMouseButton(0))
+                if (UnityEngine.Input.GetMouseButton(0))
                 {
                     CursorDrag(MouseButton.Left);
                 }
-                else if (Input.GetMouseButton(1))
+                else if (UnityEngine.Input.GetMouseButton(1))
                 {
                     CursorDrag(MouseButton.Right);
                 }
-                else if (Input.GetMouseButton(2))
+                else if (UnityEngine.Input.GetMouseButton(2))
                 {
                     CursorDrag(MouseButton.Middle);
                 }

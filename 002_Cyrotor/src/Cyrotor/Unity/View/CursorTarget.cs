@@ -68,7 +68,7 @@ namespace Cyrotor.Unity.View
             {
                 // Each event carries a one-element target array holding this instance, plus the
                 // mouse position read when the event is raised.
-                this.Click(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Click, mouseButton, Input.mousePosition));
+                this.Click(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Click, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -76,7 +76,7 @@ namespace Cyrotor.Unity.View
         {
             if (this.Down != null)
             {
-                this.Down(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Down, mouseButton, Input.mousePosition));
+                this.Down(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Down, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -84,7 +84,7 @@ namespace Cyrotor.Unity.View
         {
             if (this.Drag != null)
             {
-                this.Drag(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Drag, mouseButton, Input.mousePosition));
+                this.Drag(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Drag, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 
@@ -116,7 +116,7 @@ namespace Cyrotor.Unity.View
         {
             if (this.Up != null)
             {
-                this.Up(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Up, mouseButton, Input.mousePosition));
+                this.Up(this, new CursorTargetMouseEventArgs(new CursorTarget[] { this }, global::CursorAction.Up, mouseButton, UnityEngine.Input.mousePosition));
             }
         }
 

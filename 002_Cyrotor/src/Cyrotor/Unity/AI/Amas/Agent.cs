@@ -119,7 +119,7 @@ namespace Cyrotor.Unity.AI.Amas
             Diagnostics.Assert(influenceDescription != null);
 
             // A zero influence would carry no weight, so it is never registered.
-            if (Math.Abs(influenceDescription.Value) < float.Epsilon)
+            if (System.Math.Abs(influenceDescription.Value) < float.Epsilon)
             {
                 Diagnostics.LogWarning("Influence with a nul value not created.");
                 return;
@@ -127,7 +127,7 @@ namespace Cyrotor.Unity.AI.Amas
 
             // Exemple: une critiquité qui pousse à la hausse (+10) sera une influence qui tire vers la baisse(-10)
             var invertInfluenceTrend = influenceDescription.Value > 0 ? InfluenceTrendType.Down : InfluenceTrendType.Up;
-            var influenceValue = Math.Abs(influenceDescription.Value);
+            var influenceValue = System.Math.Abs(influenceDescription.Value);
             var influence = new InfluenceTrend<InfluenceTrendType, float>(invertInfluenceTrend, 0, influenceValue);
 
             Diagnostics.Assert(this.influenceModule != null);

@@ -6,6 +6,7 @@ namespace Cyrotor.Unity.AI.BehaviourTree
     public enum CompletionPolicy
     {
         Any,
+        One = Any,
         All
     }
 }

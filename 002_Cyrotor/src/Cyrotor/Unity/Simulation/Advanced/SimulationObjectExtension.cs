@@ -132,7 +132,7 @@ namespace Cyrotor.Unity.Simulation.Advanced {
                         float newTargetPropertyBaseValue = (originPropertyValue - currentTargetPropertyValue) + currentTargetPropertyBaseValue;
                         // float.Epsilon is the smallest positive float, so any change in base
                         // value triggers another pass.
-                        if (Math.Abs(currentTargetPropertyBaseValue - newTargetPropertyBaseValue) > float.Epsilon) {
+                        if (System.Math.Abs(currentTargetPropertyBaseValue - newTargetPropertyBaseValue) > float.Epsilon) {
                             simulationObject.SetPropertyBaseValue(property.Name, newTargetPropertyBaseValue);
                             requireAnotherPass = true;
                         }
@@ -174,7 +174,7 @@ namespace Cyrotor.Unity.Simulation.Advanced {
 
                     float originPropertyValue = simulationObjectModel.GetPropertyValue(propertyName);
                     float copiedPropertyValue = simulationObject.GetPropertyValue(propertyName);
-                    if (Math.Abs(originPropertyValue - copiedPropertyValue) > float.Epsilon) {
+                    if (System.Math.Abs(originPropertyValue - copiedPropertyValue) > float.Epsilon) {
                         Diagnostics.LogError("Simulation object flat copy failed for property {0}: copied value={1} origin value={2}.", propertyName, copiedPropertyValue, originPropertyValue);
                     }
                 }
@@ -258,7 +258,7 @@ namespace Cyrotor.Unity.Simulation.Advanced {
                         // Example: source value 12, new object value 10, base 4 gives a new base
                         // of 6.
                         float newTargetPropertyBaseValue = (originPropertyValue - currentTargetPropertyValue) + currentTargetPropertyBaseValue;
-                        if (Math.Abs(currentTargetPropertyBaseValue - newTargetPropertyBaseValue) > float.Epsilon) {
+                        if (System.Math.Abs(currentTargetPropertyBaseValue - newTargetPropertyBaseValue) > float.Epsilon) {
                             newSimulationObject.SetPropertyBaseValue(property.Name, newTargetPropertyBaseValue);
                             requireAnotherPass = true;
                         }
@@ -297,7 +297,7 @@ namespace Cyrotor.Unity.Simulation.Advanced {
 
                     float originPropertyValue = simulationObject.GetPropertyValue(propertyName);
                     float copiedPropertyValue = newSimulationObject.GetPropertyValue(propertyName);
-                    if (Math.Abs(originPropertyValue - copiedPropertyValue) > float.Epsilon) {
+                    if (System.Math.Abs(originPropertyValue - copiedPropertyValue) > float.Epsilon) {
                         Diagnostics.LogError("Simulation object flat duplication failed for property {0}: copied value={1} origin value={2}.", propertyName, copiedPropertyValue, originPropertyValue);
                     }
                 }

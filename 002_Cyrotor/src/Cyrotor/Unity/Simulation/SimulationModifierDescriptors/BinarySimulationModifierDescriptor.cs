@@ -64,7 +64,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors {
         /// Gets the left value of the  <see cref="BinarySimulationModifierDescriptor"/>.
         /// </summary>
         [XmlAttribute("Left")]
-        public String Left {
+        public System.String Left {
             get {
                 // A StaticString operand is a property reference and is written back in $(name)
                 // form. Any other value is written with ToString.
@@ -92,7 +92,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors {
         /// Gets the right value of the  <see cref="BinarySimulationModifierDescriptor"/>.
         /// </summary>
         [XmlAttribute("Right")]
-        public String Right {
+        public System.String Right {
             get {
                 if (this.rightPrecomputedValue is StaticString) {
                     return "$(" + rightPrecomputedValue + ")";

@@ -38,7 +38,7 @@ namespace Cyrotor.Unity.Simulation.SimulationModifierDescriptors {
         /// Gets the constant value.
         /// </summary>
         [XmlAttribute("Value")]
-        public String Value {
+        public System.String Value {
             get {
                 // A property reference is written back in $(name) form so it reads the same way it
                 // was loaded.

@@ -58,7 +58,7 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
                     if(this.gameObject == null)
                     {
                         //< Default gameobject evaluation from Prefab in ressources
-                        Object @object = Resources.Load(path);
+                        Object @object = UnityEngine.Resources.Load(path);
                         if (null != @object)
                         {
                             this.gameObject = Object.Instantiate(@object) as GameObject;

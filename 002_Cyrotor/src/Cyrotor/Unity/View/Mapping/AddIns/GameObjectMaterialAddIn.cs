@@ -49,7 +49,7 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
                 if (!string.IsNullOrEmpty(xmlGameObjectMaterialNode.ShaderName))
                 {
                     string shaderResourcePath = traversal.InterpreterContext.Evaluate(xmlGameObjectMaterialNode.ShaderName).ToString();
-                    Shader shader = Resources.Load(shaderResourcePath) as Shader;
+                    Shader shader = UnityEngine.Resources.Load(shaderResourcePath) as Shader;
 
                     if (shader != null)
                     {
@@ -130,7 +130,7 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
         {
             if (material.HasProperty(materialProperty))
             {
-                Texture2D texture2D = Resources.Load(path) as Texture2D;
+                Texture2D texture2D = UnityEngine.Resources.Load(path) as Texture2D;
                 if (texture2D != null)
                 {
                     material.SetTexture(materialProperty, texture2D);

@@ -1,0 +1,103 @@
+using Cyrotor.Unity.Framework;
+using System;
+using System.Collections;
+
+namespace Cyrotor.Unity.Runtime
+{
+    /// <summary>
+    /// Serves IRuntimeService. Once every manager is ignited it seeds the RuntimeModule database,
+    /// creates a runtime of RuntimeClass, loads the configured modules into it, raises Created and
+    /// then updates the runtime's state machine every frame.
+    /// </summary>
+    [Diagnostics.Tag("Runtime")]
+    public class RuntimeManager : Manager, IRuntimeService
+    {
+        /// <summary>
+        /// Set in the scene: the file of the RuntimeModule database.
+        /// </summary>
+        public string RuntimeModuleFilePath = "Public/Runtime/RuntimeModules.xml";
+
+        /// <summary>
+        /// Set in the scene: the urls of the modules to load, in load order.
+        /// </summary>
+        public string[] Configuration = new string[0];
+
+        public RuntimeManager()
+        {
+            this.RuntimeClass = typeof(Runtime);
+        }
+
+        public event EventHandler<RuntimeChangeEventArgs> RuntimeChange;
+
+        public Runtime Runtime
+        {
+            get;
+            private set;
+        }
+
+        protected Type RuntimeClass
+        {
+            get;
+            set;
+        }
+
+        public override IEnumerator BindServices()
+        {
+            yield return base.BindServices();
+            Services.AddService<IRuntimeService>(this);
+        }
+
+        protected override IEnumerator Start()
+        {
+            yield return base.Start();
+            // Managers that bind this service subscribe to RuntimeChange while they ignite, so
+            // Created waits for all of them.
+            while (Array.Exists((Manager[])FindObjectsOfType(typeof(Manager)), manager => !manager.HasBeenIgnited))
+            {
+                yield return null;
+            }
+            if (!Databases.LoadDatabase<RuntimeModule>(Cyrotor.Unity.Framework.Path.GetFullPath(this.RuntimeModuleFilePath)))
+            {
+                this.SetLastError(Manager.ErrorState.MissingResources, "Failed to load the runtime modules from '{0}'.", this.RuntimeModuleFilePath);
+                yield break;
+            }
+            Databases.Commit();
+            this.Runtime = (Runtime)Activator.CreateInstance(this.RuntimeClass);
+            Coroutine loading = Coroutine.StartCoroutine(this.Runtime.Load(Array.ConvertAll(this.Configuration, url => new RuntimeModuleConfiguration(url))), (sender, e) => this.SetLastError(Manager.ErrorState.MissingResources, "The runtime has failed to load: {0}", e.Exception.Message));
+            while (!loading.IsFinished)
+            {
+                yield return loading.Current;
+                loading.Run();
+            }
+            if (loading.LastException != null)
+            {
+                // Unload rolls the databases back to the revision before the first module.
+                yield return this.Runtime.Unload();
+                this.Runtime = null;
+                yield break;
+            }
+            Diagnostics.Log("The runtime has loaded {0} module(s).", this.Runtime.RuntimeModules.Count);
+            this.Runtime.FiniteStateMachine.StateChange += this.FiniteStateMachine_StateChange;
+            if (this.RuntimeChange != null)
+            {
+                this.RuntimeChange(this, new RuntimeChangeEventArgs(RuntimeChangeAction.Created, this.Runtime));
+            }
+        }
+
+        private void FiniteStateMachine_StateChange(object sender, FiniteStateChangeEventArgs e)
+        {
+            if (e.Action == FiniteStateChangeAction.Begun)
+            {
+                Diagnostics.Log("The runtime has entered the state '{0}'.", e.State.GetType().Name);
+            }
+        }
+
+        protected virtual void Update()
+        {
+            if (this.Runtime != null && this.Runtime.HasBeenLoaded)
+            {
+                this.Runtime.FiniteStateMachine.Update();
+            }
+        }
+    }
+}

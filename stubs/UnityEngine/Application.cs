@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine's Application: paths, play state, quitting and (absent) scene loading.
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public static bool isPlaying
+		{
+			get { return true; }
+		}
+
+		public static string dataPath
+		{
+			get { return Host.DataPath; }
+		}
+
+		public static string persistentDataPath
+		{
+			get { return Host.PersistentDataPath; }
+		}
+
+		/// <summary>Asks the player loop to stop; the Host ends its run after the current frame.</summary>
+		public static void Quit()
+		{
+			Host.QuitRequested = true;
+		}
+
+		/// <summary>No scene is in the build: answers null, as the engine does for an unknown scene.</summary>
+		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
+		{
+			Debug.LogError("Level '" + levelName + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+			return null;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine's AsyncOperation: a background load, here always complete.
+namespace UnityEngine
+{
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone
+		{
+			get { return true; }
+		}
+
+		public float progress
+		{
+			get { return 1f; }
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine's ExecuteInEditMode attribute: lets a script run in the editor (no effect here).
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute
+	{
+	}
+}

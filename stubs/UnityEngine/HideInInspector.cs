@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine's HideInInspector attribute: marks a field for the editor's serializer.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute
+	{
+	}
+}
