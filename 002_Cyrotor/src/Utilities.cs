@@ -33,9 +33,36 @@ public static class Utilities
 		return DateTime.MinValue.AddSeconds(seconds).ToString(format);
 	}
 
+	/// <summary>
+	/// A name that is not one of T's is reported and gives default(T).
+	/// </summary>
 	public static T ToEnum<T>(string value) where T : struct
 	{
-		return (T)Enum.Parse(typeof(T), value, true);
+		T result;
+		if (!Enum.TryParse<T>(value, true, out result))
+		{
+			Cyrotor.Diagnostics.LogError("'{0}' is not a {1}.", value, typeof(T).Name);
+		}
+		return result;
+	}
+
+	public static void SetStaticRecursively(this GameObject gameObject, bool isStatic)
+	{
+		gameObject.isStatic = isStatic;
+		foreach (Transform child in gameObject.transform)
+		{
+			child.gameObject.SetStaticRecursively(isStatic);
+		}
+	}
+
+	public static Transform[] GetChildren(this Transform transform)
+	{
+		Transform[] children = new Transform[transform.childCount];
+		for (int i = 0; i < children.Length; i++)
+		{
+			children[i] = transform.GetChild(i);
+		}
+		return children;
 	}
 
 	/// <summary>

@@ -55,7 +55,7 @@ public abstract class AI : MonoBehaviour
 
     // Methods
 
-    public virtual void Init(String classDescName, Boolean autoStartAI = true)
+    public virtual void Init(System.String classDescName, Boolean autoStartAI = true)
     {
         // Resets state so a reused component starts active and unrestricted.
         this.isActive = true;
@@ -77,7 +77,7 @@ public abstract class AI : MonoBehaviour
         }
     }
 
-    public void UpdateAiType(String classDescName)
+    public void UpdateAiType(System.String classDescName)
     {
         // Highest Weight first; TickAI relies on this order to give heavier configs priority.
         AIConfig aiConfig = Databases.GetDatabase<AIConfig>(false).GetValue(classDescName);

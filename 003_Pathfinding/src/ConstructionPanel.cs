@@ -173,9 +173,9 @@ public class ConstructionPanel : SingletonGuiPanel
 			if (num > 0)
 			{
 				Rect rect = default(Rect);
-				base.AgeTransform.ComputeGlobalPosition(ref rect);
+				base.AgeTransform.ComputeGlobalPosition(out rect);
 				Rect rect2 = default(Rect);
-				this.constructionCategories[this.currentCategoryIndex].AgeTransform.ComputeGlobalPosition(ref rect2);
+				this.constructionCategories[this.currentCategoryIndex].AgeTransform.ComputeGlobalPosition(out rect2);
 				// Converts the toggle rect into this panel's local space. Example: panel at x=100,
 				// toggle at x=160 with width 40, table width 200 gives X = 60 + 20 - 100 = -20,
 				// centred under the toggle.

@@ -1542,7 +1542,7 @@ public class Dungeon : SingletonSimMonoBehaviour
 
 		string saveFilePath = GetGameSaveFilePath();
 
-		string directoryPath = Path.GetDirectoryName(saveFilePath);
+		string directoryPath = System.IO.Path.GetDirectoryName(saveFilePath);
 		if (!Directory.Exists(directoryPath))
 		{
 			Directory.CreateDirectory(directoryPath);
@@ -1605,7 +1605,7 @@ public class Dungeon : SingletonSimMonoBehaviour
 		// Get (or create the first one) unique (normally) key to store the save file name
 		string saveValidationKey = PlayerPrefs.GetString("SaveValidationKey", GenerateSaveValidationKey());
 
-		return Path.Combine(Cyrotor.Unity.Framework.Application.UserDirectory, saveValidationKey + saveFileContainerExtension);
+		return System.IO.Path.Combine(Cyrotor.Unity.Framework.Application.UserDirectory, saveValidationKey + saveFileContainerExtension);
 	}
 
 	public static bool HasSaveFile()

@@ -239,7 +239,7 @@ public class Health : MonoBehaviour
 			// Heroes, or anything that regenerates, heal at instantHealSpeed in build mode.
 			if (hero != null || healthRegen > 0)
 			{
-				if (dungeon.CurrentGameMode == Dungeon.GameMode.BuildMode)
+				if (dungeon.CurrentGameMode == GameMode.Strategy)
 				{
 					healthRegen = instantHealSpeed;
 				}

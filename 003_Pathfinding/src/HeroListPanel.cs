@@ -139,7 +139,7 @@ public class HeroListPanel : SingletonGuiPanel
         }
 
         Rect rect = new Rect();
-		heroPanel.GetComponent<AgeTransform>().ComputeGlobalPosition(ref rect);
+		heroPanel.GetComponent<AgeTransform>().ComputeGlobalPosition(out rect);
 		heroStatsPanel.GetComponent<AgeTransform>().Y = rect.y;
 		// The equipment panel sits right below the stats panel, both aligned with the selected
 		// hero's row.

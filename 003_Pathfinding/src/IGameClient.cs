@@ -7,5 +7,5 @@ public interface IGameClient : IDisposable, IGameInterface
     /// ticket is an out parameter, so it is assigned whenever the call returns normally.
     /// eventHandler defaults to null.
     /// </summary>
-    void Trace(Order order, out Ticket ticket, EventHandler<TicketRaisedEventArgs> eventHandler = null);
+    void Trace(Cyrotor.Unity.Game.Orders.Order order, out Ticket ticket, EventHandler<TicketRaisedEventArgs> eventHandler = null);
 }

@@ -206,7 +206,7 @@ public class Item : SimMonoBehaviour
 			case ItemType.MinorModuleSupportBlueprint:
 			case ItemType.MinorModuleOffenseBlueprint:
 			case ItemType.MinorModuleDebuffBlueprint:
-				SimulationDescriptor itemDesc = GetDescriptorByType(SimulationProperties.SimDescTypeItem);
+				Cyrotor.Unity.Simulation.SimulationDescriptor itemDesc = GetDescriptorByType(SimulationProperties.SimDescTypeItem);
 				if (itemDesc != null)
 				{
 					Dungeon.EnqueueNotification(

@@ -324,7 +324,7 @@ public class Module : SimMonoBehaviour
         if (IsBuilding && HealthCpnt.IsAlive())
         {
             float speedCoeff = Time.deltaTime;
-            if (SingletonManager.Get<Dungeon>().CurrentGameMode == DungeonGameMode.Wave)
+            if (SingletonManager.Get<Dungeon>().CurrentGameMode == GameMode.Action)
             {
                 // In Wave mode construction runs faster by instantBuildSpeedMultiplier.
                 speedCoeff *= instantBuildSpeedMultiplier;

@@ -41,7 +41,7 @@ public class MovableAITarget : AITarget
   {
     // Only targets with Normal interaction take part in excluder counting; others keep their count
     // unchanged.
-    if (interaction != EnumAITargetInteraction.Normal) return;
+    if (interaction != AIInteraction.Attack) return;
     if (other.gameObject.layer == LayerMask.NameToLayer("CombatExcluder"))
     {
       combatExcluderCount++;
@@ -62,7 +62,7 @@ public class MovableAITarget : AITarget
   /// </summary>
   private void OnTriggerExit(Collider other)
   {
-    if (interaction != EnumAITargetInteraction.Normal) return;
+    if (interaction != AIInteraction.Attack) return;
     if (other.gameObject.layer == LayerMask.NameToLayer("CombatExcluder"))
     {
       combatExcluderCount--;

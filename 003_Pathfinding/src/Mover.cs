@@ -62,7 +62,7 @@ public class Mover : MonoBehaviour
 
     #region Runtime fields
     private bool isFollowingPath;
-    private Path path;
+    private Pathfinding.Path path;
     private int pathIndex;
     private MoveTargetReachedHandler onMoveTargetReached;
     #endregion
@@ -246,7 +246,7 @@ public class Mover : MonoBehaviour
     /// Returns early when the move was stopped during the request. isRequestingPath is then already
     /// false, because StopMove cleared it.
     /// </summary>
-    private void OnPathFound(Path path)
+    private void OnPathFound(Pathfinding.Path path)
     {
         if (!this.IsMoving)
         {

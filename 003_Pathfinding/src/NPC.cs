@@ -83,7 +83,7 @@ public class NPC : SimMonoBehaviour
         this.dungeon = SingletonManager.Get<Dungeon>();
 
         this.attackerCpnt.Init(name);
-        this.attackTargetCpnt.Init(attackable: true, defensive: false, attackTargetType: AITargetType.Crystal);
+        this.attackTargetCpnt.Init(true, false, AITargetType.Crystal);
 
         this.InteractionInstigators = new List<Hero>();
     }

@@ -1191,7 +1191,7 @@ public class Room : SimMonoBehaviour
         dungeon.AddDynamicElementForScaling( go.transform );
         this.MajorModule = go.GetComponent<MajorModule>();
         // The crystal module is built unpowered; every other major module starts powered.
-        this.MajorModule.Init( config, this, moduleSlot, config.BuildDuration, isPowered: ( moduleTypeName != SimulationProperties.MajorModuleCrystal ), instantBuild: instantBuild );
+        this.MajorModule.Init( config, this, moduleSlot, config.BuildDuration, playAppearanceAnimations: ( moduleTypeName != SimulationProperties.MajorModuleCrystal ), instantBuild: instantBuild );
 
         if ( this.OnRoomChanged != null )
         {
@@ -1242,7 +1242,7 @@ public class Room : SimMonoBehaviour
         GameObject go = (GameObject)GameObject.Instantiate( this.minorModulePfb, moduleSlot.transform.position, Quaternion.identity );
         dungeon.AddDynamicElementForScaling( go.transform );
         MinorModule module = go.GetComponent<MinorModule>();
-        module.Init( config, this, moduleSlot, config.BuildDuration, isPowered: !instantBuild, instantBuild: instantBuild );
+        module.Init( config, this, moduleSlot, config.BuildDuration, playAppearanceAnimations: !instantBuild, instantBuild: instantBuild );
 
         this.MinorModules.Add( module );
 

@@ -12,7 +12,7 @@ using Cyrotor.Unity.Gui;
 /// current heading and mirroring Right frames for Left.
 /// </summary>
 [RequireComponent(typeof(SpriteController))]
-public class SpriteAnimationRuntime : MonoBehaviour
+public partial class SpriteAnimationRuntime : MonoBehaviour
 {
     #region Delegates
     public delegate void AnimEventHandler(string eventName);

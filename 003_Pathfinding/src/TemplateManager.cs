@@ -28,11 +28,11 @@ public class TemplateManager : SingletonMonoBehaviour
         return (TemplateManager)FindObjectOfType(typeof(TemplateManager));
     }
 
-    public String[] GetTemplateTypes()
+    public System.String[] GetTemplateTypes()
     {
         // Names come back in the same order as templateTypes, so sorting the array reorders this
         // list.
-        String[] result = new String[this.templateTypes.Length];
+        System.String[] result = new System.String[this.templateTypes.Length];
 
         for (int i = 0; i < this.templateTypes.Length; i++)
         {
@@ -45,7 +45,7 @@ public class TemplateManager : SingletonMonoBehaviour
     /// <summary>
     /// Linear search by exact, case-sensitive name; the first match wins if names repeat.
     /// </summary>
-    public TemplateTypeData GetTemplateTypeData(String type)
+    public TemplateTypeData GetTemplateTypeData(System.String type)
     {
         foreach (TemplateTypeData data in this.templateTypes)
         {

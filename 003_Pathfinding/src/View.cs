@@ -22,7 +22,7 @@ public class View : Cyrotor.Unity.View.View
 	private ISessionService SessionService { get; set; }
 
 	// MainScene (SinglePlayer + LAN + PBM)
-	private Session session;
+	private Cyrotor.Unity.Session.Session session;
 
 	public View()
 	{

@@ -14,7 +14,7 @@ namespace Cyrotor.Interop.Steamworks
 			this.value = value;
 		}
 
-		public static explicit operator ulong(SteamID steamID)
+		public static implicit operator ulong(SteamID steamID)
 		{
 			return steamID.value;
 		}

@@ -1,5 +1,5 @@
 // Stand-in for the Steam client API wrapper's SteamNetworking interface (peer-to-peer packets). With no Steam
-// client no packet ever arrives and none can be sent.
+// client no packet ever arrives and none can be sent: a send fails, and says so on the console.
 using System;
 using System.Runtime.InteropServices;
 
@@ -34,6 +34,7 @@ namespace Cyrotor.Interop.Steamworks
 
 		public bool SendP2PPacket(ulong steamIDRemote, IntPtr data, uint dataSize, EP2PSend sendType, int channel)
 		{
+			Console.Error.WriteLine("Warning: Steam is not running; a packet of {0} bytes for {1} was not sent.", dataSize, steamIDRemote);
 			return false;
 		}
 	}

@@ -29,6 +29,8 @@ namespace UnityEngine
 
 		public string tag { get; set; } = "Untagged";
 
+		public bool isStatic { get; set; }
+
 		public bool activeSelf
 		{
 			get { return this.active; }

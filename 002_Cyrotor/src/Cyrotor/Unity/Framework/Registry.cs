@@ -5,12 +5,14 @@ namespace Cyrotor.Unity.Framework
 {
 	/// <summary>
 	/// Values kept by path ("Options/Audio/MasterVolume") as nested elements of an XML file, which
-	/// is read when the registry is made and written each time a value is set.
+	/// is read when the registry is made and written each time a value is set. A path the user's
+	/// file does not hold is read from the game's defaults, Public/Registry.xml.
 	/// </summary>
 	public class Registry
 	{
 		private readonly string filePath;
 		private readonly XmlDocument document = new XmlDocument();
+		private readonly XmlDocument defaults = new XmlDocument();
 
 		public Registry(string filePath)
 		{
@@ -22,6 +24,11 @@ namespace Cyrotor.Unity.Framework
 			else
 			{
 				this.document.AppendChild(this.document.CreateElement("Registry"));
+			}
+			string defaultsPath = Path.GetFullPath("Public/Registry.xml");
+			if (System.IO.File.Exists(defaultsPath))
+			{
+				this.defaults.Load(defaultsPath);
 			}
 		}
 
@@ -41,6 +48,10 @@ namespace Cyrotor.Unity.Framework
 		public T GetValue<T>(StaticString path, T defaultValue)
 		{
 			XmlNode node = this.document.DocumentElement.SelectSingleNode(path.ToString());
+			if (node == null && this.defaults.DocumentElement != null)
+			{
+				node = this.defaults.DocumentElement.SelectSingleNode(path.ToString());
+			}
 			if (node == null)
 			{
 				return defaultValue;

@@ -143,7 +143,7 @@ namespace Cyrotor.Unity.Game
 		{
 			if (!this.disposed)
 			{
-				Debug.Log(string.Format("Disposing({0})...", disposing.ToString()));
+				UnityEngine.Debug.Log(string.Format("Disposing({0})...", disposing.ToString()));
 				this.disposing = disposing;
 				if (disposing)
 				{

@@ -7,6 +7,11 @@ namespace Cyrotor.Unity.Game
     {
         Created,
         Releasing,
-        Released
+        Released,
+
+        // The names the game's interfaces use (003 GameInterface).
+        CreateGame = Created,
+        ReleaseGame = Releasing,
+        DestroyGame = Released
     }
 }

@@ -258,7 +258,7 @@ namespace Cyrotor.Unity.Gui
 
 		private IEnumerator LoadGuiTooltips()
 		{
-			Cyrotor.Unity.Framework.Diagnostics.Assert(this.GuiTooltipPanelPrefab != null, "Invalid null tooltip panel prefab.");
+			Cyrotor.Diagnostics.Assert(this.GuiTooltipPanelPrefab != null, "Invalid null tooltip panel prefab.");
 
 			while (AgeManager.Instance == null)
 				yield return null;
@@ -267,20 +267,20 @@ namespace Cyrotor.Unity.Gui
 
 			if (tooltipController == null)
 			{
-				Cyrotor.Unity.Framework.Diagnostics.LogWarning("Cannot find the Tooltip controller in the gui scene.\nNo tooltip will be displayed.");
+				Cyrotor.Diagnostics.LogWarning("Cannot find the Tooltip controller in the gui scene.\nNo tooltip will be displayed.");
 				yield break;
 			}
 
 			if (tooltipController.TooltipRoot == null)
 			{
-				Cyrotor.Unity.Framework.Diagnostics.LogWarning("Cannot find the Tooltip root in the tooltip controller.\nNo tooltip will be displayed.");
+				Cyrotor.Diagnostics.LogWarning("Cannot find the Tooltip root in the tooltip controller.\nNo tooltip will be displayed.");
 				yield break;
 			}
 
 			IDatabase<GuiTooltipDescription> tooltipDescriptionDatabase = Cyrotor.Unity.Framework.Databases.GetDatabase<GuiTooltipDescription>(false);
 			if (tooltipDescriptionDatabase == null)
 			{
-				Cyrotor.Unity.Framework.Diagnostics.LogWarning("Cannot find the Tooltip database.\nNo tooltip will be displayed.");
+				Cyrotor.Diagnostics.LogWarning("Cannot find the Tooltip database.\nNo tooltip will be displayed.");
 				yield break;
 			}
 
@@ -294,11 +294,11 @@ namespace Cyrotor.Unity.Gui
 				GameObject tooltipPanelGameObject = null;
 				if (string.IsNullOrEmpty(tooltipDescription.TooltipPrefab) == false)
 				{
-					customTooltipPrefab = Resources.Load(tooltipDescription.TooltipPrefab) as GameObject;
+					customTooltipPrefab = UnityEngine.Resources.Load(tooltipDescription.TooltipPrefab) as GameObject;
 					if (customTooltipPrefab != null)
 						tooltipPanelGameObject = UnityEngine.Object.Instantiate(customTooltipPrefab) as GameObject;
 					else
-						Cyrotor.Unity.Framework.Diagnostics.Log("Cannot load the custom tooltip ('{0}') prefab at {1}.\nTry to verify the path.", new object[] { tooltipClass, tooltipDescription.TooltipPrefab });
+						Cyrotor.Diagnostics.Log("Cannot load the custom tooltip ('{0}') prefab at {1}.\nTry to verify the path.", new object[] { tooltipClass, tooltipDescription.TooltipPrefab });
 				}
 				// Rows with no custom prefab, or whose prefab failed to load, use the default
 				// panel prefab.
@@ -306,7 +306,7 @@ namespace Cyrotor.Unity.Gui
 					tooltipPanelGameObject = UnityEngine.Object.Instantiate(GuiTooltipPanelPrefab) as GameObject;
 
 				GuiTooltipPanel guiTooltipPanel = tooltipPanelGameObject.GetComponent<GuiTooltipPanel>();
-				Cyrotor.Unity.Framework.Diagnostics.Assert(guiTooltipPanel != null, "Invalid null tooltip panel behavior.");
+				Cyrotor.Diagnostics.Assert(guiTooltipPanel != null, "Invalid null tooltip panel behavior.");
 				guiTooltipPanel.SetTooltipDescription(tooltipDescription);
 				tooltipPanelGameObject.transform.parent = tooltipController.TooltipRoot.transform;
 				// The rank prefix keeps table order visible in the hierarchy, e.g.
@@ -317,24 +317,24 @@ namespace Cyrotor.Unity.Gui
 				// null array throws here.
 				for (int i = 0; i < tooltipDescription.PanelFeaturesDescriptions.Length; i++)
 				{
-					GameObject tooltipFeaturePrefab = Resources.Load(tooltipDescription.PanelFeaturesDescriptions[i].Prefab) as GameObject;
+					GameObject tooltipFeaturePrefab = UnityEngine.Resources.Load(tooltipDescription.PanelFeaturesDescriptions[i].Prefab) as GameObject;
 					if (tooltipFeaturePrefab == null)
 					{
-						Cyrotor.Unity.Framework.Diagnostics.Log("Cannot load the tooltip ('{0}') feature with prefab: {1}.\nTry to verify the path."
+						Cyrotor.Diagnostics.Log("Cannot load the tooltip ('{0}') feature with prefab: {1}.\nTry to verify the path."
 							, tooltipClass, tooltipDescription.PanelFeaturesDescriptions[i].Prefab);
 						continue;
 					}
 					GameObject tooltipFeatureGameObject = UnityEngine.Object.Instantiate(tooltipFeaturePrefab) as GameObject;
 					if (tooltipFeatureGameObject == null)
 					{
-						Cyrotor.Unity.Framework.Diagnostics.Log("Cannot load the tooltip ('{0}') feature with prefab: {1}.\nTry to verify the path."
+						Cyrotor.Diagnostics.Log("Cannot load the tooltip ('{0}') feature with prefab: {1}.\nTry to verify the path."
 							, tooltipClass, tooltipDescription.PanelFeaturesDescriptions[i].Prefab);
 						continue;
 					}
 					GuiPanelFeature guiTooltipFeature = tooltipFeatureGameObject.GetComponent<GuiPanelFeature>();
 					if (guiTooltipFeature == null)
 					{
-						Cyrotor.Unity.Framework.Diagnostics.Log("Cannot find the tooltip feature behavior for tooltip ('{0}') with prefab: {1}.\nPlease add the feature behavior on the feature prefab."
+						Cyrotor.Diagnostics.Log("Cannot find the tooltip feature behavior for tooltip ('{0}') with prefab: {1}.\nPlease add the feature behavior on the feature prefab."
 							, tooltipClass, tooltipDescription.PanelFeaturesDescriptions[i].Prefab);
 						continue;
 					}

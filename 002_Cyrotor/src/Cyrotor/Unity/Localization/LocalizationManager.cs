@@ -66,7 +66,7 @@ namespace Cyrotor.Unity.Localization
             // We can now load the files from the right directory
             this.CurrentLanguage = language;
             // Only XML files at the top level of the folder are loaded; subfolders are skipped.
-            String[] enumerator = Directory.GetFiles(baseDirectory, "*.xml");
+            System.String[] enumerator = Directory.GetFiles(baseDirectory, "*.xml");
             for (int i = 0; i < enumerator.Length; i++)
             {
                 var localizationFileName = enumerator[i];

@@ -2,6 +2,7 @@ using Cyrotor.Unity.Framework;
 using System.Collections;
 using UnityEngine;
 using Path = Cyrotor.Unity.Framework.Path;
+using Error = Cyrotor.Unity.Framework.Manager.ErrorState;
 
 namespace Cyrotor.Unity.Resources
 {
@@ -43,7 +44,7 @@ namespace Cyrotor.Unity.Resources
             {
                 foreach (string name in info.Names)
                 {
-                    Debug.Log("-- " + name);
+                    UnityEngine.Debug.Log("-- " + name);
                 }
             }
             asset.assetBundle.Unload(true);
@@ -53,7 +54,7 @@ namespace Cyrotor.Unity.Resources
         {
             // A missing or unreadable folder is swallowed: no bundles are loaded and no error is
             // reported.
-            string applicationPath = Path.GetFullPath(this.AssetBundlesFolder);
+            string applicationPath = Cyrotor.Unity.Framework.Path.GetFullPath(this.AssetBundlesFolder);
             string[] files = null;
             try
             {

@@ -1,0 +1,9 @@
+namespace Cyrotor.Unity.Game
+{
+	/// <summary>
+	/// A position in the game's world.
+	/// </summary>
+	public struct WorldPosition
+	{
+	}
+}
