@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -12,7 +13,11 @@ public static class Program
 	/// </summary>
 	private static readonly Type[] Managers = new Type[]
 	{
-		typeof(RuntimeManager),
+		typeof(RuntimeManager), typeof(SteamManager), typeof(SteamNetworkingManager), typeof(SessionManager),
+		typeof(GameManager), typeof(GameControlManager), typeof(GuiManager), typeof(GameEventManager),
+		typeof(LocalizationManager), typeof(SerializationManager), typeof(GuiTooltipManager), typeof(ViewManager),
+		typeof(CameraManager), typeof(CursorManager), typeof(InputManager), typeof(GameResolutionManager),
+		typeof(AudioManager), typeof(AudioVolumeManager),
 	};
 
 	public static int Main(string[] args)
@@ -39,8 +44,8 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Creates the application object inactive with its managers, sets their serialised fields as
-	/// the scene does, and activates it.
+	/// Creates the application object inactive with its managers, its views and the game camera
+	/// below it, sets their serialised fields as the scene does, and activates it.
 	/// </summary>
 	public static GameObject CreateBootScene()
 	{
@@ -54,7 +59,26 @@ public static class Program
 			application.AddComponent(type);
 		}
 		application.GetComponent<RuntimeManager>().Configuration = new string[] { "Dungeons" };
+		application.GetComponent<GuiManager>().GuiScene = "Gui";
+		Program.Set(application.GetComponent<GameResolutionManager>(), "gameWidth", 1280);
+		Program.Set(application.GetComponent<GameResolutionManager>(), "gameHeight", 720);
+		Program.Set(application.AddComponent<OutGameView>(), "mainMenuScreenName", "MainMenuScreen");
+		Program.Set(application.AddComponent<GameView>(), "mainMenuScreenName", "MainGameScreen");
+		Program.Set(application.AddComponent<GameLoadingView>(), "mainMenuScreenName", "GameLoadingScreen");
+
+		// The game camera, on a support that it moves.
+		GameObject support = new GameObject("CameraSupport");
+		support.transform.parent = application.transform;
+		GameObject camera = new GameObject("Camera");
+		camera.transform.parent = support.transform;
+		application.GetComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
+		Program.Set(camera.AddComponent<GameCameraManager>(), "defaultScale", 2f);
 		application.SetActive(true);
 		return application;
+	}
+
+	private static void Set(object target, string name, object value)
+	{
+		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

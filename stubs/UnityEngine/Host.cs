@@ -98,6 +98,7 @@ namespace UnityEngine
 			Host.invokes.Clear();
 			Host.pendingDestroys.Clear();
 			Host.resources.Clear();
+			Triggers.Clear();
 			Host.keysHeld.Clear();
 			Host.keysDown.Clear();
 			Host.keysUp.Clear();
@@ -124,6 +125,7 @@ namespace UnityEngine
 				{
 					Host.inFixedUpdate = true;
 					Host.CallAll("FixedUpdate");
+					Triggers.Run();
 					Host.RunCoroutines(Phase.Fixed);
 					Host.inFixedUpdate = false;
 					Host.fixedTime += Host.fixedDeltaTime;

@@ -22,7 +22,7 @@ namespace Tests
 			Assert.Equal(0.25f, Application.Registry.GetValue<float>("Options/Audio/MasterVolume"));
 			Assert.Equal("Y", Application.Registry.GetValue("Options/Misc/TutorialAlreadyDisplayed"));
 			Assert.Equal(string.Empty, Application.Registry.GetValue("Options/Controls/NoSuchControl"));
-			Assert.Equal(0.5f, Application.Registry.GetValue<float>("Options/Audio/SFXVolume", 0.5f));
+			Assert.Equal(0.5f, Application.Registry.GetValue<float>("Options/Audio/NoSuchVolume", 0.5f));
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace Tests
 			return root;
 		}
 
-		private static T Element<T>(string name, Transform parent, Rect position) where T : Component
+		internal static T Element<T>(string name, Transform parent, Rect position) where T : Component
 		{
 			GameObject gameObject = new GameObject(name);
 			gameObject.transform.parent = parent;
@@ -45,7 +45,7 @@ namespace Tests
 		/// Hands the gui manager the panels of a scene the test has built, as its scene load does
 		/// once the engine has loaded the scene (the stand-in has no scenes to load).
 		/// </summary>
-		private static void LoadScene(Cyrotor.Unity.Gui.GuiManager gui, GameObject scene)
+		internal static void LoadScene(Cyrotor.Unity.Gui.GuiManager gui, GameObject scene)
 		{
 			scene.transform.parent = gui.transform;
 			Dictionary<StaticString, Cyrotor.Unity.Gui.GuiPanel> panels = new Dictionary<StaticString, Cyrotor.Unity.Gui.GuiPanel>();
@@ -118,8 +118,8 @@ namespace Tests
 		public void ATooltipDescribedInTheDatabaseAppearsOverAControlThatHasOneAndGoesWhenTheMouseLeaves()
 		{
 			AgeManager.AutoInit = true;
-			Assert.True(Databases.LoadDatabase<GuiTooltipDescription>(System.IO.Path.Combine(GuiTests.Public, "Gui", "GuiTooltipDescriptions.xml")));
 			GameObject root = GuiTests.Boot(typeof(GuiManager), typeof(GuiTooltipManager));
+			Assert.True(Databases.LoadDatabase<GuiTooltipDescription>(System.IO.Path.Combine(GuiTests.Public, "Gui", "GuiTooltipDescriptions.xml")));
 			GuiTooltipManager tooltips = root.GetComponent<GuiTooltipManager>();
 			GuiTooltipPanel prefab = GuiTests.Element<GuiTooltipPanel>("TooltipPanel", null, new Rect(0f, 0f, 200f, 50f));
 			prefab.FeaturesTable = GuiTests.Element<AgeTransform>("Features", prefab.transform, new Rect(0f, 0f, 200f, 50f));

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Cyrotor.Unity.Framework;
 using UnityEngine;
 
@@ -13,12 +14,32 @@ namespace Tests
 	/// </summary>
 	internal static class ViewScene
 	{
-		public static GameObject Create(params Type[] components)
+		/// <summary>
+		/// Points the engine at the game's data before anything fixes Framework.Path on first use,
+		/// as the start does.
+		/// </summary>
+		[ModuleInitializer]
+		internal static void PointAtData()
+		{
+			Host.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
+		}
+
+		/// <summary>
+		/// Clears the engine stand-in, the services, the registry and what earlier tests loaded
+		/// into the databases.
+		/// </summary>
+		public static void Clear()
 		{
 			Host.Reset();
 			Host.PersistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ViewTests" + System.IO.Path.GetRandomFileName());
 			((IDictionary)typeof(Services).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			typeof(Cyrotor.Unity.Framework.Application).GetField("registry", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			Databases.RollbackTo(0);
+		}
+
+		public static GameObject Create(params Type[] components)
+		{
+			ViewScene.Clear();
 			GameObject root = new GameObject("Application");
 			root.SetActive(false);
 			root.AddComponent<Cyrotor.Endless.Dungeons.Application>();

@@ -5,9 +5,9 @@ using System.Collections;
 namespace Cyrotor.Unity.Runtime
 {
     /// <summary>
-    /// Serves IRuntimeService. Once every manager is ignited it seeds the RuntimeModule database,
-    /// creates a runtime of RuntimeClass, loads the configured modules into it, raises Created and
-    /// then updates the runtime's state machine every frame.
+    /// Serves IRuntimeService. While igniting it seeds the RuntimeModule database, creates a runtime
+    /// of RuntimeClass and loads the configured modules into it; once every manager is ignited it
+    /// raises Created and then updates the runtime's state machine every frame.
     /// </summary>
     [Diagnostics.Tag("Runtime")]
     public class RuntimeManager : Manager, IRuntimeService
@@ -21,6 +21,8 @@ namespace Cyrotor.Unity.Runtime
         /// Set in the scene: the urls of the modules to load, in load order.
         /// </summary>
         public string[] Configuration = new string[0];
+
+        private Runtime loadedRuntime;
 
         public RuntimeManager()
         {
@@ -41,9 +43,38 @@ namespace Cyrotor.Unity.Runtime
             set;
         }
 
+        /// <summary>
+        /// Loads the runtime before the service is registered, so that managers binding it find the
+        /// modules' databases.
+        /// </summary>
         public override IEnumerator BindServices()
         {
             yield return base.BindServices();
+            if (!Databases.LoadDatabase<RuntimeModule>(Cyrotor.Unity.Framework.Path.GetFullPath(this.RuntimeModuleFilePath)))
+            {
+                this.SetLastError(Manager.ErrorState.MissingResources, "Failed to load the runtime modules from '{0}'.", this.RuntimeModuleFilePath);
+            }
+            else
+            {
+                Databases.Commit();
+                this.loadedRuntime = (Runtime)Activator.CreateInstance(this.RuntimeClass);
+                Coroutine loading = Coroutine.StartCoroutine(this.loadedRuntime.Load(Array.ConvertAll(this.Configuration, url => new RuntimeModuleConfiguration(url))), (sender, e) => this.SetLastError(Manager.ErrorState.MissingResources, "The runtime has failed to load: {0}", e.Exception.Message));
+                while (!loading.IsFinished)
+                {
+                    yield return loading.Current;
+                    loading.Run();
+                }
+                if (loading.LastException != null)
+                {
+                    // Unload rolls the databases back to the revision before the first module.
+                    yield return this.loadedRuntime.Unload();
+                    this.loadedRuntime = null;
+                }
+                else
+                {
+                    Diagnostics.Log("The runtime has loaded {0} module(s).", this.loadedRuntime.RuntimeModules.Count);
+                }
+            }
             Services.AddService<IRuntimeService>(this);
         }
 
@@ -56,27 +87,11 @@ namespace Cyrotor.Unity.Runtime
             {
                 yield return null;
             }
-            if (!Databases.LoadDatabase<RuntimeModule>(Cyrotor.Unity.Framework.Path.GetFullPath(this.RuntimeModuleFilePath)))
+            if (this.loadedRuntime == null)
             {
-                this.SetLastError(Manager.ErrorState.MissingResources, "Failed to load the runtime modules from '{0}'.", this.RuntimeModuleFilePath);
                 yield break;
             }
-            Databases.Commit();
-            this.Runtime = (Runtime)Activator.CreateInstance(this.RuntimeClass);
-            Coroutine loading = Coroutine.StartCoroutine(this.Runtime.Load(Array.ConvertAll(this.Configuration, url => new RuntimeModuleConfiguration(url))), (sender, e) => this.SetLastError(Manager.ErrorState.MissingResources, "The runtime has failed to load: {0}", e.Exception.Message));
-            while (!loading.IsFinished)
-            {
-                yield return loading.Current;
-                loading.Run();
-            }
-            if (loading.LastException != null)
-            {
-                // Unload rolls the databases back to the revision before the first module.
-                yield return this.Runtime.Unload();
-                this.Runtime = null;
-                yield break;
-            }
-            Diagnostics.Log("The runtime has loaded {0} module(s).", this.Runtime.RuntimeModules.Count);
+            this.Runtime = this.loadedRuntime;
             this.Runtime.FiniteStateMachine.StateChange += this.FiniteStateMachine_StateChange;
             if (this.RuntimeChange != null)
             {

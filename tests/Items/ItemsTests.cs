@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using Path = System.IO.Path;
+using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Simulation;
+using Cyrotor.Xml.Serialization;
+using Xunit;
+
+namespace Tests
+{
+	public class ItemsTests
+	{
+		/// <summary>
+		/// Loads the item databases of the game's data once.
+		/// </summary>
+		internal static void LoadItemData()
+		{
+			IDatabase<ItemConfig> items = Databases.GetDatabase<ItemConfig>(false);
+			if (items != null && items.ContainsKey("Sword"))
+			{
+				return;
+			}
+
+			string folder = Path.Combine(AppContext.BaseDirectory, "Public", "Databases");
+			XmlExtraType heroItem = new XmlExtraType { XmlSerializableDataType = "ItemHeroConfig, Assembly-CSharp" };
+			Assert.True(Databases.LoadDatabase<ItemConfig>(Path.Combine(folder, "ItemConfig.xml"), null, new[] { heroItem }));
+			Assert.True(Databases.LoadDatabase<ItemHeroRarityConfig>(Path.Combine(folder, "ItemHeroRarityConfig.xml")));
+			IDatabase<SimulationDescriptor> descriptors = Databases.GetDatabase<SimulationDescriptor>(false);
+			if (descriptors == null || !descriptors.ContainsKey("ItemHero_Sword"))
+			{
+				Assert.True(Databases.LoadDatabase<SimulationDescriptor>(Path.Combine(folder, "SimulationDescriptors.xml")));
+			}
+		}
+
+		private static EquipmentSlot Slot(string category, SimulationObjectWrapper hero)
+		{
+			return new EquipmentSlot(new EquipmentSlotConfig { XmlSerializableCategoryName = category }, hero);
+		}
+
+		[Fact]
+		public void Items()
+		{
+			ItemsTests.LoadItemData();
+			SimulationObjectWrapper dungeon = new SimulationObjectWrapper("Dungeon");
+			Inventory inventory = new Inventory(Inventory.GeneralInventoryName, dungeon);
+			SimulationObjectWrapper hero = new SimulationObjectWrapper("Hero");
+			hero.SimulationObject.AddDescriptor(SimMonoBehaviour.GetDBDescriptorByName("Hero"));
+			hero.SimulationObject.AddDescriptor(new XmlSerializer(typeof(SimulationDescriptor)).Deserialize(System.Xml.XmlReader.Create(new StringReader(
+				"<SimulationDescriptor Name='HeroStats'><SimulationPropertyDescriptors><SimulationPropertyDescriptor Name='AttackPower' BaseValue='10'/></SimulationPropertyDescriptors></SimulationDescriptor>"))) as SimulationDescriptor);
+			hero.Refresh();
+
+			InventoryItem sword = InventoryItem.BuildInventoryItem("Sword", "Rare", inventory);
+			Assert.Same(inventory, sword.CurrentInventory);
+			Assert.Equal(40f, sword.GetCost());
+			Assert.Equal(20f, sword.GetSellingCost());
+
+			EquipmentSlot weaponSlot = Slot("Weapon", hero);
+			Assert.False(Slot("Armor", hero).CanEquipItem(sword));
+			Assert.Same(weaponSlot, EquipmentSlot.GetBestEquipmentSlotForItem(new[] { Slot("Armor", hero), weaponSlot }, sword));
+
+			weaponSlot.EquipItem(sword, inventory);
+			Assert.Equal(18f, hero.GetPropertyValue(SimulationProperties.AttackPower));
+			Assert.Empty(inventory.AvailableItems);
+
+			weaponSlot.UnequipItem(inventory);
+			Assert.Equal(10f, hero.GetPropertyValue(SimulationProperties.AttackPower));
+			Assert.Same(inventory, sword.CurrentInventory);
+			Assert.Null(weaponSlot.EquippedItem);
+		}
+	}
+}
