@@ -569,6 +569,7 @@ public class Hero : SimMonoBehaviour
 	{
 		Item item = this.gatheredItem;
 		this.gatheredItem = null;
+		item.SendGatheringNotifications();
 		item.Acquire();
 		this.spriteAnim.Play(ActionType.Idle);
 	}

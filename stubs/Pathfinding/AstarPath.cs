@@ -81,6 +81,9 @@ public class AstarPath : MonoBehaviour
 	{
 		if (AstarPath.active == this)
 			AstarPath.active = null;
+		// The callbacks are the scene's: they go with it.
+		AstarPath.OnLatePostScan = null;
+		AstarPath.OnGraphsUpdated = null;
 	}
 
 	private void Update()
