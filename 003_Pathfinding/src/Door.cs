@@ -114,7 +114,8 @@ public class Door : UniqueIDMonoBehaviour
 			this.dungeon.StartCoroutine(this.dungeon.TriggerEvents(openedRoom));
 		}
 
-		Destroy(this.gameObject);
+		// Gone at once, so a room powered in the same frame (a save's restore) finds the way open.
+		DestroyImmediate(this.gameObject);
 	}
 
 	private void OnRightClickDown(ClickDownInfo clickInfo)

@@ -30,11 +30,30 @@ namespace Tests
 
 		private static Transform prefabs;
 
+		private static GameObject projectile;
+
+		private static GameObject slotHighlight;
+
 		private static readonly Dictionary<Type, Component> singletons = new Dictionary<Type, Component>();
 
-		public static Dungeon Create(int seed)
+		/// <summary>
+		/// beforeStart runs on the cleared scene before the dungeon wakes (e.g. to set the level or a save to load).
+		/// </summary>
+		public static Dungeon Create(int seed, Action beforeStart = null, params Type[] managers)
 		{
-			GameObject root = ViewScene.Create(typeof(RuntimeManager), typeof(AudioManager), typeof(GameEventManager), typeof(GuiManager), typeof(Cyrotor.Unity.Localization.LocalizationManager));
+			Dungeon dungeon = DungeonScene.Build(seed, beforeStart, managers);
+			dungeon.StartDungeon();
+			DungeonScene.RunUntil(() => Hero.ActiveRecruitedHeroes.Count > 0 && Hero.ActiveRecruitedHeroes.All(hero => hero.IsUsable));
+			return dungeon;
+		}
+
+		/// <summary>
+		/// The scene with its dungeon not started; the managers join the boot ones (a GameControlManager
+		/// stands in for the faked game control service).
+		/// </summary>
+		public static Dungeon Build(int seed, Action beforeStart, params Type[] managers)
+		{
+			GameObject root = ViewScene.Create(new[] { typeof(RuntimeManager), typeof(AudioManager), typeof(GameEventManager), typeof(GuiManager), typeof(Cyrotor.Unity.Localization.LocalizationManager) }.Concat(managers).ToArray());
 			Host.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
 			root.GetComponent<RuntimeManager>().Configuration = new string[] { "Dungeons" };
 			root.GetComponent<AudioManager>().ProjectFilePath = System.IO.Path.Combine(AppContext.BaseDirectory, "Public", "Audio", "Master.txt");
@@ -42,25 +61,30 @@ namespace Tests
 			ViewScene.Fake<IViewService>();
 			ViewScene.Fake<IGameCameraService>();
 			ViewScene.Fake<IInputService>();
-			ViewScene.Fake<IGameControlService>();
+			if (!managers.Contains(typeof(GameControlManager)))
+			{
+				ViewScene.Fake<IGameControlService>();
+			}
 			ViewScene.Fake<Cyrotor.Unity.Steam.ISteamService>();
 			ViewScene.Start(root);
 			DungeonScene.RunUntil(() => Services.GetService<IGuiService>() != null && Services.GetService<IAudioLayeredMusicService>() != null && Services.GetService<Cyrotor.Unity.Localization.ILocalizationService>() != null && Databases.GetDatabase<DungeonLevelConfig>(false) != null);
 			// As the gui scene's load does.
 			AgeLocalizer.Instance = new Cyrotor.Unity.Gui.Proxies.GuiLocalizationProxy();
+			new GameObject("Gui").AddComponent<AgeManager>();
 			Hero.ActiveRecruitedHeroes.Clear();
 			Door.OpenedDoorIDsHistory.Clear();
 			Mob.ActiveMobs.Clear();
 			UniqueIDManager.ClearDB();
 			Dungeon.ResetGame();
 			Dungeon.LoadSavedGame = false;
+			beforeStart?.Invoke();
 			foreach (HeroConfig hero in Databases.GetDatabase<HeroConfig>().GetValues())
 			{
 				DungeonScene.RegisterAnims(hero.SpriteAnimationsPath);
 			}
 			foreach (MobClassConfig mob in Databases.GetDatabase<MobClassConfig>().GetValues())
 			{
-				DungeonScene.RegisterAnims("SpriteAnimations/Mob/" + mob.Name);
+				DungeonScene.RegisterAnims("SpriteAnimations/Mob/" + mob.Name.ToString().Replace("Mob_", string.Empty));
 			}
 			DungeonScene.RegisterAnims("SpriteAnimations/MajorModule/Default", DungeonScene.ModuleAnimNames);
 			DungeonScene.RegisterAnims("SpriteAnimations/MinorModule/Default", DungeonScene.ModuleAnimNames);
@@ -68,10 +92,29 @@ namespace Tests
 			DungeonScene.prefabs = new GameObject("Prefabs").transform;
 			DungeonScene.prefabs.gameObject.SetActive(false);
 			DungeonScene.singletons.Clear();
+			DungeonScene.projectile = DungeonScene.Prefab("Projectile", typeof(AttackProjectile)).gameObject;
+			ViewScene.Set(DungeonScene.projectile.GetComponent<AttackProjectile>(), "hitDistance", 0.5f);
+			DungeonScene.slotHighlight = DungeonScene.Prefab("SlotHighlight", typeof(AgeTransform), typeof(GamePositionSync), typeof(ModuleSlotHighlightPanel)).gameObject;
 			DungeonScene.Panel<HeroListPanel>(panel => ViewScene.Set(panel, "heroPanelPrefab", DungeonScene.Prefab("HeroPanel", typeof(AgeTransform), typeof(AgeControlToggle), typeof(HeroPanel))));
 			DungeonScene.Panel<NotificationPanel>(null);
 			DungeonScene.Panel<EventPanel>(null);
 			DungeonScene.Panel<TutorialPanel>(null);
+			DungeonScene.Panel<EndLevelPanel>(null);
+			DungeonScene.Panel<EndLevelScreen>(panel => ViewScene.Set(panel, "endLevelPanel", SingletonManager.Get<EndLevelPanel>()));
+			DungeonScene.Panel<GameOverPanel>(null);
+			DungeonScene.Panel<VictoryPanel>(null);
+			DungeonScene.Panel<DustBarPanel>(null);
+			DungeonScene.Panel<ConstructionPanel>(panel =>
+			{
+				ViewScene.Set(panel, "constructionCategories", Enumerable.Range(0, 4).Select(index => DungeonScene.Child(panel.transform.parent, "Category" + index, Vector3.zero, typeof(AgeTransform), typeof(AgeControlToggle), typeof(ConstructionCategoryPanel)).GetComponent<AgeControlToggle>()).ToArray());
+				Transform option = DungeonScene.Prefab("ConstructionOption", typeof(AgeTransform), typeof(AgeControlToggle), typeof(ConstructibleModulePanel));
+				ViewScene.Set(option.GetComponent<ConstructibleModulePanel>(), "toggle", option.GetComponent<AgeControlToggle>());
+				ViewScene.Set(panel, "constructionOptionPrefab", option);
+				Array.ForEach(panel.transform.parent.GetComponentsInChildren<ConstructionCategoryPanel>(), category => DungeonScene.Wire(category, 1));
+			});
+			SingletonManager.Get<ConstructionPanel>().Load();
+			// As the main game screen's load does for the panels that answer the game's calls.
+			SingletonManager.Get<DustBarPanel>().Load();
 			DungeonScene.Panel<MainGameScreen>(panel => ViewScene.Set(panel, "fidsLootFeedbackPfb", DungeonScene.Prefab("FIDSLootFeedback", typeof(AgeTransform), typeof(GamePositionSync), typeof(FIDSLootFeedbackPanel)).gameObject));
 
 			GameObject astar = new GameObject("AstarPath");
@@ -88,7 +131,10 @@ namespace Tests
 				ViewScene.Set(component, "tileSize", new Vector3(2f, 1f, 2f));
 				ViewScene.Set(component, "powerPulsePeriod", 1000f);
 				ViewScene.Set(component, "heroPfb", DungeonScene.Character("Hero", DungeonScene.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget)));
-				ViewScene.Set(component, "mobPfb", DungeonScene.Character("Mob", 0, typeof(Mob), typeof(MobAI), typeof(MovableAITarget)));
+				GameObject mob = DungeonScene.Character("Mob", 0, typeof(Mob), typeof(MobAI), typeof(MovableAITarget));
+				ViewScene.Set(mob.GetComponent<Mob>(), "dustLootPfb", DungeonScene.Prefab("DustLoot", typeof(AudioEmitter), typeof(MobDustLoot)).gameObject);
+				ViewScene.Set(component, "mobPfb", mob);
+				ViewScene.Set(component, "itemPfb", DungeonScene.Prefab("Item", typeof(ItemHero), typeof(ItemAITarget), typeof(AudioEmitter)).gameObject);
 				ViewScene.Set(component, "offscreenMarkerPfb", DungeonScene.Prefab("OffscreenMarker", typeof(OffscreenMarker)).gameObject);
 			});
 			DungeonScene.Singleton<DungeonGenerator2>("DungeonGenerator", gameObject =>
@@ -107,8 +153,6 @@ namespace Tests
 			DungeonGenerator2 dungeonGenerator = SingletonManager.Get<DungeonGenerator2>();
 			dungeonGenerator.OnGenerationComplete += () => ViewScene.Set(dungeonGenerator, "randomSeed", seed);
 			UnityEngine.Random.seed = seed;
-			dungeon.StartDungeon();
-			DungeonScene.RunUntil(() => Hero.ActiveRecruitedHeroes.Count > 0 && Hero.ActiveRecruitedHeroes.All(hero => hero.IsUsable));
 			return dungeon;
 		}
 
@@ -148,7 +192,7 @@ namespace Tests
 			{
 				SpriteAnimation anim = ScriptableObject.CreateInstance<SpriteAnimation>();
 				anim.name = name;
-				anim.Config = new SpriteAnimationConfig { FrameRate = 10f, FrameCount = 1, FrameTimings = new FrameTiming[0], FrameEvents = new FrameEvent[0] };
+				anim.Config = new SpriteAnimationConfig { FrameRate = 10f, FrameCount = 1, TileWidth = 32, TileHeight = 32, FrameTimings = new FrameTiming[0], FrameEvents = new FrameEvent[0] };
 				Host.RegisterResource(path + "/" + name, anim);
 			}
 		}
@@ -224,6 +268,10 @@ namespace Tests
 			{
 				ViewScene.Set(DungeonScene.Child(content, door, Vector3.zero, typeof(DoorPlug)).GetComponent<DoorPlug>(), "doorTag", door);
 			}
+			foreach (ModuleSlot slot in content.GetComponentsInChildren<ModuleSlot>(true))
+			{
+				ViewScene.Set(slot, "highlightPanelPfb", DungeonScene.slotHighlight);
+			}
 			foreach (MonoBehaviour behaviour in content.GetComponentsInChildren<MonoBehaviour>(true))
 			{
 				DungeonScene.Wire(behaviour, 1);
@@ -235,10 +283,15 @@ namespace Tests
 			Transform room = DungeonScene.Box(DungeonScene.Prefab("Room", typeof(Room), typeof(AudioEmitter)), DungeonScene.FloorLayer, Vector3.one, true);
 			Room component = room.GetComponent<Room>();
 			ViewScene.Set(component, "requestUniqueIDOnAwake", true);
-			ViewScene.Set(component, "crystalModuleSlotPfb", DungeonScene.Box(DungeonScene.Prefab("CrystalSlot", typeof(CrystalModuleSlot)), 0, Vector3.one, false).gameObject);
+			Transform crystalSlot = DungeonScene.Box(DungeonScene.Prefab("CrystalSlot", typeof(CrystalModuleSlot)), 0, Vector3.one, false);
+			ViewScene.Set(crystalSlot.GetComponent<CrystalModuleSlot>(), "highlightPanelPfb", DungeonScene.slotHighlight);
+			ViewScene.Set(component, "crystalModuleSlotPfb", crystalSlot.gameObject);
 			ViewScene.Set(component, "majorModulePfb", DungeonScene.Prefab("MajorModule", typeof(MajorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter)).gameObject);
 			ViewScene.Set(component, "minorModulePfb", DungeonScene.Prefab("MinorModule", typeof(MinorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter)).gameObject);
-			ViewScene.Set(component, "powerVFXPfb", DungeonScene.Prefab("PowerVFX", typeof(Mover), typeof(RoomPowerVFX)).gameObject);
+			Transform vfx = DungeonScene.Prefab("PowerVFX", typeof(Seeker), typeof(Mover), typeof(RoomPowerVFX));
+			// A particle effect: its mover plays no sprite.
+			ViewScene.Set(vfx.GetComponent<Mover>(), "spriteAnim", null);
+			ViewScene.Set(component, "powerVFXPfb", vfx.gameObject);
 			DungeonScene.Wire(component, 1);
 			return room.gameObject;
 		}
@@ -249,14 +302,17 @@ namespace Tests
 		/// </summary>
 		private static GameObject Character(string name, int layer, params Type[] types)
 		{
-			Transform mover = DungeonScene.Prefab(name, new[] { typeof(Seeker), typeof(Mover), typeof(Health), typeof(Attacker), typeof(SpriteAnimationRuntime), typeof(AudioEmitter), typeof(Rigidbody) }.Concat(types).ToArray());
+			Transform mover = DungeonScene.Prefab(name, new[] { typeof(Seeker), typeof(Mover), typeof(Health), typeof(Attacker), typeof(AudioEmitter), typeof(Rigidbody) }.Concat(types).ToArray());
 			mover.gameObject.layer = layer;
 			mover.GetComponent<Rigidbody>().isKinematic = true;
+			// The sprite sits on a child: playing resets its local position each frame.
+			SpriteAnimationRuntime sprite = DungeonScene.Child(mover, "Sprite", Vector3.zero, typeof(SpriteAnimationRuntime)).GetComponent<SpriteAnimationRuntime>();
+			DungeonScene.Wire(sprite, 0);
 			foreach (MonoBehaviour behaviour in mover.GetComponents<MonoBehaviour>())
 			{
 				foreach (FieldInfo field in DungeonScene.Fields(behaviour).Where(f => f.FieldType == typeof(SpriteAnimationRuntime)))
 				{
-					field.SetValue(behaviour, mover.GetComponent<SpriteAnimationRuntime>());
+					field.SetValue(behaviour, sprite);
 				}
 				DungeonScene.Wire(behaviour, 1);
 			}
@@ -273,6 +329,26 @@ namespace Tests
 		{
 			Transform prefab = DungeonScene.Child(DungeonScene.prefabs, name, Vector3.zero, types);
 			Health health = prefab.GetComponent<Health>();
+			Module module = prefab.GetComponent<Module>();
+			if (module != null)
+			{
+				// Its attack, repair and operate targets sit on the module itself; heroes work at it from close by.
+				ViewScene.Set(module, "repairingDist", 1.5f);
+				ViewScene.Set(module, module is MajorModule ? "operatingDist" : "repairingDist", 1.5f);
+				AITargetType type = module is MajorModule ? AITargetType.MajorModule : AITargetType.MinorModule;
+				foreach (AIInteraction interaction in module is MajorModule ? new[] { AIInteraction.Attack, AIInteraction.Repair, AIInteraction.Operate } : new[] { AIInteraction.Attack, AIInteraction.Repair })
+				{
+					ModuleAITarget target = prefab.gameObject.AddComponent<ModuleAITarget>();
+					ViewScene.Set(target, "type", type);
+					ViewScene.Set(target, "interaction", interaction);
+					ViewScene.Set(target, "uniqueActor", interaction != AIInteraction.Attack);
+					ViewScene.Set(module, interaction.ToString().ToLowerInvariant() + "TargetCpnt", target);
+				}
+			}
+			if (prefab.GetComponent<Attacker>() != null)
+			{
+				ViewScene.Set(prefab.GetComponent<Attacker>(), "projectilePfb", DungeonScene.projectile);
+			}
 			if (health != null)
 			{
 				Transform bar = DungeonScene.Child(prefab, "HealthBar", Vector3.up * 2f);
@@ -311,7 +387,7 @@ namespace Tests
 		/// <summary>
 		/// A panel or singleton woken with its references filled, registered as its type's singleton.
 		/// </summary>
-		private static void Panel<T>(Action<T> preset) where T : Component
+		public static void Panel<T>(Action<T> preset) where T : Component
 		{
 			GameObject screen = new GameObject(typeof(T).Name + "Screen");
 			DungeonScene.Singleton<T>(typeof(T).Name, gameObject =>

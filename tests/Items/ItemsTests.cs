@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Path = System.IO.Path;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Simulation;
 using Cyrotor.Xml.Serialization;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -66,6 +69,33 @@ namespace Tests
 			Assert.Equal(10f, hero.GetPropertyValue(SimulationProperties.AttackPower));
 			Assert.Same(inventory, sword.CurrentInventory);
 			Assert.Null(weaponSlot.EquippedItem);
+		}
+
+		/// <summary>
+		/// A chest of the given gear dropped at a point of the room, as the dungeon spawns loot.
+		/// </summary>
+		internal static ItemHero SpawnChest(Dungeon dungeon, Room room, Vector3 position, string gear)
+		{
+			GameObject prefab = (GameObject)typeof(Dungeon).GetField("itemPfb", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dungeon);
+			ItemHero chest = ((GameObject)UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity)).GetComponent<ItemHero>();
+			dungeon.AddDynamicElementForScaling(chest.transform);
+			chest.Init(gear, room, ItemType.ItemHero);
+			return chest;
+		}
+
+		[Fact]
+		public void ItemGathering()
+		{
+			Dungeon dungeon = DungeonScene.Create(8);
+			Hero hero = Hero.ActiveRecruitedHeroes[0];
+			int count = dungeon.GeneralInventory.AvailableItems.Count;
+			ItemHero chest = ItemsTests.SpawnChest(dungeon, dungeon.StartRoom, hero.transform.position, "Mail");
+
+			hero.LootItem(chest);
+			DungeonScene.RunUntil(() => dungeon.GeneralInventory.AvailableItems.Count > count);
+			Assert.Equal("Mail", (string)dungeon.GeneralInventory.AvailableItems.Last().ItemConfig.Name);
+			Host.RunFrames(2);
+			Assert.True(chest == null);
 		}
 	}
 }

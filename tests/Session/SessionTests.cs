@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.Game.Orders;
 using Cyrotor.Unity.Gui;
@@ -23,32 +24,38 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The boot scene's managers with the game's data; a game prefab and a dungeon with nothing
-		/// in it; the runtime left in RuntimeState_OutGame.
+		/// The dungeon scene with the session, game and game control managers and the game prefab as
+		/// the scene holds it (the game and its player controller repository); the runtime left in
+		/// RuntimeState_OutGame.
 		/// </summary>
-		private static GameObject Boot(List<string> log)
+		private static GameControlManager Boot(List<string> log)
 		{
-			GameObject root = ViewScene.Create(typeof(RuntimeManager), typeof(SessionManager), typeof(GameManager), typeof(SteamManager), typeof(SteamNetworkingManager), typeof(GameControlManager));
-			Host.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
-			root.GetComponent<RuntimeManager>().Configuration = new string[] { "Dungeons" };
+			DungeonScene.Build(1, null, typeof(SessionManager), typeof(GameManager), typeof(GameControlManager));
 			GameObject gamePrefab = new GameObject("Game");
+			gamePrefab.transform.parent = new GameObject("Prefabs").transform;
+			gamePrefab.transform.parent.gameObject.SetActive(false);
 			gamePrefab.AddComponent<Game>();
-			root.GetComponent<GameManager>().GamePrefab = gamePrefab;
-			IGuiService guiService = ViewScene.Fake<IGuiService>();
-			ViewScene.Fake<IGameEventService>();
-			ViewScene.Set(ViewScene.Singleton<Dungeon>(), "staticContainer", new GameObject("StaticContainer").transform);
-			ViewScene.Singleton<DungeonGenerator2>();
-			ConstructionPanel constructionPanel = ViewScene.Singleton<ConstructionPanel>();
-			ViewScene.Set(constructionPanel, "gameControlManager", root.GetComponent<GameControlManager>());
-			ViewScene.Set(constructionPanel, "guiManager", guiService);
-			ViewScene.Set(constructionPanel, "moduleDestructionToggle", constructionPanel.gameObject.AddComponent<AgeControlToggle>());
-			ViewScene.Singleton<DialogPanel>();
-			ViewScene.Singleton<HeroRecruitmentPanel>();
+			gamePrefab.AddComponent<PlayerControllerRepository>();
+			((GameManager)Services.GetService<Cyrotor.Unity.Game.IGameService>()).GamePrefab = gamePrefab;
+			DungeonScene.Panel<DialogPanel>(null);
+			DungeonScene.Panel<HeroRecruitmentPanel>(null);
 			Cyrotor.Diagnostics.MessageLogged += message => log.Add(message.Message);
-			ViewScene.Start(root);
-			Host.RunFrames(20);
-			Assert.IsType<RuntimeState_OutGame>(Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState);
-			return root;
+			DungeonScene.RunUntil(() => Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState is RuntimeState_OutGame && Services.GetService<IGameControlService>() != null);
+			// The construction panel under the main game screen, its managers set as the scene sets them.
+			ViewScene.Set(SingletonManager.Get<ConstructionPanel>(), "gameControlManager", Services.GetService<IGameControlService>());
+			ViewScene.Set(SingletonManager.Get<ConstructionPanel>(), "guiManager", Services.GetService<IGuiService>());
+			return (GameControlManager)Services.GetService<IGameControlService>();
+		}
+
+		/// <summary>
+		/// Starts a new game and runs until the server and the client are launched and ready.
+		/// </summary>
+		private static IPlayerControllerRepositoryService NewGame(List<string> log)
+		{
+			Boot(log).StartNewGame();
+			DungeonScene.RunUntil(() => CurrentSession() != null && CurrentSession().GameServer != null && ((GameServer)CurrentSession().GameServer).CurrentState is GameServerState_GameLaunchedAndReady
+				&& ((GameClient)CurrentSession().GameClient).CurrentState is GameClientState_GameLaunchedAndReady);
+			return ((Game)Services.GetService<Cyrotor.Unity.Game.IGameService>().Game).GetService<IPlayerControllerRepositoryService>();
 		}
 
 		private static Session CurrentSession()
@@ -60,18 +67,17 @@ namespace Tests
 		public void NewGameRunsFromRuntimeStateOutGameThroughTheSessionServerAndClientToDungeonStartDungeon()
 		{
 			List<string> log = new List<string>();
-			GameObject root = Boot(log);
-
-			root.GetComponent<GameControlManager>().StartNewGame();
-			Host.RunFrames(20);
+			IPlayerControllerRepositoryService repository = NewGame(log);
 
 			Assert.IsType<RuntimeState_Game>(Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState);
 			Assert.True(CurrentSession().IsOpened);
 			Assert.Equal(SessionMode.Single, CurrentSession().SessionMode);
-			Assert.NotNull(Services.GetService<Cyrotor.Unity.Game.IGameService>().Game);
+			Assert.NotNull(SingletonManager.Get<Dungeon>().StartRoom);
+			Assert.NotEmpty(Hero.ActiveRecruitedHeroes);
+			Assert.Equal(new[] { "player#01", "server" }, repository.Select(controller => controller.PlayerID).OrderBy(id => id));
+			Assert.Equal("player#01", repository.ActivePlayerController.PlayerID);
 			Assert.Contains("Got response from server.", log);
-			Assert.Contains("Waiting for the game server to launch the game...", log);
-			string[] steps = { "The session has been created; opening the session in 'Single' mode", "The session has been opened.", "Launching the game server...", "Launching the game client...", "GameServerState_LaunchGame.", "The game has been ignited.", "Loading my game..." };
+			string[] steps = { "The session has been created; opening the session in 'Single' mode", "The session has been opened.", "Launching the game server...", "Launching the game client...", "GameServerState_LaunchGame.", "The game has been ignited.", "Loading my game...", "Game has been loaded.", "GameServerState_GameLaunchedAndReady." };
 			int index = 0;
 			foreach (string step in steps)
 			{
@@ -83,28 +89,14 @@ namespace Tests
 		[Fact]
 		public void AnOrderPostedThroughPlayerControllerIsProcessedByTheServerAndRaisesItsTicketOnTheClient()
 		{
-			ViewScene.Create();
-			ViewScene.Fake<Cyrotor.Unity.Game.IGameService>();
-			Session session = new Session();
-			session.Open(SessionMode.Single);
-			for (int frame = 0; frame < 10; frame++)
-			{
-				session.Update();
-			}
-
-			GameClient client = (GameClient)session.GameClient;
-			Assert.Equal(GameClientConnectionState.ConnectedToServer, client.GameClientConnectionState);
-			PlayerController playerController = new PlayerController(client) { PlayerID = "player#01" };
+			PlayerController playerController = NewGame(new List<string>()).ActivePlayerController;
 			TicketRaisedEventArgs raised = null;
 			Ticket ticket;
 			playerController.PostOrder(new TestOrder(), out ticket, (sender, e) => raised = e);
 			Assert.False(ticket.Raised);
-			for (int frame = 0; frame < 4; frame++)
-			{
-				session.Update();
-			}
 
-			Assert.True(ticket.Raised);
+			DungeonScene.RunUntil(() => ticket.Raised, 10);
+
 			Assert.Same(ticket.Order, raised.Order);
 			Assert.Equal(PostOrderResponse.Processed, raised.Result);
 		}
@@ -112,14 +104,11 @@ namespace Tests
 		[Fact]
 		public void LeavingTheGameReleasesTheSessionAndReturnsTheRuntimeToRuntimeStateOutGame()
 		{
-			List<string> log = new List<string>();
-			GameObject root = Boot(log);
-			root.GetComponent<GameControlManager>().StartNewGame();
-			Host.RunFrames(20);
+			NewGame(new List<string>());
 			List<SessionChangeAction> actions = new List<SessionChangeAction>();
 			Services.GetService<ISessionService>().SessionChange += (sender, e) => actions.Add(e.Action);
 
-			root.GetComponent<GameControlManager>().GoBackToMainMenu();
+			((GameControlManager)Services.GetService<IGameControlService>()).GoBackToMainMenu();
 			Host.RunFrames(2);
 
 			Assert.IsType<RuntimeState_OutGame>(Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState);

@@ -261,7 +261,7 @@ namespace Cyrotor
 		public void ReadXml(XmlReader reader)
 		{
 			// Interns the read text the same way the string constructor does.
-			string value = reader.ReadString();
+			string value = reader.ReadElementContentAsString();
 			int handle;
 			if (StaticString.handles.TryGetValue(value, out handle))
 			{
