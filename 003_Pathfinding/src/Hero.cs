@@ -325,12 +325,12 @@ public class Hero : SimMonoBehaviour
 
 	public void MoveToRoom(Room room, bool forceRePath, bool keepOrderUntilArrival)
 	{
-		this.MoveTo(room.CenterPosition, keepOrderUntilArrival ? room : null, null, forceRePath);
+		this.MoveTo(room.CenterPosition, keepOrderUntilArrival, room, null, forceRePath);
 	}
 
 	public void MoveToNPC(NPC npc)
 	{
-		this.MoveTo(npc.transform.position, npc.MoverCpnt.CurrentRoom, () =>
+		this.MoveTo(npc.transform.position, true, null, () =>
 		{
 			this.interactingNPC = npc;
 			npc.BeginInteraction(this);
@@ -342,7 +342,7 @@ public class Hero : SimMonoBehaviour
 	/// </summary>
 	public void MoveToCrystal(MajorModule crystal)
 	{
-		this.MoveTo(crystal.transform.position, crystal.ParentRoom, () =>
+		this.MoveTo(crystal.transform.position, true, null, () =>
 		{
 			if (!this.HasCrystal && crystal.IsCrystal && !crystal.IsBeingDestroyed)
 			{
@@ -356,7 +356,7 @@ public class Hero : SimMonoBehaviour
 	/// </summary>
 	public void MoveToCrystalSlot(ModuleSlot slot)
 	{
-		this.MoveTo(slot.transform.position, slot.ParentRoom, () =>
+		this.MoveTo(slot.transform.position, true, null, () =>
 		{
 			if (this.HasCrystal && slot.IsAvailable)
 			{
@@ -370,7 +370,7 @@ public class Hero : SimMonoBehaviour
 	/// </summary>
 	public void MoveToDoor(Door door)
 	{
-		this.MoveTo(door.transform.position, this.MoverCpnt.CurrentRoom, () =>
+		this.MoveTo(door.transform.position, true, null, () =>
 		{
 			Room room = this.MoverCpnt.CurrentRoom;
 			if (door != null && (door.Room1 == room || door.Room2 == room))
@@ -496,7 +496,11 @@ public class Hero : SimMonoBehaviour
 		}
 	}
 
-	private void MoveTo(Vector3 position, Room orderRoom, MoveTargetReachedHandler onReached, bool forceRePath = false)
+	/// <summary>
+	/// A kept order holds the AI off until arrival, or once inside orderRoom when one is given (a room
+	/// order); an order to a spot (crystal, slot, NPC, door) holds to the spot.
+	/// </summary>
+	private void MoveTo(Vector3 position, bool keepOrder, Room orderRoom, MoveTargetReachedHandler onReached, bool forceRePath = false)
 	{
 		if (!this.IsUsable)
 		{
@@ -504,9 +508,8 @@ public class Hero : SimMonoBehaviour
 		}
 
 		this.StopActions();
-		if (orderRoom != null)
+		if (keepOrder)
 		{
-			// The AI keeps to the order until the hero is in the ordered room.
 			this.aiCpnt.AllowMoveInterruption(false, orderRoom);
 		}
 
@@ -546,8 +549,9 @@ public class Hero : SimMonoBehaviour
 		this.Refresh();
 		this.attackTargetCpnt.UpdateType(AITargetType.Hero);
 
-		this.dungeon.OnCrystalPlugged();
+		// Built first: on an exit slot the level is won while the crystal quest music still plays.
 		slot.ParentRoom.BuildCrystal();
+		this.dungeon.OnCrystalPlugged();
 	}
 
 	private void SetHasCrystal(bool hasCrystal)

@@ -103,6 +103,11 @@ namespace Tests
 			DungeonScene.Panel<EndLevelScreen>(panel => ViewScene.Set(panel, "endLevelPanel", SingletonManager.Get<EndLevelPanel>()));
 			DungeonScene.Panel<GameOverPanel>(null);
 			DungeonScene.Panel<VictoryPanel>(null);
+			// The end panels wait hidden, as the gui scene's load leaves them.
+			foreach (Cyrotor.Unity.Gui.GuiPanel panel in new Cyrotor.Unity.Gui.GuiPanel[] { SingletonManager.Get<EndLevelPanel>(), SingletonManager.Get<EndLevelScreen>(), SingletonManager.Get<GameOverPanel>(), SingletonManager.Get<VictoryPanel>() })
+			{
+				typeof(Cyrotor.Unity.Gui.GuiPanel).GetProperty("IsVisible").SetValue(panel, false);
+			}
 			DungeonScene.Panel<DustBarPanel>(null);
 			DungeonScene.Panel<ConstructionPanel>(panel =>
 			{
@@ -112,8 +117,8 @@ namespace Tests
 				ViewScene.Set(panel, "constructionOptionPrefab", option);
 				Array.ForEach(panel.transform.parent.GetComponentsInChildren<ConstructionCategoryPanel>(), category => DungeonScene.Wire(category, 1));
 			});
-			SingletonManager.Get<ConstructionPanel>().Load();
 			// As the main game screen's load does for the panels that answer the game's calls.
+			SingletonManager.Get<ConstructionPanel>().Load();
 			SingletonManager.Get<DustBarPanel>().Load();
 			DungeonScene.Panel<MainGameScreen>(panel => ViewScene.Set(panel, "fidsLootFeedbackPfb", DungeonScene.Prefab("FIDSLootFeedback", typeof(AgeTransform), typeof(GamePositionSync), typeof(FIDSLootFeedbackPanel)).gameObject));
 
@@ -334,7 +339,10 @@ namespace Tests
 			{
 				// Its attack, repair and operate targets sit on the module itself; heroes work at it from close by.
 				ViewScene.Set(module, "repairingDist", 1.5f);
-				ViewScene.Set(module, module is MajorModule ? "operatingDist" : "repairingDist", 1.5f);
+				if (module is MajorModule)
+				{
+					ViewScene.Set(module, "operatingDist", 1.5f);
+				}
 				AITargetType type = module is MajorModule ? AITargetType.MajorModule : AITargetType.MinorModule;
 				foreach (AIInteraction interaction in module is MajorModule ? new[] { AIInteraction.Attack, AIInteraction.Repair, AIInteraction.Operate } : new[] { AIInteraction.Attack, AIInteraction.Repair })
 				{
