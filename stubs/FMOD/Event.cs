@@ -10,8 +10,6 @@ namespace FMOD
 		private readonly List<EventParameter> parameters = new List<EventParameter>();
 		private bool playing;
 		private bool paused;
-		private bool mute;
-		private float volume = 1f;
 		private VECTOR position;
 		private VECTOR velocity;
 		private VECTOR orientation;
@@ -149,42 +147,6 @@ namespace FMOD
 			info.lengthms = this.LengthMs;
 			info.positionms = (int)this.ElapsedMs;
 			return RESULT.OK;
-		}
-
-		public RESULT getPaused(ref bool paused)
-		{
-			paused = this.paused;
-			return this.Valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
-
-		public RESULT setPaused(bool paused)
-		{
-			this.paused = paused;
-			return this.Valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
-
-		public RESULT getVolume(ref float volume)
-		{
-			volume = this.volume;
-			return this.Valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
-
-		public RESULT setVolume(float volume)
-		{
-			this.volume = volume;
-			return this.Valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
-
-		public RESULT getMute(ref bool mute)
-		{
-			mute = this.mute;
-			return this.Valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-		}
-
-		public RESULT setMute(bool mute)
-		{
-			this.mute = mute;
-			return this.Valid ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
 		}
 
 		/// <summary>Advances a playing, unpaused event; returns false once it no longer plays.</summary>

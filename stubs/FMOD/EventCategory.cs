@@ -4,7 +4,6 @@ namespace FMOD
 	public class EventCategory
 	{
 		private float volume = 1f;
-		private bool paused;
 		private bool mute;
 
 		internal EventCategory(string name)
@@ -27,24 +26,6 @@ namespace FMOD
 				return RESULT.ERR_INVALID_PARAM;
 			}
 			this.volume = volume;
-			return RESULT.OK;
-		}
-
-		public RESULT getPaused(ref bool paused)
-		{
-			paused = this.paused;
-			return RESULT.OK;
-		}
-
-		public RESULT setPaused(bool paused)
-		{
-			this.paused = paused;
-			return RESULT.OK;
-		}
-
-		public RESULT getMute(ref bool mute)
-		{
-			mute = this.mute;
 			return RESULT.OK;
 		}
 

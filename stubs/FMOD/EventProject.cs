@@ -51,16 +51,5 @@ namespace FMOD
 			}
 			return group.getEvent(name.Substring(slash + 1), mode, ref ev);
 		}
-
-		/// <summary>Unloads the project: its events become invalid handles and the system forgets it.</summary>
-		public RESULT release()
-		{
-			foreach (EventGroup group in this.groups.Values)
-			{
-				group.freeEventData();
-			}
-			this.System.Forget(this);
-			return RESULT.OK;
-		}
 	}
 }

@@ -155,12 +155,6 @@ namespace FMOD
 			return RESULT.OK;
 		}
 
-		public RESULT getReverbAmbientProperties(ref REVERB_PROPERTIES properties)
-		{
-			properties = this.ambientReverb;
-			return RESULT.OK;
-		}
-
 		public RESULT set3DNumListeners(int numlisteners)
 		{
 			if (numlisteners < 1)
@@ -197,39 +191,12 @@ namespace FMOD
 			return RESULT.OK;
 		}
 
-		/// <summary>Unloads every project.</summary>
-		public RESULT unload()
-		{
-			foreach (EventProject project in new List<EventProject>(this.projects.Values))
-			{
-				project.release();
-			}
-			return RESULT.OK;
-		}
-
-		public RESULT release()
-		{
-			this.unload();
-			foreach (IntPtr pointer in this.nativeNames.Values)
-			{
-				Marshal.FreeHGlobal(pointer);
-			}
-			this.nativeNames.Clear();
-			this.initialized = false;
-			return RESULT.OK;
-		}
-
 		internal void AddPlaying(Event ev)
 		{
 			if (!this.playing.Contains(ev))
 			{
 				this.playing.Add(ev);
 			}
-		}
-
-		internal void Forget(EventProject project)
-		{
-			this.projects.Remove(project.Name);
 		}
 
 		internal IntPtr NativeName(string name)

@@ -48,11 +48,6 @@ public class AstarPath : MonoBehaviour
 		this.graphUpdates.Enqueue(new GraphUpdateObject(bounds));
 	}
 
-	public NNInfo GetNearest(Vector3 position)
-	{
-		return this.GetNearest(position, new NNConstraint { constrainWalkability = false, constrainDistance = false });
-	}
-
 	public NNInfo GetNearest(Vector3 position, NNConstraint constraint)
 	{
 		Node best = null;

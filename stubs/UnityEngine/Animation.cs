@@ -29,21 +29,6 @@ namespace UnityEngine
 			get { return this.States.Find(s => s.name == name); }
 		}
 
-		public bool isPlaying
-		{
-			get { return this.States.Exists(s => s.Running); }
-		}
-
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			this.States.RemoveAll(s => s.name == newName);
-			this.States.Add(new AnimationState(this, clip, newName));
-			if (this.clip == null)
-			{
-				this.clip = clip;
-			}
-		}
-
 		public bool Play()
 		{
 			return this.clip != null && this.Play(this.clip.name);
@@ -71,21 +56,6 @@ namespace UnityEngine
 				state.enabled = true;
 			}
 			return true;
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState state = this[name];
-			return state != null && state.Running;
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState state in this.States)
-			{
-				state.enabled = false;
-				state.time = 0f;
-			}
 		}
 
 		public IEnumerator GetEnumerator()

@@ -32,32 +32,10 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return this.keyList.Count; } }
-
-		public Keyframe this[int index] { get { return this.keyList[index]; } }
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
-
-		/// <summary>Adds a key in time order and returns its index.</summary>
-		public int AddKey(float time, float value)
-		{
-			int index = this.keyList.FindIndex(k => k.time >= time);
-			if (index >= 0 && this.keyList[index].time == time)
-			{
-				return -1;
-			}
-			index = index < 0 ? this.keyList.Count : index;
-			this.keyList.Insert(index, new Keyframe(time, value));
-			return index;
 		}
 
 		public float Evaluate(float time)

@@ -7,10 +7,5 @@ namespace UnityEngine
 		{
 			get { return true; }
 		}
-
-		public float progress
-		{
-			get { return 1f; }
-		}
 	}
 }

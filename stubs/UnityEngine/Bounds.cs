@@ -12,16 +12,8 @@ namespace UnityEngine
 			this.center = center;
 			this.extents = size * 0.5f;
 		}
-
-		public Vector3 size { get { return this.extents * 2f; } set { this.extents = value * 0.5f; } }
 		public Vector3 min { get { return this.center - this.extents; } }
 		public Vector3 max { get { return this.center + this.extents; } }
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = this.min, hi = this.max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
 
 		public bool Intersects(Bounds other)
 		{

@@ -10,30 +10,12 @@ namespace UnityEngine
 	{
 		private Matrix4x4? customProjection;
 
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera camera in Object.FindObjectsOfType<Camera>())
-				{
-					if (camera.enabled && camera.gameObject.tag == "MainCamera")
-					{
-						return camera;
-					}
-				}
-				return null;
-			}
-		}
-
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture { get; set; }
 
 		/// <summary>The viewport in 0..1 of the screen or target texture.</summary>

@@ -7,6 +7,5 @@ namespace UnityEngine
 		Skybox = 1,
 		SolidColor = 2,
 		Depth = 3,
-		Nothing = 4,
 	}
 }

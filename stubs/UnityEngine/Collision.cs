@@ -6,6 +6,5 @@ namespace UnityEngine
 	{
 		public Collider collider { get; set; }
 		public Rigidbody rigidbody { get { return this.collider != null ? this.collider.attachedRigidbody : null; } }
-		public GameObject gameObject { get { return this.collider != null ? this.collider.gameObject : null; } }
 	}
 }

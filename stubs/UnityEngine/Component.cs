@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine's Component: a part attached to a GameObject, forwarding to it.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -10,12 +8,6 @@ namespace UnityEngine
 		public Transform transform
 		{
 			get { return this.gameObject == null ? null : this.gameObject.transform; }
-		}
-
-		public string tag
-		{
-			get { return this.gameObject.tag; }
-			set { this.gameObject.tag = value; }
 		}
 
 		internal override string GetName()
@@ -41,21 +33,10 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return this.GetComponent<Rigidbody>(); } }
 		public Light light { get { return this.GetComponent<Light>(); } }
 		public Animation animation { get { return this.GetComponent<Animation>(); } }
-		public ParticleSystem particleSystem { get { return this.GetComponent<ParticleSystem>(); } }
-
-		public Component GetComponent(Type type)
-		{
-			return this.gameObject.GetComponent(type);
-		}
 
 		public T GetComponent<T>()
 		{
 			return this.gameObject.GetComponent<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return this.gameObject.GetComponents(type);
 		}
 
 		public T[] GetComponents<T>()
@@ -63,29 +44,14 @@ namespace UnityEngine
 			return this.gameObject.GetComponents<T>();
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return this.gameObject.GetComponentInChildren(type);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return this.gameObject.GetComponentInChildren<T>();
 		}
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return this.gameObject.GetComponentsInChildren(type, includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			return this.gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			this.gameObject.SendMessage(methodName);
 		}
 
 		public void SendMessage(string methodName, object value)

@@ -8,8 +8,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour Owner;
-		internal readonly IEnumerator Routine;
-		internal string MethodName;
 		internal bool done;
 
 		private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -20,7 +18,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.Owner = owner;
-			this.Routine = routine;
 			this.stack.Push(routine);
 		}
 

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public static class Cursor
 	{
-		public static bool visible { get; set; } = true;
-
 		internal static Texture2D texture;
 
 		internal static Vector2 hotspot;

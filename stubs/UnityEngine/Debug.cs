@@ -5,19 +5,9 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild
-		{
-			get { return true; }
-		}
-
 		public static void Log(object message)
 		{
 			Console.WriteLine(message);
-		}
-
-		public static void Log(object message, Object context)
-		{
-			Debug.Log(message);
 		}
 
 		public static void LogWarning(object message)
@@ -25,19 +15,9 @@ namespace UnityEngine
 			Console.Error.WriteLine("Warning: " + message);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			Debug.LogWarning(message);
-		}
-
 		public static void LogError(object message)
 		{
 			Console.Error.WriteLine("Error: " + message);
-		}
-
-		public static void LogError(object message, Object context)
-		{
-			Debug.LogError(message);
 		}
 
 		public static void LogException(Exception exception)
@@ -45,28 +25,7 @@ namespace UnityEngine
 			Console.Error.WriteLine("Exception: " + exception);
 		}
 
-		public static void LogException(Exception exception, Object context)
-		{
-			Debug.LogException(exception);
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 direction)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 direction, Color color, float duration = 0f, bool depthTest = true)
-		{
-		}
-
-		public static void Break()
 		{
 		}
 	}

@@ -6,6 +6,5 @@ namespace UnityEngine
 	{
 		Point,
 		Bilinear,
-		Trilinear,
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's GameObject: a named, activatable holder of components in the scene.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -10,10 +9,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 
 		internal bool active = true;
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name)
 		{
@@ -43,11 +38,6 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return this.GetComponent<Renderer>(); } }
 		public Collider collider { get { return this.GetComponent<Collider>(); } }
-		public Camera camera { get { return this.GetComponent<Camera>(); } }
-		public Rigidbody rigidbody { get { return this.GetComponent<Rigidbody>(); } }
-		public Light light { get { return this.GetComponent<Light>(); } }
-		public Animation animation { get { return this.GetComponent<Animation>(); } }
-		public ParticleSystem particleSystem { get { return this.GetComponent<ParticleSystem>(); } }
 
 		/// <summary>Activates or deactivates the object; components of objects that become active or inactive in the hierarchy get Awake/OnEnable or OnDisable.</summary>
 		public void SetActive(bool value)
@@ -227,11 +217,6 @@ namespace UnityEngine
 			{
 				child.gameObject.CollectInChildren(type, includeInactive, found);
 			}
-		}
-
-		public void SendMessage(string methodName)
-		{
-			this.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value)

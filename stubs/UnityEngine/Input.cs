@@ -19,11 +19,6 @@ namespace UnityEngine
 			get { return Host.InputString ?? string.Empty; }
 		}
 
-		public static bool anyKey
-		{
-			get { return Host.keysHeld.Count > 0 || System.Array.IndexOf(Input.buttonsHeld, true) >= 0; }
-		}
-
 		public static bool anyKeyDown
 		{
 			get { return Host.keysDown.Count > 0 || System.Array.IndexOf(Input.buttonsDown, true) >= 0; }

@@ -8,20 +8,12 @@ namespace UnityEngine
 
 		private int m_Mask;
 
-		public int value { get { return this.m_Mask; } set { this.m_Mask = value; } }
-
 		/// <summary>The layer's index, or -1 when no layer has this name.</summary>
 		public static int NameToLayer(string layerName)
 		{
 			return System.Array.IndexOf(names, layerName);
 		}
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? names[layer] ?? string.Empty : string.Empty;
-		}
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 	}
 }

@@ -4,9 +4,7 @@ namespace UnityEngine
 	/// <summary>A light's settings; nothing is lit.</summary>
 	public class Light : Behaviour
 	{
-		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
 		public float shadowStrength { get; set; } = 1f;
 	}
 }

@@ -44,12 +44,6 @@ namespace UnityEngine
 			set { this.queue = value; }
 		}
 
-		public Color color
-		{
-			get { return this.GetColor("_Color"); }
-			set { this.SetColor("_Color", value); }
-		}
-
 		public Texture mainTexture
 		{
 			get { return this.GetTexture("_MainTex"); }
@@ -73,43 +67,14 @@ namespace UnityEngine
 			this.textures[propertyName] = texture;
 		}
 
-		public float GetFloat(string propertyName)
-		{
-			float value;
-			return this.floats.TryGetValue(propertyName, out value) ? value : 0f;
-		}
-
 		public void SetFloat(string propertyName, float value)
 		{
 			this.floats[propertyName] = value;
 		}
 
-		public Color GetColor(string propertyName)
-		{
-			Color value;
-			return this.colors.TryGetValue(propertyName, out value) ? value : Color.white;
-		}
-
-		public void SetColor(string propertyName, Color value)
-		{
-			this.colors[propertyName] = value;
-		}
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 value;
-			return this.textureScales.TryGetValue(propertyName, out value) ? value : Vector2.one;
-		}
-
 		public void SetTextureScale(string propertyName, Vector2 scale)
 		{
 			this.textureScales[propertyName] = scale;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 value;
-			return this.textureOffsets.TryGetValue(propertyName, out value) ? value : Vector2.zero;
 		}
 
 		public void SetTextureOffset(string propertyName, Vector2 offset)

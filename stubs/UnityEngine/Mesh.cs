@@ -32,24 +32,12 @@ namespace UnityEngine
 
 		public MeshTopology topology { get; private set; }
 
-		/// <summary>The indices as triangles; empty when the submesh holds another topology.</summary>
-		public int[] triangles
-		{
-			get { return this.topology == MeshTopology.Triangles ? (int[])this.indexArray.Clone() : new int[0]; }
-			set { this.SetIndices(value, MeshTopology.Triangles, 0); }
-		}
-
 		public Bounds bounds { get; set; }
 
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
 			this.indexArray = indices ?? new int[0];
 			this.topology = topology;
-		}
-
-		public int[] GetIndices(int submesh)
-		{
-			return (int[])this.indexArray.Clone();
 		}
 
 		public void Clear()

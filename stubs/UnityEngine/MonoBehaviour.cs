@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's MonoBehaviour: base of scripts run by the player loop (messages, coroutines, Invoke).
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -9,8 +8,6 @@ namespace UnityEngine
 		internal bool awoken;
 		internal bool onEnableCalled;
 		internal bool started;
-
-		public bool useGUILayout { get; set; } = true;
 
 		internal void Activate()
 		{
@@ -78,37 +75,6 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return this.StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator routine = Host.InvokeByName(this, methodName, value) as IEnumerator;
-			Coroutine coroutine = routine == null ? null : this.StartCoroutine(routine);
-			if (coroutine != null)
-			{
-				coroutine.MethodName = methodName;
-			}
-			return coroutine;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Host.StopCoroutines(this, c => c.Routine == routine);
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Host.StopCoroutines(this, c => c == routine);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			Host.StopCoroutines(this, c => c.MethodName == methodName);
-		}
-
 		public void StopAllCoroutines()
 		{
 			Host.StopCoroutines(this, null);
@@ -125,29 +91,14 @@ namespace UnityEngine
 			Host.invokes.Add(new Host.PendingInvoke(this, methodName, Time.time + time, repeatRate));
 		}
 
-		public void CancelInvoke()
-		{
-			Host.CancelInvokes(this, null);
-		}
-
 		public void CancelInvoke(string methodName)
 		{
 			Host.CancelInvokes(this, methodName);
 		}
 
-		public bool IsInvoking()
-		{
-			return Host.invokes.Exists(i => i.Target == this);
-		}
-
 		public bool IsInvoking(string methodName)
 		{
 			return Host.invokes.Exists(i => i.Target == this && i.MethodName == methodName);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

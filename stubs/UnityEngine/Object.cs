@@ -97,11 +97,6 @@ namespace UnityEngine
 			obj.DestroyNow();
 		}
 
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			Object.DestroyImmediate(obj);
-		}
-
 		internal virtual void DestroyNow()
 		{
 			this.destroyed = true;

@@ -19,10 +19,6 @@ namespace UnityEngine
 			get { return this.playing && (this.loop || Time.time - this.startTime < this.duration + this.startLifetime); }
 		}
 
-		public bool isStopped { get { return !this.isPlaying; } }
-
-		public float time { get { return this.isPlaying ? (Time.time - this.startTime) % this.duration : 0f; } }
-
 		public void Play()
 		{
 			this.Play(true);

@@ -12,13 +12,5 @@ namespace UnityEngine
 			this.m_Origin = origin;
 			this.m_Direction = direction.normalized;
 		}
-
-		public Vector3 origin { get { return this.m_Origin; } set { this.m_Origin = value; } }
-		public Vector3 direction { get { return this.m_Direction; } set { this.m_Direction = value.normalized; } }
-
-		public Vector3 GetPoint(float distance)
-		{
-			return this.m_Origin + this.m_Direction * distance;
-		}
 	}
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
 	{
 		public Collider collider { get; set; }
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Transform transform { get { return this.collider != null ? this.collider.transform : null; } }
 	}
 }

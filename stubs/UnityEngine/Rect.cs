@@ -22,11 +22,6 @@ namespace UnityEngine
 			this.m_Height = height;
 		}
 
-		public Rect(Vector2 position, Vector2 size)
-			: this(position.x, position.y, size.x, size.y)
-		{
-		}
-
 		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
 		{
 			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
@@ -68,32 +63,10 @@ namespace UnityEngine
 			set { this.m_XMin = value.x; this.m_YMin = value.y; }
 		}
 
-		public Vector2 size
-		{
-			get { return new Vector2(this.m_Width, this.m_Height); }
-			set { this.m_Width = value.x; this.m_Height = value.y; }
-		}
-
-		public Vector2 center
-		{
-			get { return new Vector2(this.m_XMin + this.m_Width / 2f, this.m_YMin + this.m_Height / 2f); }
-			set { this.m_XMin = value.x - this.m_Width / 2f; this.m_YMin = value.y - this.m_Height / 2f; }
-		}
-
 		/// <summary>Whether the point lies inside, the near edges included and the far edges not.</summary>
 		public bool Contains(Vector2 point)
 		{
 			return point.x >= this.xMin && point.x < this.xMax && point.y >= this.yMin && point.y < this.yMax;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			return this.Contains((Vector2)point);
-		}
-
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > this.xMin && other.xMin < this.xMax && other.yMax > this.yMin && other.yMin < this.yMax;
 		}
 
 		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }

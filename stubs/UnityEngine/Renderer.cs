@@ -17,12 +17,6 @@ namespace UnityEngine
 			set { this.shared = new Material[] { value }; }
 		}
 
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])this.shared.Clone(); }
-			set { this.shared = value == null ? new Material[0] : (Material[])value.Clone(); }
-		}
-
 		public Material material
 		{
 			get { return this.shared.Length > 0 ? this.materials[0] : null; }

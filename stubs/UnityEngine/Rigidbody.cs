@@ -5,7 +5,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
 		public bool detectCollisions { get; set; } = true;
 		public float mass { get; set; } = 1f;
 		public Vector3 velocity { get; set; }

@@ -5,7 +5,5 @@ namespace UnityEngine
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = string.Empty;
-		public Color color { get; set; } = Color.white;
-		public int fontSize { get; set; }
 	}
 }

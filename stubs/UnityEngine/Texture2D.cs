@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Texture2D: an image asset; its pixels are blank.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

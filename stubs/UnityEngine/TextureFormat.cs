@@ -4,9 +4,6 @@ namespace UnityEngine
 	/// <summary>Pixel formats.</summary>
 	public enum TextureFormat
 	{
-		Alpha8 = 1,
-		ARGB4444 = 2,
-		RGB24 = 3,
 		RGBA32 = 4,
 		ARGB32 = 5,
 	}

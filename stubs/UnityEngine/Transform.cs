@@ -57,12 +57,6 @@ namespace UnityEngine
 			set { this.rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return this.localRotation.eulerAngles; }
-			set { this.localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 forward
 		{
 			get { return this.rotation * Vector3.forward; }
@@ -159,32 +153,9 @@ namespace UnityEngine
 			return new Vector3(Transform.Divide(unrotated.x, this.localScale.x), Transform.Divide(unrotated.y, this.localScale.y), Transform.Divide(unrotated.z, this.localScale.z));
 		}
 
-		public void Translate(Vector3 translation)
-		{
-			this.Translate(translation, Space.Self);
-		}
-
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
 			this.position += relativeTo == Space.World ? translation : this.rotation * translation;
-		}
-
-		public void Rotate(Vector3 eulerAngles)
-		{
-			this.Rotate(eulerAngles, Space.Self);
-		}
-
-		public void Rotate(Vector3 eulerAngles, Space relativeTo)
-		{
-			Quaternion turn = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self)
-			{
-				this.localRotation = this.localRotation * turn;
-			}
-			else
-			{
-				this.rotation = turn * this.rotation;
-			}
 		}
 
 		/// <summary>Turns the transform by <paramref name="angle"/> degrees about the world axis through <paramref name="point"/>.</summary>
@@ -193,11 +164,6 @@ namespace UnityEngine
 			Quaternion turn = Quaternion.AngleAxis(angle, axis);
 			this.position = point + turn * (this.position - point);
 			this.rotation = turn * this.rotation;
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			this.rotation = Quaternion.LookRotation(worldPosition - this.position);
 		}
 
 		internal override void DestroyNow()

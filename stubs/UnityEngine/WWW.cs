@@ -24,11 +24,6 @@ namespace UnityEngine
 
 		public string error { get; private set; }
 
-		public bool isDone
-		{
-			get { return true; }
-		}
-
 		/// <summary>The bundle read from the file (holding no loadable asset), or null when the file could not be read.</summary>
 		public AssetBundle assetBundle
 		{

@@ -4,7 +4,6 @@ namespace UnityEngine
 	/// <summary>What an animation does past its end.</summary>
 	public enum WrapMode
 	{
-		Once = 1,
 		Loop = 2,
 		PingPong = 4,
 		Default = 0,

@@ -5,6 +5,7 @@ using System.Reflection;
 using Cyrotor;
 using Cyrotor.Unity.Audio;
 using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.View;
 using UnityEngine;
 using Xunit;
 
@@ -50,54 +51,54 @@ namespace Tests
 			return (FMOD.Event)typeof(LayeredEvent).GetField("fmodEventCurrentTheme", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(music);
 		}
 
+		/// <summary>
+		/// The musics of the audio manager, the one heard first.
+		/// </summary>
+		private static List<KeyValuePair<int, LayeredEvent>> Musics()
+		{
+			return (List<KeyValuePair<int, LayeredEvent>>)typeof(Cyrotor.Unity.Audio.AudioManager).GetField("musics", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Services.GetService<IAudioService>());
+		}
+
 		[Fact]
 		public void TheOutGameViewStartsTheLayeredMusicMusicMenuTheGameViewSwitchesToMusicDungeonAndALayerIsAddedAndRemovedByItsParameter()
 		{
-			int revision = Databases.CurrentRevision;
+			MenuScene.Create();
+			new RuntimeState_OutGame().Begin();
+			Host.RunFrames(5);
+			Assert.True(SingletonManager.Get<MainMenuScreen>().IsVisible);
+			LayeredEvent menu = AudioTests.Musics()[0].Value;
+			Assert.Equal("MusicMenu (playing: Master/Music/MusicMenu)", menu.ToString());
+			Assert.True(AudioTests.IsPlaying(AudioTests.Theme(menu)));
+
+			// A new game, entered with the menu's music still on.
+			DungeonScene.Create(1, () => menu = Services.GetService<IAudioLayeredMusicService>().PlayLayeredMusic("MusicMenu", "MusicMenu", 10));
+			Assert.Contains("PostViewChange", ViewScene.Calls(Services.GetService<IViewService>()));
+			Assert.Null(AudioTests.Theme(menu));
+			LayeredEvent dungeon = AudioTests.Musics().Single().Value;
+			Assert.Equal("MusicDungeon (playing: Master/Music/MusicDungeon)", dungeon.ToString());
+
+			// A music of a lower priority value is heard over it, until it stops.
 			string layered = System.IO.Path.GetTempFileName();
 			System.IO.File.WriteAllText(layered, "<Datatable><LayeredMusic Name=\"Layered\"><Event>Master/Music/MusicCrystalQuest</Event><EventLayer Name=\"Danger\" ParameterName=\"Progress\" MininumValue=\"0\" MaximumValue=\"1\" FadeDuration=\"0.1\"/></LayeredMusic></Datatable>");
-			try
-			{
-				AudioTests.Start();
-				Assert.True(Databases.LoadDatabase<LayeredMusicDefinition>(AudioTests.Data("Databases/LayeredMusics.xml")));
-				Assert.True(Databases.LoadDatabase<LayeredMusicDefinition>(layered));
-				IAudioLayeredMusicService musics = Services.GetService<IAudioLayeredMusicService>();
-
-				// As MainMenuScreen (shown by the out-game view) and then Dungeon (in the game view) do.
-				musics.StopAllMusics();
-				LayeredEvent menu = musics.PlayLayeredMusic("MusicMenu", "MusicMenu", 10);
-				Host.RunFrame();
-				FMOD.Event menuTheme = AudioTests.Theme(menu);
-				Assert.True(AudioTests.IsPlaying(menuTheme));
-				musics.StopAllMusics();
-				LayeredEvent dungeon = musics.PlayLayeredMusic("MusicDungeon", "MusicDungeon", 5);
-				Host.RunFrame();
-				Assert.False(AudioTests.IsPlaying(menuTheme));
-				Assert.Equal("MusicDungeon (playing: Master/Music/MusicDungeon)", dungeon.ToString());
-
-				// A music of a lower priority value is heard over it, until it stops.
-				LayeredEvent layer = musics.PlayLayeredMusic("Layered", "Layered", 1);
-				Host.RunFrame();
-				Assert.Null(AudioTests.Theme(dungeon));
-				FMOD.EventParameter parameter = null;
-				AudioTests.Theme(layer).getParameter("Progress", ref parameter);
-				layer.SetLayerValue("Danger", 1f);
-				Host.RunFrames(4);
-				float value = -1f;
-				parameter.getValue(ref value);
-				Assert.Equal(1f, value);
-				layer.SetLayerValue("Danger", 0f);
-				Host.RunFrames(4);
-				parameter.getValue(ref value);
-				Assert.Equal(0f, value);
-				musics.StopMusic("Layered");
-				Host.RunFrame();
-				Assert.True(AudioTests.IsPlaying(AudioTests.Theme(dungeon)));
-			}
-			finally
-			{
-				Databases.RollbackTo(revision);
-			}
+			Assert.True(Databases.LoadDatabase<LayeredMusicDefinition>(layered));
+			IAudioLayeredMusicService musics = Services.GetService<IAudioLayeredMusicService>();
+			LayeredEvent layer = musics.PlayLayeredMusic("Layered", "Layered", 1);
+			Host.RunFrame();
+			Assert.Null(AudioTests.Theme(dungeon));
+			FMOD.EventParameter parameter = null;
+			AudioTests.Theme(layer).getParameter("Progress", ref parameter);
+			layer.SetLayerValue("Danger", 1f);
+			Host.RunFrames(4);
+			float value = -1f;
+			parameter.getValue(ref value);
+			Assert.Equal(1f, value);
+			layer.SetLayerValue("Danger", 0f);
+			Host.RunFrames(4);
+			parameter.getValue(ref value);
+			Assert.Equal(0f, value);
+			musics.StopMusic("Layered");
+			Host.RunFrame();
+			Assert.True(AudioTests.IsPlaying(AudioTests.Theme(dungeon)));
 		}
 
 		[Fact]

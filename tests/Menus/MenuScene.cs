@@ -24,6 +24,8 @@ namespace Tests
 			GameObject root = ViewScene.Create(new[] { typeof(GuiManager), typeof(LocalizationManager), typeof(ViewManager), typeof(OutGameView), typeof(AudioManager), typeof(AudioVolumeManager), typeof(GameResolutionManager) }.Concat(managers).ToArray());
 			string data = System.IO.Path.Combine(AppContext.BaseDirectory, "Public");
 			Databases.LoadDatabase<GuiElement>(System.IO.Path.Combine(data, "Gui", "GuiElements.xml"));
+			// As the runtime's module does before the out-game view.
+			Databases.LoadDatabase<LayeredMusicDefinition>(System.IO.Path.Combine(data, "Databases", "LayeredMusics.xml"));
 			root.GetComponent<LocalizationManager>().LocalizationFolder = System.IO.Path.Combine(data, "Localization");
 			root.GetComponent<AudioManager>().ProjectFilePath = System.IO.Path.Combine(data, "Audio", "Master.txt");
 			ViewScene.Set(root.GetComponent<OutGameView>(), "mainMenuScreenName", "MainMenuScreen");

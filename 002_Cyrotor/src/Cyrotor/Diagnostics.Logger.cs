@@ -7,16 +7,6 @@ namespace Cyrotor
 		/// </summary>
 		public static class Logger
 		{
-			public static void Log(string format, params object[] args)
-			{
-				Diagnostics.Log(format, args);
-			}
-
-			public static void LogError(string format, params object[] args)
-			{
-				Diagnostics.LogError(format, args);
-			}
-
 			public static void LogWarning(string format, params object[] args)
 			{
 				Diagnostics.LogWarning(format, args);

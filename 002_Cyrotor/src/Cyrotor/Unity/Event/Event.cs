@@ -1,5 +1,3 @@
-using Cyrotor;
-
 namespace Cyrotor.Unity.Event
 {
     /// <summary>

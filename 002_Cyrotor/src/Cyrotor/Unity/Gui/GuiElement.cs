@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Cyrotor;
 using Cyrotor.Unity.Framework;
 
 namespace Cyrotor.Unity.Gui

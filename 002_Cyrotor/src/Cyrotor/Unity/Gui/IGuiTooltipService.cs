@@ -1,4 +1,3 @@
-using Cyrotor;
 using Cyrotor.Unity.Framework;
 
 namespace Cyrotor.Unity.Gui
