@@ -207,7 +207,7 @@ public abstract class GameInterface: IGameInterface
         Diagnostics.Log("The game interface ({0}) has received the game change notification: '{1}'.", new object[] { this.GetType().ToString(), e.Action.ToString() });
         switch (e.Action)
         {
-            case GameChangeAction.CreateGame:
+            case GameChangeAction.Created:
                 {
                     // CreateGame expects no current game; a second CreateGame without a release is
                     // caught here.
@@ -218,8 +218,8 @@ public abstract class GameInterface: IGameInterface
                 }
             // Release and destroy are treated alike: the reference is cleared whether or not it
             // matched.
-            case GameChangeAction.ReleaseGame:
-            case GameChangeAction.DestroyGame:
+            case GameChangeAction.Releasing:
+            case GameChangeAction.Released:
                 {
                     Diagnostics.Assert(this.Game == null || this.Game == e.Game);
                     this.Game = null;

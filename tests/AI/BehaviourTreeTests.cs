@@ -81,7 +81,7 @@ namespace Tests
 		[Fact]
 		public void ParallelEndsOnTheFirstSuccessUnderOneAndOnTheFirstFailureUnderAll()
 		{
-			var one = new BehaviourTreeNode_Parallel { CompletionPolicy = CompletionPolicy.One, Children = new BehaviourTreeNode[] { new Leaf(State.Running), new Leaf(State.Running, State.Success) } };
+			var one = new BehaviourTreeNode_Parallel { CompletionPolicy = CompletionPolicy.Any, Children = new BehaviourTreeNode[] { new Leaf(State.Running), new Leaf(State.Running, State.Success) } };
 			Assert.Equal(new[] { State.Running, State.Success }, Run(one, 2));
 
 			var all = new BehaviourTreeNode_Parallel { CompletionPolicy = CompletionPolicy.All, Children = new BehaviourTreeNode[] { new Leaf(State.Running), new Leaf(State.Running, State.Failure) } };

@@ -7,11 +7,6 @@ namespace Cyrotor.Unity.Game
     {
         Created,
         Releasing,
-        Released,
-
-        // The names the game's interfaces use (003 GameInterface).
-        CreateGame = Created,
-        ReleaseGame = Releasing,
-        DestroyGame = Released
+        Released
     }
 }

@@ -82,12 +82,12 @@ namespace Cyrotor.Unity.AI.BehaviourTree
 		}
 
 		/// <summary>
-		/// One ends on the first child success and All on the first failure. Any other result keeps
+		/// Any ends on the first child success and All on the first failure. Any other result keeps
 		/// the node Running.
 		/// </summary>
 		protected State Evaluate(State result)
 		{
-			if (base.CompletionPolicy == CompletionPolicy.One && result == State.Success)
+			if (base.CompletionPolicy == CompletionPolicy.Any && result == State.Success)
 			{
 				return State.Success;
 			}

@@ -6,7 +6,6 @@ namespace Cyrotor.Unity.AI.BehaviourTree
     public enum CompletionPolicy
     {
         Any,
-        One = Any,
         All
     }
 }
