@@ -8,8 +8,5 @@ public class ScriptPathAttribute : Attribute
 {
 	public ScriptPathAttribute(string path)
 	{
-		this.Path = path;
 	}
-
-	public string Path { get; private set; }
 }

@@ -1,4 +1,3 @@
-using System;
 using Cyrotor;
 using Cyrotor.Unity.Session;
 

@@ -3,8 +3,8 @@
 /// </summary>
 public partial class SpriteAnimationRuntime
 {
-    public void Play(ActionType actionType, bool loop = true, string nextAnimName = "", bool forceRestart = false, float speedMultiplier = 1.0f, AnimationEndHandler onAnimEnd = null)
+    public void Play(ActionType actionType, bool loop = true, string nextAnimName = "", float speedMultiplier = 1.0f)
     {
-        this.Play(actionType.ToString(), loop, nextAnimName, forceRestart, speedMultiplier, onAnimEnd);
+        this.Play(actionType.ToString(), loop, nextAnimName, false, speedMultiplier);
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Cyrotor;
 using Cyrotor.Query;
 using Cyrotor.Query.Xml;
 using Cyrotor.Unity.Simulation.Advanced;

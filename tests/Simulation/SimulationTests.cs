@@ -1,5 +1,4 @@
 using System.IO;
-using Cyrotor;
 using Cyrotor.Unity.Simulation;
 using Cyrotor.Unity.Simulation.Advanced;
 using Cyrotor.Xml.Serialization;

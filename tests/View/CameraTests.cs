@@ -1,4 +1,3 @@
-using Cyrotor.Unity.Framework;
 using UnityEngine;
 using Xunit;
 

@@ -80,7 +80,6 @@ namespace Cyrotor.IO
 			byte[] data = memoryStream.ToArray();
 			this.writer.WriteChunk(NameChunkId, Encoding.UTF8.GetBytes(name));
 			this.writer.WriteChunk(DataChunkId, data);
-			this.entries[name] = data;
 		}
 
 		public bool TryGet(string name, out MemoryStream stream)
