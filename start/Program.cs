@@ -1,5 +1,5 @@
 using System;
-using System.Reflection;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -30,7 +30,8 @@ public static class Program
 				Debug.Log(message.Message);
 			}
 		};
-		Program.CreateBootScene();
+		GameObject application = Program.CreateBootScene();
+		application.GetComponent<GuiManager>().GuiSceneStateChange += (sender, e) => Debug.Log("The gui scene '" + GuiScene.Name + "' is " + e.NewState.ToString().ToLowerInvariant() + ".");
 		int index = Array.IndexOf(args, "--frames");
 		if (index >= 0)
 		{
@@ -40,17 +41,24 @@ public static class Program
 		{
 			Host.RunUntilQuit(int.MaxValue);
 		}
+		Debug.Log("Shown: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Cyrotor.Unity.Gui.GuiPanel>().Where(panel => panel.IsVisible).Select(panel => panel.name)));
 		return 0;
 	}
 
 	/// <summary>
-	/// Creates the application object inactive with its managers, its views and the game camera
-	/// below it, sets their serialised fields as the scene does, and activates it.
+	/// Creates the boot scene: the application object inactive with its managers, its views, the game
+	/// camera on its support and the game prefab that the game manager instantiates, the main menu
+	/// camera and the camera drag support, with their serialised fields set as the scene sets them; then
+	/// activates it. The gui scene is registered for the gui manager to load.
 	/// </summary>
 	public static GameObject CreateBootScene()
 	{
 		// The game's data folder: Path resolves "Public/..." against its parent, the build output.
 		Host.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
+		Host.RegisterScene(GuiScene.Name, GuiScene.Build);
+		Scene.Singletons.Clear();
+		Scene.Prefabs = new GameObject("Prefabs").transform;
+		Scene.Prefabs.gameObject.SetActive(false);
 		GameObject application = new GameObject("Application");
 		application.SetActive(false);
 		application.AddComponent<Cyrotor.Endless.Dungeons.Application>();
@@ -59,26 +67,43 @@ public static class Program
 			application.AddComponent(type);
 		}
 		application.GetComponent<RuntimeManager>().Configuration = new string[] { "Dungeons" };
-		application.GetComponent<GuiManager>().GuiScene = "Gui";
-		Program.Set(application.GetComponent<GameResolutionManager>(), "gameWidth", 1280);
-		Program.Set(application.GetComponent<GameResolutionManager>(), "gameHeight", 720);
-		Program.Set(application.AddComponent<OutGameView>(), "mainMenuScreenName", "MainMenuScreen");
-		Program.Set(application.AddComponent<GameView>(), "mainMenuScreenName", "MainGameScreen");
-		Program.Set(application.AddComponent<GameLoadingView>(), "mainMenuScreenName", "GameLoadingScreen");
+		application.GetComponent<GuiManager>().GuiScene = GuiScene.Name;
+		application.GetComponent<GuiTooltipManager>().GuiTooltipPanelPrefab = GuiScene.TooltipPanelPrefab();
+		application.GetComponent<GameManager>().GamePrefab = GamePrefab.Create();
+		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameWidth", 1280);
+		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameHeight", 720);
+		Scene.Set(application.AddComponent<OutGameView>(), "mainMenuScreenName", "MainMenuScreen");
+		Scene.Set(application.AddComponent<GameView>(), "mainMenuScreenName", "MainGameScreen");
+		Scene.Set(application.AddComponent<GameLoadingView>(), "mainMenuScreenName", "GameLoadingScreen");
 
-		// The game camera, on a support that it moves.
+		// The game camera, on a support that it moves, looking down on the dungeon.
 		GameObject support = new GameObject("CameraSupport");
 		support.transform.parent = application.transform;
 		GameObject camera = new GameObject("Camera");
 		camera.transform.parent = support.transform;
+		camera.transform.localPosition = new Vector3(0f, 100f, 0f);
+		camera.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
 		application.GetComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
-		Program.Set(camera.AddComponent<GameCameraManager>(), "defaultScale", 2f);
+		application.GetComponent<CameraManager>().DefaultCamera.orthographic = true;
+		camera.AddComponent<GameResolutionCamera>();
+		GameCameraManager gameCamera = camera.AddComponent<GameCameraManager>();
+		foreach (string field in new[] { "controlsMoveSpeed", "focusMoveSpeed", "zoomSpeed" })
+		{
+			Scene.Set(gameCamera, field, 10f);
+		}
+		Scene.Set(gameCamera, "defaultScale", 2f);
+		Scene.Set(gameCamera, "zoomScale", 3f);
+		Scene.Set(gameCamera, "offsetMultiplier", 1f);
+		Scene.Set(gameCamera, "positionTolerance", 0.01f);
+		Scene.Set(gameCamera, "scaleTargetTolerance", 0.01f);
+		Scene.Set(gameCamera, "zoomMinDuration", 1f);
+		Scene.Set(gameCamera, "visibilityMaxXDelta", 20f);
+		Scene.Set(gameCamera, "visibilityMaxZDelta", 20f);
+		Scene.Set(gameCamera, "supportPositionUnit", new Vector3(0.01f, 0.01f, 0.01f));
+
+		new GameObject("MainMenuCamera").AddComponent<Camera>().gameObject.AddComponent<MainMenuCamera>();
+		new GameObject("CameraDragSupport").AddComponent<CameraDragSupport>();
 		application.SetActive(true);
 		return application;
-	}
-
-	private static void Set(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

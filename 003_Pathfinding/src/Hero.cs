@@ -434,11 +434,17 @@ public class Hero : SimMonoBehaviour
 	}
 
 	/// <summary>
-	/// Called by Room when the hero has entered it.
+	/// Called by Room when the hero has entered it; the hero listens to that room only, as NPC does.
 	/// </summary>
 	public void ChangeCurrentRoom(Room newRoom)
 	{
+		if (this.MoverCpnt.CurrentRoom != null)
+		{
+			this.MoverCpnt.CurrentRoom.OnEntityEntered -= this.Room_OnEntityEntered;
+		}
+
 		this.MoverCpnt.CurrentRoom = newRoom;
+		this.MoverCpnt.CurrentRoom.OnEntityEntered += this.Room_OnEntityEntered;
 
 		if (this.interactingNPC != null && this.interactingNPC.MoverCpnt.CurrentRoom != newRoom)
 		{
@@ -629,9 +635,24 @@ public class Hero : SimMonoBehaviour
 		{
 			this.dungeon.SpawnHeroLoot(this);
 			this.MoverCpnt.CurrentRoom.OnHeroExit(this);
+			this.MoverCpnt.CurrentRoom.OnEntityEntered -= this.Room_OnEntityEntered;
 		}
 
 		this.spriteAnim.Play(ActionType.Death, false, null);
 		Destroy(this.gameObject, this.destroyDelayOnDeath);
+	}
+
+	/// <summary>
+	/// A free hero offers himself to a recruited hero entering his room: one of his intro dialogs and
+	/// the recruitment panel, which both stay until Recruit or Ignore.
+	/// </summary>
+	private void Room_OnEntityEntered(SimMonoBehaviour entity)
+	{
+		Hero hero = entity as Hero;
+		if (!this.IsRecruited && hero != null && hero.IsRecruited)
+		{
+			SingletonManager.Get<DialogPanel>().Display(AgeLocalizer.Instance.LocalizeString(Utilities.GetRandom<DialogConfig>(this.Config.IntroDialogs).Text), this.transform);
+			SingletonManager.Get<HeroRecruitmentPanel>().Display(this);
+		}
 	}
 }

@@ -15,7 +15,8 @@ public class AstarPath : MonoBehaviour
 	/// <summary>Called after queued graph updates have been applied.</summary>
 	public static OnScanDelegate OnGraphsUpdated;
 
-	public NavGraph[] graphs = new NavGraph[] { new GridGraph() };
+	/// <summary>Serialised with the object, as the library keeps its graphs' settings, so that an instantiated copy scans alike.</summary>
+	public GridGraph[] graphs = new GridGraph[] { new GridGraph() };
 
 	public float maxNearestNodeDistance = 100f;
 

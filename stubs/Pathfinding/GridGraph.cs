@@ -8,6 +8,7 @@ using UnityEngine;
 
 namespace Pathfinding
 {
+	[Serializable]
 	public class GridGraph : NavGraph, IUpdatableGraph
 	{
 		public float nodeSize = 1f;

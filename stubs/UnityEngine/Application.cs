@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Application: paths, play state, quitting and (absent) scene loading.
+// Stand-in for the Unity engine's Application: paths, play state, quitting and loading the scenes that the host registered.
 namespace UnityEngine
 {
 	public static class Application
@@ -24,9 +24,15 @@ namespace UnityEngine
 			Host.QuitRequested = true;
 		}
 
-		/// <summary>No scene is in the build: answers null, as the engine does for an unknown scene.</summary>
+		/// <summary>Builds the scene that the host registered under that name; an unknown scene answers null, as the engine does.</summary>
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
 		{
+			System.Action build;
+			if (levelName != null && Host.scenes.TryGetValue(levelName, out build))
+			{
+				build();
+				return new AsyncOperation();
+			}
 			Debug.LogError("Level '" + levelName + "' (-1) couldn't be loaded because it has not been added to the build settings.");
 			return null;
 		}

@@ -40,6 +40,8 @@ namespace UnityEngine
 		internal static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 		internal static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		internal static readonly Dictionary<string, List<Object>> resources = new Dictionary<string, List<Object>>();
+		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+		internal static readonly HashSet<string> guiButtonsPressed = new HashSet<string>();
 
 		internal static float time;
 		internal static float realtime;
@@ -97,6 +99,8 @@ namespace UnityEngine
 			Host.invokes.Clear();
 			Host.pendingDestroys.Clear();
 			Host.resources.Clear();
+			Host.scenes.Clear();
+			Host.guiButtonsPressed.Clear();
 			Triggers.Clear();
 			Host.keysHeld.Clear();
 			Host.keysDown.Clear();
@@ -135,6 +139,7 @@ namespace UnityEngine
 			Host.RunCoroutines(Phase.Update);
 			Host.CallAll("LateUpdate");
 			Host.CallAll("OnGUI");
+			Host.guiButtonsPressed.Clear();
 			Host.RunCoroutines(Phase.EndOfFrame);
 			Host.RunDestroys();
 			Host.keysDown.Clear();
@@ -188,6 +193,18 @@ namespace UnityEngine
 		public static void SetAxis(string axisName, float value)
 		{
 			Host.axes[axisName] = value;
+		}
+
+		/// <summary>Registers the scene built by <paramref name="build"/> under its name, for Application.LoadLevelAdditiveAsync.</summary>
+		public static void RegisterScene(string name, Action build)
+		{
+			Host.scenes[name] = build;
+		}
+
+		/// <summary>Presses the immediate-mode GUI button of that text: GUILayout.Button answers true for it during the next OnGUI.</summary>
+		public static void PressGuiButton(string text)
+		{
+			Host.guiButtonsPressed.Add(text);
 		}
 
 		/// <summary>Registers an object for Resources.Load and Resources.LoadAll under a path such as "VFX/Items/Key".</summary>

@@ -12,5 +12,9 @@ namespace UnityEngine
 			this.m_Origin = origin;
 			this.m_Direction = direction.normalized;
 		}
+
+		internal Vector3 Origin { get { return this.m_Origin; } }
+
+		internal Vector3 Direction { get { return this.m_Direction; } }
 	}
 }

@@ -13,25 +13,6 @@ namespace Tests
 {
 	public class AudioTests
 	{
-		/// <summary>
-		/// The game's audio manager started under the application, reading the shipped audio project.
-		/// </summary>
-		internal static AudioManager Start(params Type[] others)
-		{
-			List<Type> components = new List<Type> { typeof(AudioManager) };
-			components.AddRange(others);
-			GameObject root = ViewScene.Create(components.ToArray());
-			AudioManager audio = root.GetComponent<AudioManager>();
-			audio.ProjectFilePath = AudioTests.Data("Audio/Master.txt");
-			ViewScene.Start(root);
-			return audio;
-		}
-
-		internal static string Data(string path)
-		{
-			return System.IO.Path.Combine(AppContext.BaseDirectory, "Public", path);
-		}
-
 		internal static float Volume(string category)
 		{
 			float volume = -1f;
@@ -62,17 +43,14 @@ namespace Tests
 		[Fact]
 		public void TheOutGameViewStartsTheLayeredMusicMusicMenuTheGameViewSwitchesToMusicDungeonAndALayerIsAddedAndRemovedByItsParameter()
 		{
-			MenuScene.Create();
-			new RuntimeState_OutGame().Begin();
-			Host.RunFrames(5);
-			Assert.True(SingletonManager.Get<MainMenuScreen>().IsVisible);
+			ViewScene.Boot();
 			LayeredEvent menu = AudioTests.Musics()[0].Value;
 			Assert.Equal("MusicMenu (playing: Master/Music/MusicMenu)", menu.ToString());
 			Assert.True(AudioTests.IsPlaying(AudioTests.Theme(menu)));
 
 			// A new game, entered with the menu's music still on.
-			DungeonScene.Create(1, () => menu = Services.GetService<IAudioLayeredMusicService>().PlayLayeredMusic("MusicMenu", "MusicMenu", 10));
-			Assert.Contains("PostViewChange", ViewScene.Calls(Services.GetService<IViewService>()));
+			DungeonScene.NewGame(1);
+			Assert.IsType<GameView>(Services.GetService<IViewService>().CurrentView);
 			Assert.Null(AudioTests.Theme(menu));
 			LayeredEvent dungeon = AudioTests.Musics().Single().Value;
 			Assert.Equal("MusicDungeon (playing: Master/Music/MusicDungeon)", dungeon.ToString());
@@ -104,7 +82,7 @@ namespace Tests
 		[Fact]
 		public void AnEmitterPlaysA3DEventAtItsPositionAndStopsItAndAReceiversCategoryVolumeFollowsTheListenerState()
 		{
-			AudioTests.Start();
+			ViewScene.Boot();
 			GameObject emitterObject = new GameObject("Emitter");
 			emitterObject.transform.position = new Vector3(3f, 0f, 4f);
 			AudioEmitter emitter = emitterObject.AddComponent<AudioEmitter>();
@@ -141,7 +119,7 @@ namespace Tests
 		[Fact]
 		public void AnEventNameThatDoesNotExistIsReportedAndPlayingGoesOn()
 		{
-			AudioTests.Start();
+			ViewScene.Boot();
 			List<string> messages = new List<string>();
 			Diagnostics.MessageLoggedEventHandler logged = message => messages.Add(message.Message);
 			Diagnostics.MessageLogged += logged;

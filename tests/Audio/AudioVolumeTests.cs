@@ -1,5 +1,5 @@
 using UnityEngine;
-using Application = Cyrotor.Unity.Framework.Application;
+using Cyrotor.Unity.Framework;
 using Xunit;
 
 namespace Tests
@@ -9,22 +9,15 @@ namespace Tests
 		[Fact]
 		public void TheVolumesSetInOptionsAreAppliedToTheirCategoriesAtStartAndWhenChangedAndKeptForTheNextStart()
 		{
-			GameObject root = ViewScene.Create(typeof(AudioManager), typeof(AudioVolumeManager));
-			Application.Registry.SetValue<float>("Options/Audio/SFXVolume", 0.5f);
-			root.GetComponent<AudioManager>().ProjectFilePath = AudioTests.Data("Audio/Master.txt");
-			ViewScene.Start(root);
-			string persistentDataPath = Host.PersistentDataPath;
-			Assert.Equal(0.5f, AudioTests.Volume("SFX"));
-
-			IAudioVolumeService volumes = root.GetComponent<AudioVolumeManager>();
+			ViewScene.Boot();
+			IAudioVolumeService volumes = Services.GetService<IAudioVolumeService>();
+			volumes.SetSFXVolume(0.5f);
 			volumes.SetBGMVolume(0.25f);
+			Assert.Equal(0.5f, AudioTests.Volume("SFX"));
 			Assert.Equal(0.25f, AudioTests.Volume("Music"));
 			volumes.SaveCurrentVolumes();
 
-			root = ViewScene.Create(typeof(AudioManager), typeof(AudioVolumeManager));
-			Host.PersistentDataPath = persistentDataPath;
-			root.GetComponent<AudioManager>().ProjectFilePath = AudioTests.Data("Audio/Master.txt");
-			ViewScene.Start(root);
+			ViewScene.Boot(Host.PersistentDataPath);
 			Assert.Equal(0.5f, AudioTests.Volume("SFX"));
 			Assert.Equal(0.25f, AudioTests.Volume("Music"));
 		}

@@ -24,7 +24,7 @@ namespace Tests
 			Assert.True(start.MajorModule.IsCrystal);
 			Door[] doors = Object.FindObjectsOfType<Door>();
 			Assert.NotEmpty(doors);
-			Assert.All(doors, door => Assert.Equal(DungeonScene.RoomSize, Vector3.Distance(door.Room1.transform.position, door.Room2.transform.position)));
+			Assert.All(doors, door => Assert.Equal(GamePrefab.RoomSize, Vector3.Distance(door.Room1.transform.position, door.Room2.transform.position)));
 			Assert.Equal(2, Hero.ActiveRecruitedHeroes.Count);
 			Assert.All(Hero.ActiveRecruitedHeroes, hero => Assert.Same(start, hero.MoverCpnt.CurrentRoom));
 

@@ -33,88 +33,35 @@ namespace Tests
 		}
 
 		[Fact]
-		public void SaveAndContinue()
-		{
-			Dungeon dungeon = DungeonScene.Create(5);
-			Room room;
-			DungeonScene.StartDoor(dungeon, out room).Open(dungeon.StartRoom, false, true);
-			Host.RunFrame();
-			dungeon.AddDust(50f, false);
-			Assert.True(room.Power());
-			room.BuildModule("MajorModule_Generator", true, true, true);
-			ItemsTests.SpawnChest(dungeon, room, room.CenterPosition, "Sword");
-			Host.RunFrames(3);
-			int[] doors = Door.OpenedDoorIDsHistory.Select(d => d.DoorID).ToArray();
-			string[] heroes = Hero.ActiveRecruitedHeroes.Select(h => (string)h.Config.Name).ToArray();
-			float dust = dungeon.DustStock;
-			Vector3[] rooms = Object.FindObjectsOfType<Room>().Select(r => r.transform.position).OrderBy(p => p.x).ThenBy(p => p.z).ToArray();
-
-			DungeonScene.Panel<RequesterPanel>(null);
-			DungeonScene.Panel<GameMenuPanel>(null);
-			SingletonManager.Get<GameMenuPanel>().OnSaveQuitButtonClick(null);
-			MenuScene.Click(SingletonManager.Get<RequesterPanel>(), "OnYesButtonClicked");
-			Assert.Contains("GoBackToMainMenu", ViewScene.Calls(Services.GetService<IGameControlService>()));
-			Assert.True(Dungeon.HasSaveFile());
-			string key = PlayerPrefs.GetString("SaveValidationKey");
-			byte[] save = File.ReadAllBytes(LevelEndTests.SaveFilePath());
-			using (Cyrotor.IO.Archive archive = Cyrotor.IO.Archive.Open(LevelEndTests.SaveFilePath(), Cyrotor.IO.ArchiveMode.ReadOnly))
-			{
-				MemoryStream xml;
-				Assert.True(archive.TryGet("DOTE.bin", out xml));
-				Assert.Contains("<GameSaveData", System.Text.Encoding.UTF8.GetString(xml.ToArray()));
-			}
-
-			// Continue, in a new session of the game.
-			dungeon = DungeonScene.Create(99, () =>
-			{
-				PlayerPrefs.SetString("SaveValidationKey", key);
-				File.WriteAllBytes(LevelEndTests.SaveFilePath(), save);
-				Assert.True(Dungeon.HasSaveFile());
-				Dungeon.LoadSavedGame = true;
-			});
-			Assert.Equal(rooms, Object.FindObjectsOfType<Room>().Select(r => r.transform.position).OrderBy(p => p.x).ThenBy(p => p.z).ToArray());
-			Assert.Equal(doors, Door.OpenedDoorIDsHistory.Select(d => d.DoorID).ToArray());
-			room = UniqueIDManager.Get<Room>(room.UniqueID);
-			Assert.True(room.IsVisible);
-			Assert.True(room.IsPowered);
-			Assert.NotNull(room.MajorModule);
-			Assert.Equal(heroes, Hero.ActiveRecruitedHeroes.Select(h => (string)h.Config.Name).ToArray());
-			Assert.Contains(Object.FindObjectsOfType<ItemHero>(), item => item.ParentRoom == room && !item.IsAcquired);
-			Assert.Equal(dust, dungeon.DustStock);
-			Assert.False(Dungeon.HasSaveFile());
-		}
-
-		[Fact]
 		public void ADamagedSaveFileIsReportedAndNoGameStarts()
 		{
-			ViewScene.Start(ViewScene.Create());
-			Dungeon dungeon = ViewScene.Singleton<Dungeon>();
+			ViewScene.Boot();
 			PlayerPrefs.SetString("SaveValidationKey", "Damaged");
+			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(LevelEndTests.SaveFilePath()));
 			File.WriteAllText(LevelEndTests.SaveFilePath(), "damaged");
+			MainMenuPanel menu = SingletonManager.Get<MainMenuPanel>();
+			menu.Hide(true);
+			menu.Show();
 			List<string> log = new List<string>();
 			Cyrotor.Diagnostics.MessageLoggedEventHandler logged = message => log.Add(message.Message);
 			Cyrotor.Diagnostics.MessageLogged += logged;
-			Dungeon.LoadSavedGame = true;
 			try
 			{
-				Assert.True(Dungeon.HasSaveFile());
-				dungeon.StartDungeon();
-				Host.RunFrames(2);
+				MenuScene.Click(menu, "OnContinueButtonClick");
+				DungeonScene.RunUntil(() => log.Contains("Unable to load saved game from file!"));
 			}
 			finally
 			{
 				Cyrotor.Diagnostics.MessageLogged -= logged;
-				Dungeon.LoadSavedGame = false;
 			}
 
-			Assert.Contains("Unable to load saved game from file!", log);
-			Assert.Null(dungeon.Statistics);
+			Assert.Null(SingletonManager.Get<Dungeon>().Statistics);
 		}
 
 		[Fact]
 		public void EndOfLevel()
 		{
-			Dungeon dungeon = DungeonScene.Create(2, null, typeof(GameControlManager));
+			Dungeon dungeon = DungeonScene.Create(2);
 			Hero hero = Hero.ActiveRecruitedHeroes[0];
 			InventoryItem sword = dungeon.GeneralInventory.AvailableItems.First();
 			hero.EquipmentSlots.First(slot => slot.CanEquipItem(sword)).EquipItem(sword, dungeon.GeneralInventory);
@@ -126,15 +73,14 @@ namespace Tests
 			Assert.Equal("3", LevelEndTests.Label(panel, "mobCountLabel"));
 			Assert.Equal(dungeon.FoodStock.ToString(), LevelEndTests.Label(panel, "foodStockLabel"));
 
+			string[] heroes = Hero.ActiveRecruitedHeroes.Select(h => (string)h.Config.Name).ToArray();
 			MenuScene.Click(panel, "OnClickContinue");
 			Assert.Equal(2, Dungeon.NextLevel);
-			DungeonScene.RunUntil(() => !SingletonManager.Get<EndLevelScreen>().IsVisible);
+			DungeonScene.RunUntil(() => !SingletonManager.Get<EndLevelScreen>().IsVisible && SingletonManager.Get<Dungeon>(false) != null && SingletonManager.Get<Dungeon>().Level == 2);
 			Assert.IsType<RuntimeState_Game>(Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState);
 
-			// The game scene of the next level.
-			string[] heroes = Hero.ActiveRecruitedHeroes.Select(h => (string)h.Config.Name).ToArray();
-			dungeon = DungeonScene.Create(2, () => Dungeon.NextLevel = 2);
-			Assert.Equal(2, dungeon.Level);
+			// The next level, in a new game prefab.
+			dungeon = DungeonScene.Started();
 			Assert.Equal(heroes, Hero.ActiveRecruitedHeroes.Select(h => (string)h.Config.Name).ToArray());
 			Assert.Contains(Hero.ActiveRecruitedHeroes.SelectMany(h => h.EquipmentSlots), slot => slot.EquippedItem != null && slot.EquippedItem.ItemConfig.Name == sword.ItemConfig.Name);
 
@@ -153,8 +99,7 @@ namespace Tests
 			DungeonScene.RunUntil(() => panel.IsVisible);
 
 			MenuScene.Click(panel, "OnClickContinue");
-			Assert.Contains("GoBackToMainMenu", ViewScene.Calls(Services.GetService<IGameControlService>()));
-			DungeonScene.RunUntil(() => !panel.IsVisible);
+			DungeonScene.RunUntil(() => !panel.IsVisible && SingletonManager.Get<MainMenuPanel>().IsVisible);
 		}
 
 		[Fact]

@@ -14,31 +14,7 @@ namespace Tests
 	{
 		private static string Text(Component panel, string label)
 		{
-			return MenuScene.Field<AgePrimitiveLabel>(panel, label).Text;
-		}
-
-		/// <summary>
-		/// Adds a manager to the application and ignites it, as the application does with its own.
-		/// </summary>
-		private static T Ignite<T>(Action<T> preset = null) where T : Manager
-		{
-			T manager = GameObject.Find("Application").AddComponent<T>();
-			if (preset != null)
-			{
-				preset(manager);
-			}
-			UnityCoroutine.StartCoroutine(manager, manager.Ignite());
-			DungeonScene.RunUntil(() => manager.HasBeenIgnited);
-			return manager;
-		}
-
-		private static void IgniteResolution()
-		{
-			MenusInGameTests.Ignite<GameResolutionManager>(manager =>
-			{
-				ViewScene.Set(manager, "gameWidth", 1280);
-				ViewScene.Set(manager, "gameHeight", 720);
-			});
+			return GuiScene.Field<AgePrimitiveLabel>(panel, label).Text;
 		}
 
 		[Fact]
@@ -60,18 +36,11 @@ namespace Tests
 		public void NotificationsAndEvents()
 		{
 			Dungeon dungeon = DungeonScene.Create(1);
-			new GameObject("Gui").AddComponent<AgeManager>();
-			MenusInGameTests.IgniteResolution();
 			MainGameScreen screen = SingletonManager.Get<MainGameScreen>();
-			ViewScene.Set(((GameObject)typeof(MainGameScreen).GetField("fidsLootFeedbackPfb", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).GetComponent<FIDSLootFeedbackPanel>(), "autoDestroyDelay", 2f);
+			Scene.Set(((GameObject)typeof(MainGameScreen).GetField("fidsLootFeedbackPfb", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen)).GetComponent<FIDSLootFeedbackPanel>(), "autoDestroyDelay", 2f);
 			EventPanel events = SingletonManager.Get<EventPanel>();
 			NotificationPanel notifications = SingletonManager.Get<NotificationPanel>();
-			foreach (GuiPanel panel in new GuiPanel[] { events, notifications })
-			{
-				ViewScene.Set(panel, "minDisplayDuration", 1f);
-				ViewScene.Set(panel, "maxDisplayDuration", 3f);
-				panel.Show();
-			}
+			Assert.True(events.IsVisible && notifications.IsVisible);
 			Room behind;
 			Door door = DungeonScene.StartDoor(dungeon, out behind);
 			float dust = dungeon.DustStock;
@@ -90,23 +59,14 @@ namespace Tests
 			Host.RunFrames(2);
 			Assert.Equal("New item: #3366FF#Sword#REVERT#", MenusInGameTests.Text(notifications, "messageLabel"));
 			MenuScene.Click(notifications, "OnNotifClick");
-			Assert.Contains("SetGeneralInventoryPanel", ViewScene.Calls(Services.GetService<IGameControlService>()));
+			Assert.True(screen.GeneralInventoryPanel.IsVisible);
 		}
 
 		[Fact]
 		public void DebugKeys()
 		{
 			Dungeon dungeon = DungeonScene.Create(1);
-			// The real view and input services take the place of the scene's fakes.
-			IDictionary services = (IDictionary)typeof(Services).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			services.Remove(typeof(IViewService));
-			services.Remove(typeof(IInputService));
-			MenusInGameTests.IgniteResolution();
-			MenusInGameTests.Ignite<ViewManager>();
-			InputManager input = MenusInGameTests.Ignite<InputManager>();
-			DungeonScene.RunUntil(() => Services.GetService<IInputService>() == input);
-			input.EdgeScrollingEnabled = false;
-			Services.GetService<IViewService>().PostViewChange(typeof(GameView));
+			((InputManager)Services.GetService<IInputService>()).EdgeScrollingEnabled = false;
 			typeof(Dungeon).GetMethod("SpawnMobs", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dungeon, new object[] { dungeon.StartRoom, 3, true, null, null });
 			Host.RunFrames(2);
 			Assert.NotEmpty(Mob.ActiveMobs);

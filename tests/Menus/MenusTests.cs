@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using Cyrotor.Unity.Framework;
+using Cyrotor.Unity.Runtime;
 using UnityEngine;
 using Xunit;
 using Application = Cyrotor.Unity.Framework.Application;
@@ -17,16 +18,13 @@ namespace Tests
 
 		private static MainMenuPanel ShowMainMenu()
 		{
-			new RuntimeState_OutGame().Begin();
-			Host.RunFrames(5);
-			Assert.True(SingletonManager.Get<MainMenuScreen>().IsVisible);
+			ViewScene.Boot();
 			return SingletonManager.Get<MainMenuPanel>();
 		}
 
 		[Fact]
 		public void Disclaimer()
 		{
-			MenuScene.Create();
 			MenusTests.ShowMainMenu();
 			DisclaimerPanel disclaimer = SingletonManager.Get<DisclaimerPanel>();
 			Assert.True(disclaimer.IsVisible);
@@ -45,27 +43,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MainMenuNewGame()
-		{
-			MenuScene.Create();
-			MainMenuPanel menu = MenusTests.ShowMainMenu();
-			IGameControlService control = Services.GetService<IGameControlService>();
-
-			MenuScene.Click(menu, "OnNewGameButtonClick");
-			Assert.False(menu.IsVisible);
-			Assert.False(SingletonManager.Get<MainMenuCamera>().camera.enabled);
-			Assert.False(SingletonManager.Get<MoviePanel>().IsVisible);
-			Assert.Equal(new[] { "StartNewGame" }, ViewScene.Calls(control));
-			Assert.False(Dungeon.LoadSavedGame);
-		}
-
-		[Fact]
 		public void MainMenuContinue()
 		{
-			MenuScene.Create();
 			MainMenuPanel menu = MenusTests.ShowMainMenu();
-			IGameControlService control = Services.GetService<IGameControlService>();
-			AgeTransform continueButton = MenuScene.Field<AgeControlButton>(menu, "continueButton").AgeTransform;
+			AgeTransform continueButton = GuiScene.Field<AgeControlButton>(menu, "continueButton").AgeTransform;
 			Assert.False(continueButton.Enable);
 
 			PlayerPrefs.SetString("SaveValidationKey", "Menus");
@@ -81,17 +62,13 @@ namespace Tests
 			MenuScene.Click(menu, "OnNewGameButtonClick");
 			Assert.True(SingletonManager.Get<RequesterPanel>().IsVisible);
 			MenuScene.Click(SingletonManager.Get<RequesterPanel>(), "OnNoButtonClicked");
-			Assert.Empty(ViewScene.Calls(control));
-
-			MenuScene.Click(menu, "OnContinueButtonClick");
-			Assert.True(Dungeon.LoadSavedGame);
-			Assert.Equal(new[] { "StartNewGame" }, ViewScene.Calls(control));
+			Assert.True(menu.IsVisible);
+			Assert.IsType<RuntimeState_OutGame>(Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState);
 		}
 
 		[Fact]
 		public void Options()
 		{
-			MenuScene.Create();
 			MainMenuPanel menu = MenusTests.ShowMainMenu();
 			OptionsPanel options = SingletonManager.Get<OptionsPanel>();
 			IAudioVolumeService volumes = Services.GetService<IAudioVolumeService>();
@@ -101,10 +78,10 @@ namespace Tests
 
 			MenuScene.Click(options, "OnFullStrechedResButtonClick");
 			Assert.Equal(GameResolutionType.FullStreched, resolution.CurrentResolution.Type);
-			Assert.True(MenuScene.Field<AgeControlToggle>(options, "fullStrechedToggle").State);
+			Assert.True(GuiScene.Field<AgeControlToggle>(options, "fullStrechedToggle").State);
 			MenusTests.DragMasterVolume(options, 50f);
 			Assert.Equal(0.5f, volumes.GetMasterVolume());
-			Assert.Equal("50", MenuScene.Field<AgePrimitiveLabel>(options, "masterVolValue").Text);
+			Assert.Equal("50", GuiScene.Field<AgePrimitiveLabel>(options, "masterVolValue").Text);
 			MenuScene.Click(options, "OnConfirmButtonClick");
 			Assert.False(options.IsVisible);
 			Assert.Equal(0.5f, Application.Registry.GetValue<float>("Options/Audio/MasterVolume"));
@@ -122,7 +99,7 @@ namespace Tests
 
 		private static void DragMasterVolume(OptionsPanel options, float value)
 		{
-			AgeControlSlider slider = MenuScene.Field<AgeControlSlider>(options, "masterVolSlider");
+			AgeControlSlider slider = GuiScene.Field<AgeControlSlider>(options, "masterVolSlider");
 			slider.OnDragObject = options.gameObject;
 			slider.OnDragMethod = "OnMasterVolumeSliderDrag";
 			slider.CurrentValue = value;
@@ -135,7 +112,6 @@ namespace Tests
 		[Fact]
 		public void Credits()
 		{
-			MenuScene.Create();
 			MainMenuPanel menu = MenusTests.ShowMainMenu();
 			CreditsPanel credits = SingletonManager.Get<CreditsPanel>();
 			MenuScene.Click(menu, "OnCreditsButtonClick");
@@ -147,7 +123,6 @@ namespace Tests
 		[Fact]
 		public void Quit()
 		{
-			MenuScene.Create();
 			MainMenuPanel menu = MenusTests.ShowMainMenu();
 			RequesterPanel requester = SingletonManager.Get<RequesterPanel>();
 			MenuScene.Click(menu, "OnQuitButtonClick");
@@ -164,7 +139,8 @@ namespace Tests
 		[Fact]
 		public void Pause()
 		{
-			MenuScene.Create(typeof(GameControlManager), typeof(GameEventManager));
+			DungeonScene.Create(1);
+			SingletonManager.Get<TutorialPanel>().Hide(true);
 			IGameControlService control = Services.GetService<IGameControlService>();
 			GamePausePanel pause = SingletonManager.Get<GamePausePanel>();
 
@@ -181,7 +157,6 @@ namespace Tests
 			Assert.False(pause.IsVisible);
 
 			// The game menu pauses while open.
-			ViewScene.Singleton<Dungeon>();
 			GameMenuPanel menu = SingletonManager.Get<GameMenuPanel>();
 			menu.Show();
 			Host.RunFrames(3);
@@ -194,10 +169,12 @@ namespace Tests
 		[Fact]
 		public void TutorialPages()
 		{
-			MenuScene.Create();
+			DungeonScene.Create(1);
 			TutorialPanel tutorial = SingletonManager.Get<TutorialPanel>();
 			TutorialPagePanel[] pages = tutorial.GetComponentsInChildren<TutorialPagePanel>();
-			AgePrimitiveLabel label = MenuScene.Field<AgePrimitiveLabel>(tutorial, "pageLabel");
+			AgePrimitiveLabel label = GuiScene.Field<AgePrimitiveLabel>(tutorial, "pageLabel");
+			tutorial.Hide(true);
+			MenuScene.Click(SingletonManager.Get<MainGameScreen>(), "OnMenuButtonClick");
 			MenuScene.Click(SingletonManager.Get<GameMenuPanel>(), "OnTutorialButtonClick");
 			Assert.True(tutorial.IsVisible);
 			Assert.Equal("1/3", label.Text);
@@ -208,7 +185,7 @@ namespace Tests
 			Assert.Equal("3/3", label.Text);
 			Assert.True(pages[2].IsVisible);
 			Assert.False(pages[0].IsVisible);
-			Assert.True(MenuScene.Field<AgeControlButton>(tutorial, "playButton").AgeTransform.Visible);
+			Assert.True(GuiScene.Field<AgeControlButton>(tutorial, "playButton").AgeTransform.Visible);
 			MenuScene.Click(tutorial, "OnNextButtonClick");
 			Assert.Equal("3/3", label.Text);
 

@@ -24,26 +24,12 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// The dungeon scene with the session, game and game control managers and the game prefab as
-		/// the scene holds it (the game and its player controller repository); the runtime left in
-		/// RuntimeState_OutGame.
+		/// The boot scene at the main menu, logging the code's messages.
 		/// </summary>
 		private static GameControlManager Boot(List<string> log)
 		{
-			DungeonScene.Build(1, null, typeof(SessionManager), typeof(GameManager), typeof(GameControlManager));
-			GameObject gamePrefab = new GameObject("Game");
-			gamePrefab.transform.parent = new GameObject("Prefabs").transform;
-			gamePrefab.transform.parent.gameObject.SetActive(false);
-			gamePrefab.AddComponent<Game>();
-			gamePrefab.AddComponent<PlayerControllerRepository>();
-			((GameManager)Services.GetService<Cyrotor.Unity.Game.IGameService>()).GamePrefab = gamePrefab;
-			DungeonScene.Panel<DialogPanel>(null);
-			DungeonScene.Panel<HeroRecruitmentPanel>(null);
+			ViewScene.Boot();
 			Cyrotor.Diagnostics.MessageLogged += message => log.Add(message.Message);
-			DungeonScene.RunUntil(() => Services.GetService<IRuntimeService>().Runtime.FiniteStateMachine.CurrentState is RuntimeState_OutGame && Services.GetService<IGameControlService>() != null);
-			// The construction panel under the main game screen, its managers set as the scene sets them.
-			ViewScene.Set(SingletonManager.Get<ConstructionPanel>(), "gameControlManager", Services.GetService<IGameControlService>());
-			ViewScene.Set(SingletonManager.Get<ConstructionPanel>(), "guiManager", Services.GetService<IGuiService>());
 			return (GameControlManager)Services.GetService<IGameControlService>();
 		}
 
@@ -120,8 +106,7 @@ namespace Tests
 		[Fact]
 		public void AMessageThatTheClientSendsWhileNotConnectedIsReported()
 		{
-			ViewScene.Create();
-			ViewScene.Fake<Cyrotor.Unity.Game.IGameService>();
+			ViewScene.Boot();
 			GameClient client = new GameClient(new Session());
 			Assert.Equal(GameClientConnectionState.DisconnectedFromServer, client.GameClientConnectionState);
 			TextWriter console = Console.Error;

@@ -1,5 +1,4 @@
 using Cyrotor.Unity.Framework;
-using Cyrotor.Unity.View;
 using UnityEngine;
 using Xunit;
 
@@ -10,26 +9,20 @@ namespace Tests
 		[Fact]
 		public void TheKeyBindingsReadFromTheRegistryDriveInputManagerAndAnUnknownKeyNameIsReportedNotThrown()
 		{
-			GameObject root = ViewScene.Create(typeof(ViewManager), typeof(GameView), typeof(InputManager));
-			IGameCameraService camera = ViewScene.Fake<IGameCameraService>();
-			IGameControlService control = ViewScene.Fake<IGameControlService>();
-			ViewScene.Fake<IGameResolutionService>();
-			ViewScene.Fake<IGameEventService>();
-			ViewScene.Singleton<Dungeon>();
-			ViewScene.Singleton<GameMenuPanel>();
+			DungeonScene.Create(1);
+			((InputManager)Services.GetService<IInputService>()).EdgeScrollingEnabled = false;
 			Cyrotor.Unity.Framework.Application.Registry.SetValue("Options/Controls/GamePause", "NoSuchKey P");
-			ViewScene.Start(root);
-			root.GetComponent<InputManager>().EdgeScrollingEnabled = false;
-			Services.GetService<IViewService>().PostViewChange(typeof(GameView));
-			Host.RunFrame();
+			Transform support = ((GameCameraManager)Services.GetService<IGameCameraService>()).transform.parent;
+			Host.RunFrames(60);
+			Vector3 before = support.position;
 
 			// W is bound by default, P by the registry entry after the unknown name.
 			Host.SetKey(KeyCode.W, true);
 			Host.SetKey(KeyCode.P, true);
-			Host.RunFrame();
+			Host.RunFrames(3);
 
-			Assert.Contains("MoveToward", ViewScene.Calls(camera));
-			Assert.Contains("ToggleGamePause", ViewScene.Calls(control));
+			Assert.True(support.position.z < before.z);
+			Assert.True(SingletonManager.Get<GamePausePanel>().IsVisible);
 		}
 	}
 }

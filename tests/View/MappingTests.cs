@@ -21,8 +21,7 @@ namespace Tests
 		[Fact]
 		public void AViewMappingBuildsTheObjectsItDescribesAndTheDebugManagerDrawsIntoItsDisplayers()
 		{
-			GameObject root = ViewScene.Create(typeof(DebugManager));
-			ViewScene.Set(root.GetComponent<DebugManager>(), "debugDisplayMethod", DebugManager.DebugDisplayMethod.UnityEngineGeometry);
+			ViewScene.Boot();
 			GameObject prefab = new GameObject("Prefab");
 			prefab.AddComponent<MeshRenderer>().material = new Material((Shader)null) { mainTexture = new Texture2D(1, 1) };
 			Host.RegisterResource("Heroes/Knight", prefab);
@@ -40,8 +39,9 @@ namespace Tests
 			Assert.Same(diffuse, traversal.GameObject.renderer.material.mainTexture);
 
 			new GameObject("Displayer").AddComponent<LineDisplayer>();
-			ViewScene.Start(root);
-			MeshFilter line = root.GetComponentInChildren<MeshFilter>();
+			DebugManager debug = ViewScene.Ignite<DebugManager>(manager => Scene.Set(manager, "debugDisplayMethod", DebugManager.DebugDisplayMethod.UnityEngineGeometry));
+			Host.RunFrames(5);
+			MeshFilter line = debug.GetComponentInChildren<MeshFilter>();
 			Assert.Equal(new[] { Vector3.zero, Vector3.up }, line.mesh.vertices);
 		}
 	}

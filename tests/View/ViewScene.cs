@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Cyrotor.Unity.Framework;
@@ -9,8 +8,8 @@ using UnityEngine;
 namespace Tests
 {
 	/// <summary>
-	/// A boot scene of the given managers and views under the game's application, with the
-	/// services, the registry and the engine stand-in cleared.
+	/// The boot scene that the start builds, on an engine stand-in, services, registry and databases
+	/// cleared of earlier tests.
 	/// </summary>
 	internal static class ViewScene
 	{
@@ -25,8 +24,8 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Clears the engine stand-in, the services, the registry and what earlier tests loaded
-		/// into the databases.
+		/// Clears the engine stand-in, the services, the registry, what earlier tests loaded into the
+		/// databases and the game's statics that outlive a game.
 		/// </summary>
 		public static void Clear()
 		{
@@ -35,80 +34,44 @@ namespace Tests
 			((IDictionary)typeof(Services).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 			typeof(Cyrotor.Unity.Framework.Application).GetField("registry", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Databases.RollbackTo(0);
+			Hero.ActiveRecruitedHeroes.Clear();
+			Door.OpenedDoorIDsHistory.Clear();
+			Mob.ActiveMobs.Clear();
+			UniqueIDManager.ClearDB();
+			Dungeon.ResetGame();
+			Dungeon.LoadSavedGame = false;
 		}
 
-		public static GameObject Create(params Type[] components)
+		/// <summary>
+		/// The start's boot scene, run until the main menu screen shows; the user's data is kept
+		/// under the given folder, or a new one.
+		/// </summary>
+		public static GameObject Boot(string persistentDataPath = null)
 		{
 			ViewScene.Clear();
-			GameObject root = new GameObject("Application");
-			root.SetActive(false);
-			root.AddComponent<Cyrotor.Endless.Dungeons.Application>();
-			foreach (Type type in components)
+			if (persistentDataPath != null)
 			{
-				root.AddComponent(type);
+				Host.PersistentDataPath = persistentDataPath;
 			}
-			return root;
-		}
-
-		public static void Start(GameObject root)
-		{
-			root.SetActive(true);
-			Host.RunFrames(5);
+			GameObject application = Program.CreateBootScene();
+			DungeonScene.RunUntil(() => SingletonManager.Get<MainMenuScreen>(false) != null && SingletonManager.Get<MainMenuScreen>().IsVisible);
+			return application;
 		}
 
 		/// <summary>
-		/// A service that answers default values and records the names of the calls made on it.
+		/// Adds a manager that the boot scene does not hold to the application and ignites it, as the
+		/// application does with its own.
 		/// </summary>
-		public static T Fake<T>() where T : class, IService
+		public static T Ignite<T>(Action<T> preset = null) where T : Manager
 		{
-			T fake = DispatchProxy.Create<T, Recorder>();
-			Services.AddService<T>(fake);
-			return fake;
-		}
-
-		public static List<string> Calls(object fake)
-		{
-			return ((Recorder)fake).Calls;
-		}
-
-		/// <summary>
-		/// A component registered as its type's singleton without waking it.
-		/// </summary>
-		public static T Singleton<T>() where T : Component
-		{
-			GameObject gameObject = new GameObject(typeof(T).Name);
-			gameObject.SetActive(false);
-			T component = gameObject.AddComponent<T>();
-			SingletonManager.Set(component);
-			return component;
-		}
-
-		/// <summary>
-		/// Sets a field as the scene would set a serialised one.
-		/// </summary>
-		public static void Set(object target, string name, object value)
-		{
-			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			T manager = GameObject.Find("Application").AddComponent<T>();
+			if (preset != null)
 			{
-				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (field != null)
-				{
-					field.SetValue(target, value);
-					return;
-				}
+				preset(manager);
 			}
-			throw new ArgumentException(name);
-		}
-
-		public class Recorder : DispatchProxy
-		{
-			public readonly List<string> Calls = new List<string>();
-
-			protected override object Invoke(MethodInfo method, object[] args)
-			{
-				this.Calls.Add(method.Name);
-				return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
-			}
+			UnityCoroutine.StartCoroutine(manager, manager.Ignite());
+			DungeonScene.RunUntil(() => manager.HasBeenIgnited);
+			return manager;
 		}
 	}
 }

@@ -14,14 +14,11 @@ namespace Tests
 		[Fact]
 		public void AtTheStartEnteringRuntimeStateOutGameFocusesTheOutGameViewAndAPostedViewTakesTheFocusOnTheNextFrame()
 		{
-			GameObject root = ViewScene.Create(typeof(ViewManager), typeof(OutGameView), typeof(GameView));
-			ViewScene.Start(root);
+			GameObject root = ViewScene.Boot();
 			IViewService views = Services.GetService<IViewService>();
 			OutGameView outGame = root.GetComponent<OutGameView>();
 			GameView game = root.GetComponent<GameView>();
 
-			new RuntimeState_OutGame().Begin();
-			Host.RunFrame();
 			Assert.Same(outGame, views.CurrentView);
 			Assert.True(outGame.Focused);
 
@@ -36,8 +33,7 @@ namespace Tests
 		[Fact]
 		public void APostedViewMissingFromTheSceneIsMadeAndDestroyedOnceLeftUnlessStatic()
 		{
-			GameObject root = ViewScene.Create(typeof(ViewManager), typeof(GameView));
-			ViewScene.Start(root);
+			GameObject root = ViewScene.Boot();
 			IViewService views = Services.GetService<IViewService>();
 
 			views.PostViewChange(typeof(TransientView));

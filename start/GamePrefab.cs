@@ -1,0 +1,273 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The game prefab that the game manager instantiates for each game and level: the game with its
+/// player controller repository, the dungeon with its hero, mob, item and marker prefabs, the
+/// generator with its room templates (a 3x3 pack of rooms joined by doors, the middle one the start
+/// room) and its door, door step, slot and light blocker prefabs, and the pathfinding object; plus
+/// the sprite animations that characters and modules load, as the project's resources.
+/// </summary>
+public static class GamePrefab
+{
+	public const int FloorLayer = 8;
+	public const int DoorLayer = 9;
+	public const int HeroLayer = 10;
+	public const float RoomSize = 10f;
+
+	private static readonly string[] AnimNames = { "Idle", "Run", "Action", "Hurt", "Death" };
+	private static readonly string[] ModuleAnimNames = { "Base", "BaseAppear", "BaseBroken", "Module", "ModuleAppear", "ModuleBroken", "Building", "ModuleOpen", "ModuleClose" };
+
+	/// <summary>
+	/// The sprite animation folders of the heroes, the mobs and the NPCs.
+	/// </summary>
+	private static readonly string[] CharacterAnims = { "Heroes/Gorg", "Heroes/Sara", "Heroes/Max", "Heroes/Opal", "Mob/Brute", "Mob/Crawler", "NPC/Merchant" };
+
+	private static GameObject projectile;
+
+	private static GameObject slotHighlight;
+
+	public static GameObject Create()
+	{
+		foreach (string path in GamePrefab.CharacterAnims)
+		{
+			GamePrefab.RegisterAnims("SpriteAnimations/" + path, GamePrefab.AnimNames);
+		}
+		GamePrefab.RegisterAnims("SpriteAnimations/MajorModule/Default", GamePrefab.ModuleAnimNames);
+		GamePrefab.RegisterAnims("SpriteAnimations/MinorModule/Default", GamePrefab.ModuleAnimNames);
+
+		GamePrefab.projectile = GamePrefab.Prefab("Projectile", typeof(AttackProjectile)).gameObject;
+		Scene.Set(GamePrefab.projectile.GetComponent<AttackProjectile>(), "hitDistance", 0.5f);
+		GamePrefab.slotHighlight = GamePrefab.Prefab("SlotHighlight", typeof(AgeTransform), typeof(GamePositionSync), typeof(ModuleSlotHighlightPanel)).gameObject;
+
+		GameObject game = new GameObject("Game");
+		game.transform.parent = Scene.Prefabs;
+		game.AddComponent<Game>();
+		game.AddComponent<PlayerControllerRepository>();
+
+		GameObject astar = GamePrefab.Part(game, "AstarPath");
+		AstarPath astarPath = astar.AddComponent<AstarPath>();
+		Pathfinding.GridGraph grid = astarPath.graphs[0];
+		grid.walkableLayers = 1 << GamePrefab.FloorLayer;
+		grid.obstacleLayers = 1 << GamePrefab.DoorLayer;
+		astar.SetActive(true);
+
+		Transform templates = GamePrefab.Templates(game);
+		GameObject dungeonObject = GamePrefab.Part(game, "Dungeon");
+		Dungeon dungeon = dungeonObject.AddComponent<Dungeon>();
+		Scene.Set(dungeon, "containerScale", Vector3.one);
+		Scene.Set(dungeon, "tileSize", new Vector3(2f, 1f, 2f));
+		Scene.Set(dungeon, "powerPulsePeriod", 1000f);
+		Scene.Set(dungeon, "heroPfb", GamePrefab.Character("Hero", GamePrefab.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget)));
+		GameObject mob = GamePrefab.Character("Mob", 0, typeof(Mob), typeof(MobAI), typeof(MovableAITarget));
+		Scene.Set(mob.GetComponent<Mob>(), "dustLootPfb", GamePrefab.Prefab("DustLoot", typeof(AudioEmitter), typeof(MobDustLoot)).gameObject);
+		Scene.Set(dungeon, "mobPfb", mob);
+		Scene.Set(dungeon, "itemPfb", GamePrefab.Prefab("Item", typeof(ItemHero), typeof(ItemAITarget), typeof(AudioEmitter)).gameObject);
+		Scene.Set(dungeon, "npcPfb", GamePrefab.Character("NPC", 0, typeof(NPCMerchant)));
+		Scene.Set(dungeon, "offscreenMarkerPfb", GamePrefab.Prefab("OffscreenMarker", typeof(OffscreenMarker)).gameObject);
+		Scene.Singleton<Dungeon>(dungeonObject);
+
+		GameObject generatorObject = GamePrefab.Part(game, "DungeonGenerator");
+		DungeonGenerator2 generator = generatorObject.AddComponent<DungeonGenerator2>();
+		Scene.Set(generator, "templateDBContainerTfm", templates);
+		Scene.Set(generator, "initSlotType", "Pack");
+		Scene.Set(generator, "slotPfb", GamePrefab.Prefab("Slot", typeof(TemplateSlot)).gameObject);
+		Scene.Set(generator, "doorPfb", Scene.Box(GamePrefab.Prefab("Door", typeof(Door)), GamePrefab.DoorLayer, new Vector3(3f, 3f, 3f), false).gameObject);
+		Scene.Set(generator, "doorStepPfb", Scene.Box(GamePrefab.Prefab("DoorStep", typeof(DoorStep)), GamePrefab.FloorLayer, new Vector3(3f, 0.2f, 3f), false).gameObject);
+		Scene.Set(generator, "lightBlockerPfb", GamePrefab.Prefab("LightBlocker").gameObject);
+		Scene.Singleton<DungeonGenerator2>(generatorObject);
+		return game;
+	}
+
+	/// <summary>
+	/// A child object of the game prefab, waiting inactive until it is wired.
+	/// </summary>
+	private static GameObject Part(GameObject game, string name)
+	{
+		GameObject part = new GameObject(name);
+		part.transform.parent = game.transform;
+		part.SetActive(false);
+		return part;
+	}
+
+	private static void RegisterAnims(string path, string[] names)
+	{
+		foreach (string name in names)
+		{
+			SpriteAnimation anim = ScriptableObject.CreateInstance<SpriteAnimation>();
+			anim.name = name;
+			anim.Config = new SpriteAnimationConfig { FrameRate = 10f, FrameCount = 1, TileWidth = 32, TileHeight = 32, FrameTimings = new FrameTiming[0], FrameEvents = new FrameEvent[0] };
+			Host.RegisterResource(path + "/" + name, anim);
+		}
+	}
+
+	/// <summary>
+	/// The template tree: the "Pack" template lays a 3x3 grid of "Room" slots, the middle one asking
+	/// for the start room; each room template opens a door hot spot on each side.
+	/// </summary>
+	private static Transform Templates(GameObject game)
+	{
+		float half = GamePrefab.RoomSize / 2f;
+		TemplateHotSpot[] hotSpots =
+		{
+			new TemplateHotSpot { RelPosition = new Vector3(0f, 0f, half), AutoTag = "DoorN" },
+			new TemplateHotSpot { RelPosition = new Vector3(0f, 0f, -half), AutoTag = "DoorS" },
+			new TemplateHotSpot { RelPosition = new Vector3(half, 0f, 0f), AutoTag = "DoorE" },
+			new TemplateHotSpot { RelPosition = new Vector3(-half, 0f, 0f), AutoTag = "DoorW" },
+		};
+		GameObject manager = GamePrefab.Part(game, "TemplateManager");
+		Scene.Set(manager.AddComponent<TemplateManager>(), "templateTypes", new[]
+		{
+			new TemplateTypeData { Name = "Pack", Size = new Vector3(3f, 1f, 3f) * GamePrefab.RoomSize, HotSpots = new TemplateHotSpot[0] },
+			new TemplateTypeData { Name = "Room", Size = new Vector3(GamePrefab.RoomSize, 4f, GamePrefab.RoomSize), HotSpots = hotSpots, SpecificPfb = GamePrefab.RoomPrefab() },
+		});
+		Scene.Singleton<TemplateManager>(manager);
+
+		Transform container = GamePrefab.Part(game, "Templates").transform;
+		Transform pack = GamePrefab.Template(container, "Pack", "Pack");
+		for (int x = -1; x <= 1; x++)
+		{
+			for (int z = -1; z <= 1; z++)
+			{
+				TemplateSlot slot = new GameObject("Slot").AddComponent<TemplateSlot>();
+				slot.transform.parent = pack;
+				slot.transform.localPosition = new Vector3(x, 0f, z) * GamePrefab.RoomSize;
+				slot.Type = "Room";
+				slot.MandatoryTags = new[] { new TemplateTag(TemplateTagCategory.Room, x == 0 && z == 0 ? "StartRoom" : "Default") };
+				slot.ForbiddenTags = slot.RecursiveMandatoryTags = slot.RecursiveForbiddenTags = new TemplateTag[0];
+			}
+		}
+		foreach (string room in new[] { "StartRoom", "Hall", "Cave" })
+		{
+			GamePrefab.RoomContent(GamePrefab.Template(container, room, "Room", new TemplateTag(TemplateTagCategory.Room, room == "StartRoom" ? room : "Default")));
+		}
+		return container;
+	}
+
+	private static Transform Template(Transform container, string name, string type, params TemplateTag[] tags)
+	{
+		GameObject holder = new GameObject(name);
+		holder.transform.parent = container;
+		Template template = new GameObject("Template").AddComponent<Template>();
+		template.transform.parent = holder.transform;
+		template.Type = type;
+		template.Tags = tags.Concat(new[] { "DoorN", "DoorS", "DoorE", "DoorW" }.Select(door => new TemplateTag(TemplateTagCategory.Door, door))).ToArray();
+		Transform content = new GameObject("Content").transform;
+		content.parent = holder.transform;
+		return content;
+	}
+
+	/// <summary>
+	/// A room's floor, slots, lights, centre and door plugs.
+	/// </summary>
+	private static void RoomContent(Transform content)
+	{
+		Scene.Child(content, "Floor", Vector3.zero, typeof(FloorTile)).localScale = new Vector3(GamePrefab.RoomSize, 1f, GamePrefab.RoomSize);
+		Scene.Child(content, "Center", Vector3.zero, typeof(RoomCenter));
+		Scene.Box(Scene.Child(content, "MajorSlot", new Vector3(2f, 0f, 2f), typeof(MajorModuleSlot)), 0, Vector3.one, false);
+		Scene.Box(Scene.Child(content, "MinorSlot", new Vector3(-2f, 0f, -2f), typeof(MinorModuleSlot)), 0, Vector3.one, false);
+		Scene.Child(content, "DirtyLight", Vector3.up, typeof(Light), typeof(DirtyLight));
+		Scene.Child(content, "CleanLight", Vector3.up, typeof(Light), typeof(CleanLight));
+		Scene.Child(content, "LowLight", Vector3.up, typeof(Light), typeof(LowLight));
+		foreach (string door in new[] { "DoorN", "DoorS", "DoorE", "DoorW" })
+		{
+			Scene.Set(Scene.Child(content, door, Vector3.zero, typeof(DoorPlug)).GetComponent<DoorPlug>(), "doorTag", door);
+		}
+		foreach (ModuleSlot slot in content.GetComponentsInChildren<ModuleSlot>(true))
+		{
+			Scene.Set(slot, "highlightPanelPfb", GamePrefab.slotHighlight);
+		}
+		foreach (MonoBehaviour behaviour in content.GetComponentsInChildren<MonoBehaviour>(true))
+		{
+			Scene.Wire(behaviour, 1);
+		}
+	}
+
+	private static GameObject RoomPrefab()
+	{
+		Transform room = Scene.Box(GamePrefab.Prefab("Room", typeof(Room), typeof(AudioEmitter)), GamePrefab.FloorLayer, Vector3.one, true);
+		Room component = room.GetComponent<Room>();
+		Scene.Set(component, "requestUniqueIDOnAwake", true);
+		Transform crystalSlot = Scene.Box(GamePrefab.Prefab("CrystalSlot", typeof(CrystalModuleSlot)), 0, Vector3.one, false);
+		Scene.Set(crystalSlot.GetComponent<CrystalModuleSlot>(), "highlightPanelPfb", GamePrefab.slotHighlight);
+		Scene.Set(component, "crystalModuleSlotPfb", crystalSlot.gameObject);
+		Scene.Set(component, "majorModulePfb", GamePrefab.Prefab("MajorModule", typeof(MajorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter)).gameObject);
+		Scene.Set(component, "minorModulePfb", GamePrefab.Prefab("MinorModule", typeof(MinorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter)).gameObject);
+		Transform vfx = GamePrefab.Prefab("PowerVFX", typeof(Seeker), typeof(Mover), typeof(RoomPowerVFX));
+		// A particle effect: its mover plays no sprite.
+		Scene.Set(vfx.GetComponent<Mover>(), "spriteAnim", null);
+		Scene.Set(component, "powerVFXPfb", vfx.gameObject);
+		Scene.Wire(component, 1);
+		return room.gameObject;
+	}
+
+	/// <summary>
+	/// A hero or mob prefab: the character with its mover, health, attacker and sprite, and a child
+	/// room detector whose trigger contacts tell rooms it entered.
+	/// </summary>
+	private static GameObject Character(string name, int layer, params Type[] types)
+	{
+		Transform mover = GamePrefab.Prefab(name, new[] { typeof(Seeker), typeof(Mover), typeof(Health), typeof(Attacker), typeof(AudioEmitter), typeof(Rigidbody) }.Concat(types).ToArray());
+		mover.gameObject.layer = layer;
+		mover.GetComponent<Rigidbody>().isKinematic = true;
+		// The sprite sits on a child: playing resets its local position each frame.
+		SpriteAnimationRuntime sprite = Scene.Child(mover, "Sprite", Vector3.zero, typeof(SpriteAnimationRuntime)).GetComponent<SpriteAnimationRuntime>();
+		Scene.Wire(sprite, 0);
+		foreach (MonoBehaviour behaviour in mover.GetComponents<MonoBehaviour>())
+		{
+			foreach (System.Reflection.FieldInfo field in Scene.Fields(behaviour).Where(f => f.FieldType == typeof(SpriteAnimationRuntime)))
+			{
+				field.SetValue(behaviour, sprite);
+			}
+			Scene.Wire(behaviour, 1);
+		}
+		Scene.Set(mover.GetComponent<Mover>(), "approachDistance", 0.5f);
+		Transform detector = Scene.Box(Scene.Child(mover, "RoomDetector", Vector3.zero, typeof(RoomDetector)), layer, new Vector3(0.5f, 2f, 0.5f), false);
+		Scene.Set(detector.GetComponent<RoomDetector>(), "moverCpnt", mover.GetComponent<Mover>());
+		return mover.gameObject;
+	}
+
+	/// <summary>
+	/// A prefab with the components, its serialised references filled.
+	/// </summary>
+	private static Transform Prefab(string name, params Type[] types)
+	{
+		Transform prefab = Scene.Child(Scene.Prefabs, name, Vector3.zero, types);
+		Health health = prefab.GetComponent<Health>();
+		Module module = prefab.GetComponent<Module>();
+		if (module != null)
+		{
+			// Its attack, repair and operate targets sit on the module itself; heroes work at it from close by.
+			Scene.Set(module, "repairingDist", 1.5f);
+			if (module is MajorModule)
+			{
+				Scene.Set(module, "operatingDist", 1.5f);
+			}
+			AITargetType type = module is MajorModule ? AITargetType.MajorModule : AITargetType.MinorModule;
+			foreach (AIInteraction interaction in module is MajorModule ? new[] { AIInteraction.Attack, AIInteraction.Repair, AIInteraction.Operate } : new[] { AIInteraction.Attack, AIInteraction.Repair })
+			{
+				ModuleAITarget target = prefab.gameObject.AddComponent<ModuleAITarget>();
+				Scene.Set(target, "type", type);
+				Scene.Set(target, "interaction", interaction);
+				Scene.Set(target, "uniqueActor", interaction != AIInteraction.Attack);
+				Scene.Set(module, interaction.ToString().ToLowerInvariant() + "TargetCpnt", target);
+			}
+		}
+		if (prefab.GetComponent<Attacker>() != null)
+		{
+			Scene.Set(prefab.GetComponent<Attacker>(), "projectilePfb", GamePrefab.projectile);
+		}
+		if (health != null)
+		{
+			Transform bar = Scene.Child(prefab, "HealthBar", Vector3.up * 2f);
+			Scene.Set(health, "healthBarContainer", bar);
+			Scene.Set(health, "healthBarScaler", Scene.Child(bar, "Scaler", Vector3.zero));
+		}
+		foreach (MonoBehaviour behaviour in prefab.GetComponents<MonoBehaviour>())
+		{
+			Scene.Wire(behaviour, 2);
+		}
+		return prefab;
+	}
+}
