@@ -14,6 +14,14 @@ public static class GamePrefab
 	public const int FloorLayer = 8;
 	public const int DoorLayer = 9;
 	public const int HeroLayer = 10;
+	public const int CamDragSupportLayer = 11;
+	public const int MajorModuleLayer = 12;
+	public const int MinorModuleLayer = 13;
+
+	/// <summary>
+	/// The project's layers from FloorLayer on, by the names the code asks for.
+	/// </summary>
+	public static readonly string[] LayerNames = { "Floor", "Door", "Hero", "CamDragSupport", "MajorModule", "MinorModule" };
 	public const float RoomSize = 10f;
 
 	private static readonly string[] AnimNames = { "Idle", "Run", "Action", "Hurt", "Death" };
@@ -59,12 +67,12 @@ public static class GamePrefab
 		Scene.Set(dungeon, "containerScale", Vector3.one);
 		Scene.Set(dungeon, "tileSize", new Vector3(2f, 1f, 2f));
 		Scene.Set(dungeon, "powerPulsePeriod", 1000f);
-		Scene.Set(dungeon, "heroPfb", GamePrefab.Character("Hero", GamePrefab.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget)));
+		Scene.Set(dungeon, "heroPfb", GamePrefab.Character("Hero", GamePrefab.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget), typeof(HeroCursorTarget)));
 		GameObject mob = GamePrefab.Character("Mob", 0, typeof(Mob), typeof(MobAI), typeof(MovableAITarget));
 		Scene.Set(mob.GetComponent<Mob>(), "dustLootPfb", GamePrefab.Prefab("DustLoot", typeof(AudioEmitter), typeof(MobDustLoot)).gameObject);
 		Scene.Set(dungeon, "mobPfb", mob);
 		Scene.Set(dungeon, "itemPfb", GamePrefab.Prefab("Item", typeof(ItemHero), typeof(ItemAITarget), typeof(AudioEmitter)).gameObject);
-		Scene.Set(dungeon, "npcPfb", GamePrefab.Character("NPC", 0, typeof(NPCMerchant)));
+		Scene.Set(dungeon, "npcPfb", GamePrefab.Character("NPC", 0, typeof(NPCMerchant), typeof(NPCCursorTarget)));
 		Scene.Set(dungeon, "offscreenMarkerPfb", GamePrefab.Prefab("OffscreenMarker", typeof(OffscreenMarker)).gameObject);
 		Scene.Singleton<Dungeon>(dungeonObject);
 
@@ -73,7 +81,9 @@ public static class GamePrefab
 		Scene.Set(generator, "templateDBContainerTfm", templates);
 		Scene.Set(generator, "initSlotType", "Pack");
 		Scene.Set(generator, "slotPfb", GamePrefab.Prefab("Slot", typeof(TemplateSlot)).gameObject);
-		Scene.Set(generator, "doorPfb", Scene.Box(GamePrefab.Prefab("Door", typeof(Door)), GamePrefab.DoorLayer, new Vector3(3f, 3f, 3f), false).gameObject);
+		Transform door = Scene.Child(Scene.Prefabs, "Door", Vector3.zero, typeof(Door), typeof(DoorCursorTarget));
+		Scene.Set(door.GetComponent<DoorCursorTarget>(), "door", door.GetComponent<Door>());
+		Scene.Set(generator, "doorPfb", Scene.Box(GamePrefab.Prefab(door), GamePrefab.DoorLayer, new Vector3(3f, 3f, 3f), false).gameObject);
 		Scene.Set(generator, "doorStepPfb", Scene.Box(GamePrefab.Prefab("DoorStep", typeof(DoorStep)), GamePrefab.FloorLayer, new Vector3(3f, 0.2f, 3f), false).gameObject);
 		Scene.Set(generator, "lightBlockerPfb", GamePrefab.Prefab("LightBlocker").gameObject);
 		Scene.Singleton<DungeonGenerator2>(generatorObject);
@@ -163,7 +173,8 @@ public static class GamePrefab
 	/// </summary>
 	private static void RoomContent(Transform content)
 	{
-		Scene.Child(content, "Floor", Vector3.zero, typeof(FloorTile)).localScale = new Vector3(GamePrefab.RoomSize, 1f, GamePrefab.RoomSize);
+		// The floor stops short of the walls: the rooms meet at their doors only.
+		Scene.Box(Scene.Child(content, "Floor", Vector3.zero, typeof(FloorTile)), GamePrefab.FloorLayer, new Vector3(0.8f, 0.1f, 0.8f), false).localScale = new Vector3(GamePrefab.RoomSize, 1f, GamePrefab.RoomSize);
 		Scene.Child(content, "Center", Vector3.zero, typeof(RoomCenter));
 		Scene.Box(Scene.Child(content, "MajorSlot", new Vector3(2f, 0f, 2f), typeof(MajorModuleSlot)), 0, Vector3.one, false);
 		Scene.Box(Scene.Child(content, "MinorSlot", new Vector3(-2f, 0f, -2f), typeof(MinorModuleSlot)), 0, Vector3.one, false);
@@ -192,8 +203,8 @@ public static class GamePrefab
 		Transform crystalSlot = Scene.Box(GamePrefab.Prefab("CrystalSlot", typeof(CrystalModuleSlot)), 0, Vector3.one, false);
 		Scene.Set(crystalSlot.GetComponent<CrystalModuleSlot>(), "highlightPanelPfb", GamePrefab.slotHighlight);
 		Scene.Set(component, "crystalModuleSlotPfb", crystalSlot.gameObject);
-		Scene.Set(component, "majorModulePfb", GamePrefab.Prefab("MajorModule", typeof(MajorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter)).gameObject);
-		Scene.Set(component, "minorModulePfb", GamePrefab.Prefab("MinorModule", typeof(MinorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter)).gameObject);
+		Scene.Set(component, "majorModulePfb", Scene.Box(GamePrefab.Prefab("MajorModule", typeof(MajorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter), typeof(ModuleCursorTarget)), GamePrefab.MajorModuleLayer, Vector3.one, false).gameObject);
+		Scene.Set(component, "minorModulePfb", Scene.Box(GamePrefab.Prefab("MinorModule", typeof(MinorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter), typeof(ModuleCursorTarget)), GamePrefab.MinorModuleLayer, Vector3.one, false).gameObject);
 		Transform vfx = GamePrefab.Prefab("PowerVFX", typeof(Seeker), typeof(Mover), typeof(RoomPowerVFX));
 		// A particle effect: its mover plays no sprite.
 		Scene.Set(vfx.GetComponent<Mover>(), "spriteAnim", null);
@@ -209,7 +220,7 @@ public static class GamePrefab
 	private static GameObject Character(string name, int layer, params Type[] types)
 	{
 		Transform mover = GamePrefab.Prefab(name, new[] { typeof(Seeker), typeof(Mover), typeof(Health), typeof(Attacker), typeof(AudioEmitter), typeof(Rigidbody) }.Concat(types).ToArray());
-		mover.gameObject.layer = layer;
+		Scene.Box(mover, layer, new Vector3(1f, 2f, 1f), true);
 		mover.GetComponent<Rigidbody>().isKinematic = true;
 		// The sprite sits on a child: playing resets its local position each frame.
 		SpriteAnimationRuntime sprite = Scene.Child(mover, "Sprite", Vector3.zero, typeof(SpriteAnimationRuntime)).GetComponent<SpriteAnimationRuntime>();
@@ -233,7 +244,11 @@ public static class GamePrefab
 	/// </summary>
 	private static Transform Prefab(string name, params Type[] types)
 	{
-		Transform prefab = Scene.Child(Scene.Prefabs, name, Vector3.zero, types);
+		return GamePrefab.Prefab(Scene.Child(Scene.Prefabs, name, Vector3.zero, types));
+	}
+
+	private static Transform Prefab(Transform prefab)
+	{
 		Health health = prefab.GetComponent<Health>();
 		Module module = prefab.GetComponent<Module>();
 		if (module != null)
@@ -263,6 +278,11 @@ public static class GamePrefab
 			Transform bar = Scene.Child(prefab, "HealthBar", Vector3.up * 2f);
 			Scene.Set(health, "healthBarContainer", bar);
 			Scene.Set(health, "healthBarScaler", Scene.Child(bar, "Scaler", Vector3.zero));
+		}
+		if (prefab.GetComponent<CursorTarget>() != null)
+		{
+			// Art: a blank placeholder.
+			Scene.Set(prefab.GetComponent<CursorTarget>(), "hoverCursorTexture", new Texture2D(32, 32));
 		}
 		foreach (MonoBehaviour behaviour in prefab.GetComponents<MonoBehaviour>())
 		{

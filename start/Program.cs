@@ -56,6 +56,10 @@ public static class Program
 		// The game's data folder: Path resolves "Public/..." against its parent, the build output.
 		Host.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
 		Host.RegisterScene(GuiScene.Name, GuiScene.Build);
+		for (int index = 0; index < GamePrefab.LayerNames.Length; index++)
+		{
+			Host.SetLayerName(GamePrefab.FloorLayer + index, GamePrefab.LayerNames[index]);
+		}
 		Scene.Singletons.Clear();
 		Scene.Prefabs = new GameObject("Prefabs").transform;
 		Scene.Prefabs.gameObject.SetActive(false);
@@ -70,6 +74,8 @@ public static class Program
 		application.GetComponent<GuiManager>().GuiScene = GuiScene.Name;
 		application.GetComponent<GuiTooltipManager>().GuiTooltipPanelPrefab = GuiScene.TooltipPanelPrefab();
 		application.GetComponent<GameManager>().GamePrefab = GamePrefab.Create();
+		// Clicks reach the dungeon's objects: slots, items and NPCs on the default layer, and the project's layers.
+		Scene.Set(application.GetComponent<InputManager>(), "mouseClickLayerMask", (LayerMask)(1 | (((1 << GamePrefab.LayerNames.Length) - 1) << GamePrefab.FloorLayer)));
 		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameWidth", 1280);
 		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameHeight", 720);
 		Scene.Set(application.AddComponent<OutGameView>(), "mainMenuScreenName", "MainMenuScreen");
@@ -102,7 +108,11 @@ public static class Program
 		Scene.Set(gameCamera, "supportPositionUnit", new Vector3(0.01f, 0.01f, 0.01f));
 
 		new GameObject("MainMenuCamera").AddComponent<Camera>().gameObject.AddComponent<MainMenuCamera>();
-		new GameObject("CameraDragSupport").AddComponent<CameraDragSupport>();
+		// Under the dungeon, the ground that a drag of the camera starts from.
+		Transform drag = Scene.Box(new GameObject("CameraDragSupport").transform, GamePrefab.CamDragSupportLayer, new Vector3(1000f, 0.1f, 1000f), false);
+		drag.position = new Vector3(0f, -1f, 0f);
+		Scene.Set(drag.gameObject.AddComponent<CameraDragSupport>(), "minScreenPositionDelta", 5f);
+		Scene.Set(drag.gameObject.AddComponent<CamDragSupportCursorTarget>(), "hoverCursorTexture", new Texture2D(32, 32));
 		application.SetActive(true);
 		return application;
 	}

@@ -8,7 +8,7 @@ using Cyrotor.Unity.Localization;
 using Cyrotor.Unity.Session;
 using Cyrotor.Unity.View;
 
-public class OutGameView:Cyrotor.Unity.View.View
+public class OutGameView:View
 {
 	[SerializeField]
 	private string mainMenuScreenName;

@@ -201,6 +201,12 @@ namespace UnityEngine
 			Host.scenes[name] = build;
 		}
 
+		/// <summary>Names a user layer, as the project's settings do.</summary>
+		public static void SetLayerName(int layer, string name)
+		{
+			LayerMask.SetName(layer, name);
+		}
+
 		/// <summary>Presses the immediate-mode GUI button of that text: GUILayout.Button answers true for it during the next OnGUI.</summary>
 		public static void PressGuiButton(string text)
 		{

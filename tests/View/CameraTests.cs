@@ -29,6 +29,8 @@ namespace Tests
 			drag.SendMessage("OnLeftClickDown", new ClickDownInfo(null, Vector3.zero, 0, 1));
 			Host.RunFrame();
 			Host.MousePosition = new Vector3(10f, 0f, 0f);
+			Host.RunFrame();
+			Host.MousePosition = new Vector3(20f, 0f, 0f);
 			Host.RunFrames(2);
 			Assert.True(support.position.x > x);
 			drag.SendMessage("OnLeftClickUp", new ClickUpInfo(new ClickDownInfo(null, Vector3.zero, 0, 1), true));
