@@ -51,6 +51,11 @@ public static class GuiScene
 		TutorialPanel tutorial = (TutorialPanel)Scene.Singletons[typeof(TutorialPanel)];
 		Scene.Set(tutorial, "pages", Enumerable.Range(1, 3).Select(page => GuiScene.Panel(tutorial.transform, typeof(TutorialPagePanel), "Page" + page)).Cast<TutorialPagePanel>().ToArray());
 
+		// The panels that follow a thing of the game on the screen.
+		foreach (Type type in new[] { typeof(DialogPanel), typeof(CrystalPanel), typeof(HeroRecruitmentPanel) })
+		{
+			Scene.Singletons[type].gameObject.AddComponent<GamePositionSync>();
+		}
 		foreach (Cyrotor.Unity.Gui.GuiPanel panel in panels)
 		{
 			Scene.Wire(panel, 2);

@@ -110,6 +110,39 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AFreeHeroOffersHimselfWhenARecruitedHeroWalksInAndRecruitIsRefusedWithoutTheFood()
+		{
+			Dungeon dungeon = DungeonScene.Create(7);
+			Room behind;
+			DungeonScene.StartDoor(dungeon, out behind).Open(dungeon.StartRoom, false, true);
+			Host.RunFrame();
+			Hero free = SpawnFreeHero(dungeon, behind);
+			float cost = free.Config.RecruitmentFoodCost;
+			dungeon.AddFood(cost - 1f - dungeon.FoodStock, false);
+			HeroRecruitmentPanel panel = SingletonManager.Get<HeroRecruitmentPanel>();
+			DialogPanel dialog = SingletonManager.Get<DialogPanel>();
+			Host.RunFrames(5);
+			Assert.False(panel.IsVisible);
+
+			Hero.ActiveRecruitedHeroes[0].MoveToRoom(behind, true, true);
+			DungeonScene.RunUntil(() => panel.IsVisible && dialog.IsVisible);
+			Assert.Equal(cost.ToString(), GuiScene.Field<AgePrimitiveLabel>(panel, "foodCostLabel").Text);
+			Assert.Contains(AgeLocalizer.Instance.LocalizeString(free.Config.IntroDialogs[0].Text), GuiScene.Field<AgePrimitiveLabel>(dialog, "textLabel").Text);
+			MenuScene.Click(panel, "OnRecruitButtonClick");
+			Assert.True(ModulesTests.Notified("%Error_HeroRecruitFailResources"));
+			Assert.False(free.IsRecruited);
+			Assert.False(panel.IsVisible || dialog.IsVisible);
+
+			dungeon.AddFood(1f, false);
+			Hero.ActiveRecruitedHeroes[1].MoveToRoom(behind, true, true);
+			DungeonScene.RunUntil(() => panel.IsVisible);
+			MenuScene.Click(panel, "OnRecruitButtonClick");
+			Assert.True(free.IsRecruited);
+			Assert.Contains(free, Hero.ActiveRecruitedHeroes);
+			Assert.Equal(0f, dungeon.FoodStock);
+		}
+
+		[Fact]
 		public void CarryingTheCrystalStartsTheCrystalPhaseAndPluggingItIntoTheExitWinsTheLevel()
 		{
 			Dungeon dungeon = DungeonScene.Create(7);
