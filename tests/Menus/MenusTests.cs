@@ -9,13 +9,8 @@ using Application = Cyrotor.Unity.Framework.Application;
 
 namespace Tests
 {
-	public class MenusTests : IDisposable
+	public class MenusTests
 	{
-		public void Dispose()
-		{
-			AgeLocalizer.Instance = null;
-		}
-
 		private static MainMenuPanel ShowMainMenu()
 		{
 			ViewScene.Boot();
