@@ -102,6 +102,12 @@ public static class GuiScene
 	{
 		GuiTooltipPanel prefab = Scene.Element<GuiTooltipPanel>("TooltipPanel", Scene.Prefabs, new Rect(0f, 0f, 200f, 50f));
 		prefab.FeaturesTable = Scene.Element<AgeTransform>("Features", prefab.transform, new Rect(0f, 0f, 200f, 50f));
+
+		// The text feature that the tooltip descriptions name, a resource of the project.
+		PanelFeatureDescription text = Scene.Element<PanelFeatureDescription>("FeatureText", Scene.Prefabs, new Rect(0f, 0f, 200f, 20f));
+		text.Description = Scene.Element<AgePrimitiveLabel>("Description", text.transform, new Rect(0f, 0f, 200f, 20f));
+		text.Description.Font = Scene.Child(Scene.Prefabs, "Font", Vector3.zero, typeof(AgeFont)).GetComponent<AgeFont>();
+		Host.RegisterResource("Gui/Tooltips/FeatureText", text.gameObject);
 		return prefab.gameObject;
 	}
 

@@ -112,7 +112,6 @@ public static class Program
 		Transform drag = Scene.Box(new GameObject("CameraDragSupport").transform, GamePrefab.CamDragSupportLayer, new Vector3(1000f, 0.1f, 1000f), false);
 		drag.position = new Vector3(0f, -1f, 0f);
 		Scene.Set(drag.gameObject.AddComponent<CameraDragSupport>(), "minScreenPositionDelta", 5f);
-		Scene.Set(drag.gameObject.AddComponent<CamDragSupportCursorTarget>(), "hoverCursorTexture", new Texture2D(32, 32));
 		application.SetActive(true);
 		return application;
 	}
