@@ -1,4 +1,4 @@
-// Stand-in for the A* pathfinding library's GridGraph. There is no physics to raycast, so Scan lays a grid of
+// Stand-in for the A* pathfinding library's GridGraph. Scan lays a grid of
 // nodeSize cells (x and z) over the bounds of the enabled colliders on walkableLayers: a cell whose centre lies
 // inside such a collider is walkable, at the collider's floor height, unless a collider on obstacleLayers covers it.
 using System;

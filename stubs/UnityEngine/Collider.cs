@@ -1,7 +1,7 @@
-// Stand-in for the Unity engine's Collider: a physics shape; no contacts are ever computed.
+// Stand-in for the Unity engine's Collider: a physics shape, known by its world bounds to the ray casts and the trigger pass.
 namespace UnityEngine
 {
-	/// <summary>A physics shape. Its world bounds follow the transform; nothing collides.</summary>
+	/// <summary>A physics shape. Its world bounds follow the transform; bodies do not collide.</summary>
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
