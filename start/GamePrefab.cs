@@ -67,6 +67,16 @@ public static class GamePrefab
 		Scene.Set(dungeon, "containerScale", Vector3.one);
 		Scene.Set(dungeon, "tileSize", new Vector3(2f, 1f, 2f));
 		Scene.Set(dungeon, "powerPulsePeriod", 1000f);
+		Scene.Set(dungeon, "openedDoorScoreBonus", 10f);
+		Scene.Set(dungeon, "mobKilledScoreBonus", 5f);
+		Scene.Set(dungeon, "waveMarkerDisplayDuration", 5f);
+		// The ambient light's animation: its crystal phase clip, and the default one it goes back to.
+		Animation ambiantLight = Scene.Child(dungeonObject.transform, "AmbiantLight", Vector3.zero, typeof(Light), typeof(Animation)).GetComponent<Animation>();
+		foreach (string clip in new[] { "CrystalPhase", "Default" })
+		{
+			ambiantLight.AddClip(new AnimationClip { name = clip, length = 1f }, clip);
+		}
+		Scene.Set(dungeon, "ambiantLightCrystalPhaseAnim", ambiantLight);
 		Scene.Set(dungeon, "heroPfb", GamePrefab.Character("Hero", GamePrefab.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget), typeof(HeroCursorTarget)));
 		GameObject mob = GamePrefab.Character("Mob", 0, typeof(Mob), typeof(MobAI), typeof(MovableAITarget));
 		Scene.Set(mob.GetComponent<Mob>(), "dustLootPfb", GamePrefab.Prefab("DustLoot", typeof(AudioEmitter), typeof(MobDustLoot)).gameObject);
@@ -75,6 +85,8 @@ public static class GamePrefab
 		Scene.Set(dungeon, "npcPfb", GamePrefab.Character("NPC", 0, typeof(NPCMerchant), typeof(NPCCursorTarget)));
 		Scene.Set(dungeon, "offscreenMarkerPfb", GamePrefab.Prefab("OffscreenMarker", typeof(OffscreenMarker)).gameObject);
 		Scene.Singleton<Dungeon>(dungeonObject);
+		// A saved game's dust loot comes back as the mobs' dust loot.
+		Scene.Set(dungeon, "dustLootPfb", Scene.Prefabs.Find("DustLoot").gameObject);
 
 		GameObject generatorObject = GamePrefab.Part(game, "DungeonGenerator");
 		DungeonGenerator2 generator = generatorObject.AddComponent<DungeonGenerator2>();
@@ -107,9 +119,17 @@ public static class GamePrefab
 		{
 			SpriteAnimation anim = ScriptableObject.CreateInstance<SpriteAnimation>();
 			anim.name = name;
-			anim.Config = new SpriteAnimationConfig { FrameRate = 10f, FrameCount = 1, TileWidth = 32, TileHeight = 32, FrameTimings = new FrameTiming[0], FrameEvents = new FrameEvent[0] };
+			anim.Config = new SpriteAnimationConfig { FrameRate = 10f, FrameCount = 1, TileWidth = 32, TileHeight = 32, FrameTimings = new FrameTiming[0], FrameEvents = GamePrefab.FrameEvents(name) };
 			Host.RegisterResource(path + "/" + name, anim);
 		}
+	}
+
+	/// <summary>
+	/// The frame events that the code waits for: the crystal module leaves once its opening is played.
+	/// </summary>
+	private static FrameEvent[] FrameEvents(string name)
+	{
+		return name == "ModuleOpen" ? new[] { new FrameEvent { FrameIndex = 0, EventName = "OnAnimFinished" } } : new FrameEvent[0];
 	}
 
 	/// <summary>
@@ -255,6 +275,8 @@ public static class GamePrefab
 		{
 			// Its attack, repair and operate targets sit on the module itself; heroes work at it from close by.
 			Scene.Set(module, "repairingDist", 1.5f);
+			// Construction goes on during a fight, faster.
+			Scene.Set(module, "instantBuildSpeedMultiplier", 2f);
 			if (module is MajorModule)
 			{
 				Scene.Set(module, "operatingDist", 1.5f);
@@ -278,6 +300,8 @@ public static class GamePrefab
 			Transform bar = Scene.Child(prefab, "HealthBar", Vector3.up * 2f);
 			Scene.Set(health, "healthBarContainer", bar);
 			Scene.Set(health, "healthBarScaler", Scene.Child(bar, "Scaler", Vector3.zero));
+			// Outside fights, heroes heal and repaired modules mend at this many hp a second.
+			Scene.Set(health, "instantHealSpeed", 10f);
 		}
 		if (prefab.GetComponent<CursorTarget>() != null)
 		{

@@ -29,6 +29,13 @@ namespace UnityEngine
 			get { return this.States.Find(s => s.name == name); }
 		}
 
+		/// <summary>Adds the clip as a state of that name, replacing a state of the same name.</summary>
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			this.States.RemoveAll(s => s.name == newName);
+			this.States.Add(new AnimationState(this, clip, newName));
+		}
+
 		public bool Play()
 		{
 			return this.clip != null && this.Play(this.clip.name);
