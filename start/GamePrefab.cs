@@ -125,7 +125,7 @@ public static class GamePrefab
 	}
 
 	/// <summary>
-	/// The frame events that the code waits for: the crystal module leaves once its opening is played.
+	/// The frame events that the code waits for: the crystal module leaves on the last frame of its opening.
 	/// </summary>
 	private static FrameEvent[] FrameEvents(string name)
 	{
