@@ -10,9 +10,13 @@ namespace Pathfinding
 		/// <summary>When set, nodes farther than AstarPath.maxNearestNodeDistance are not suitable.</summary>
 		public bool constrainDistance = true;
 
+		/// <summary>When set, only nodes in the given area are suitable.</summary>
+		public bool constrainArea;
+		public int area = -1;
+
 		public virtual bool Suitable(Node node)
 		{
-			return !this.constrainWalkability || node.walkable == this.walkable;
+			return (!this.constrainWalkability || node.walkable == this.walkable) && (!this.constrainArea || node.area == this.area);
 		}
 	}
 }

@@ -23,19 +23,17 @@ namespace Pathfinding
 			this.callback = callback;
 		}
 
-		/// <summary>Runs A* between the walkable nodes nearest to the start and end points, with straight-line costs.</summary>
+		/// <summary>Runs A* from the walkable node nearest to the start point to the walkable node nearest to the end
+		/// point in the start node's area, with straight-line costs. When the end point's nearest node lies in another
+		/// area, the path ends on its end node.</summary>
 		internal void Calculate(AstarPath astar)
 		{
 			Node start = astar.GetNearest(this.startPoint, new NNConstraint()).node;
-			Node end = astar.GetNearest(this.endPoint, new NNConstraint()).node;
+			Node nearest = astar.GetNearest(this.endPoint, new NNConstraint()).node;
+			Node end = start == null ? null : astar.GetNearest(this.endPoint, new NNConstraint { constrainArea = true, area = start.area }).node;
 			if (start == null || end == null)
 			{
 				this.Fail("Couldn't find a walkable node close to the " + (start == null ? "start" : "end") + " point");
-				return;
-			}
-			if (start.area != end.area)
-			{
-				this.Fail("The start and end nodes are not connected");
 				return;
 			}
 			Vector3 target = (Vector3)end.position;
@@ -76,7 +74,7 @@ namespace Pathfinding
 				this.vectorPath.Insert(0, (Vector3)node.position);
 			}
 			this.vectorPath[0] = this.startPoint;
-			this.vectorPath[this.vectorPath.Count - 1] = this.endPoint;
+			this.vectorPath[this.vectorPath.Count - 1] = end == nearest ? this.endPoint : (Vector3)end.position;
 			this.CompleteState = PathCompleteState.Complete;
 		}
 

@@ -1,3 +1,5 @@
+using System.Linq;
+using Cyrotor.Unity.Framework;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +28,22 @@ namespace Tests
 			Assert.Equal(2, dungeon.OpenRoomsCount);
 			Assert.Single(Door.OpenedDoorIDsHistory);
 			Assert.Equal(1f, dungeon.Statistics.GetStat(DungeonStatistics.Stat_OpenedDoorCount));
+		}
+
+		[Fact]
+		public void ARightClickOnANorthDoorOfTheStartRoomOpensIt()
+		{
+			Dungeon dungeon = DungeonScene.Create(12);
+			Door door = Object.FindObjectsOfType<Door>().First(d => (d.Room1 == dungeon.StartRoom || d.Room2 == dungeon.StartRoom) && d.transform.position.z > dungeon.StartRoom.CenterPosition.z + 1f);
+			Room behind = door.Room1 == dungeon.StartRoom ? door.Room2 : door.Room1;
+
+			Host.MousePosition = Services.GetService<IGameCameraService>().WorldToScreenPoint(door.transform.position);
+			Host.RunFrames(2);
+			Host.SetMouseButton(1, true);
+			Host.RunFrame();
+			Host.SetMouseButton(1, false);
+
+			DungeonScene.RunUntil(() => behind.IsVisible, 900);
 		}
 	}
 }

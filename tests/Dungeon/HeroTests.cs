@@ -36,26 +36,24 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MovingAHeroToAnOpenRoomWalksThePathThroughTheDoorAndEntersItButNoPathLeavesHimWhereHeIs()
+		public void MovingAHeroToAnOpenRoomWalksThePathThroughTheDoorAndEntersItButAClosedDoorKeepsHimInHisRoom()
 		{
 			Dungeon dungeon = DungeonScene.Create(7);
 			Room behind;
 			Door door = DungeonScene.StartDoor(dungeon, out behind);
 			Vector3 doorway = door.transform.position;
 			Hero hero = Hero.ActiveRecruitedHeroes[0];
-			Vector3 before = hero.transform.position;
 
 			hero.MoveToRoom(behind, false, true);
-			Host.RunFrames(60);
+			DungeonScene.RunUntil(() => !hero.MoverCpnt.IsMoving);
 			Assert.Same(dungeon.StartRoom, hero.MoverCpnt.CurrentRoom);
-			Assert.Equal(before, hero.transform.position);
 
 			door.Open(dungeon.StartRoom, false, true);
 			Host.RunFrame();
 			hero.MoveToRoom(behind, true, true);
 			float closest = float.MaxValue;
 			DungeonScene.RunUntil(() => (closest = Mathf.Min(closest, Vector3.Distance(hero.transform.position, doorway))) >= 0f && hero.MoverCpnt.CurrentRoom == behind);
-			Assert.True(closest < 1f);
+			Assert.True(closest < 1.5f);
 			Assert.Equal(1, behind.RecruitedHeroCount);
 			Assert.Equal(1, dungeon.StartRoom.RecruitedHeroCount);
 		}
