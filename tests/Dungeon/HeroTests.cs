@@ -87,6 +87,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ARefusedLevelUpShowsItsTextNotItsKey()
+		{
+			Dungeon dungeon = DungeonScene.Create(7);
+			dungeon.ConsumeFood(dungeon.FoodStock);
+			AgePrimitiveLabel message = GuiScene.Field<AgePrimitiveLabel>(SingletonManager.Get<NotificationPanel>(), "messageLabel");
+
+			Hero.ActiveRecruitedHeroes[0].LevelUp(true, true);
+			DungeonScene.RunUntil(() => !string.IsNullOrEmpty(message.Text));
+
+			Assert.Equal("Not enough food to level up this hero.", message.Text);
+		}
+
+		[Fact]
 		public void RecruitingAFreeHeroCostsFoodAndAddsHimUpToTheMaximum()
 		{
 			Dungeon dungeon = DungeonScene.Create(7);
