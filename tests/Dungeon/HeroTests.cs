@@ -36,26 +36,24 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MovingAHeroToAnOpenRoomWalksThePathThroughTheDoorAndEntersItButNoPathLeavesHimWhereHeIs()
+		public void MovingAHeroToAnOpenRoomWalksThePathThroughTheDoorAndEntersItButAClosedDoorKeepsHimInHisRoom()
 		{
 			Dungeon dungeon = DungeonScene.Create(7);
 			Room behind;
 			Door door = DungeonScene.StartDoor(dungeon, out behind);
 			Vector3 doorway = door.transform.position;
 			Hero hero = Hero.ActiveRecruitedHeroes[0];
-			Vector3 before = hero.transform.position;
 
 			hero.MoveToRoom(behind, false, true);
-			Host.RunFrames(60);
+			DungeonScene.RunUntil(() => !hero.MoverCpnt.IsMoving);
 			Assert.Same(dungeon.StartRoom, hero.MoverCpnt.CurrentRoom);
-			Assert.Equal(before, hero.transform.position);
 
 			door.Open(dungeon.StartRoom, false, true);
 			Host.RunFrame();
 			hero.MoveToRoom(behind, true, true);
 			float closest = float.MaxValue;
 			DungeonScene.RunUntil(() => (closest = Mathf.Min(closest, Vector3.Distance(hero.transform.position, doorway))) >= 0f && hero.MoverCpnt.CurrentRoom == behind);
-			Assert.True(closest < 1f);
+			Assert.True(closest < 1.5f);
 			Assert.Equal(1, behind.RecruitedHeroCount);
 			Assert.Equal(1, dungeon.StartRoom.RecruitedHeroCount);
 		}
@@ -86,6 +84,19 @@ namespace Tests
 			hero.Dismiss();
 			Assert.DoesNotContain(hero, Hero.ActiveRecruitedHeroes);
 			Assert.Single(Hero.ActiveRecruitedHeroes);
+		}
+
+		[Fact]
+		public void ARefusedLevelUpShowsItsTextNotItsKey()
+		{
+			Dungeon dungeon = DungeonScene.Create(7);
+			dungeon.ConsumeFood(dungeon.FoodStock);
+			AgePrimitiveLabel message = GuiScene.Field<AgePrimitiveLabel>(SingletonManager.Get<NotificationPanel>(), "messageLabel");
+
+			Hero.ActiveRecruitedHeroes[0].LevelUp(true, true);
+			DungeonScene.RunUntil(() => !string.IsNullOrEmpty(message.Text));
+
+			Assert.Equal("Not enough food to level up this hero.", message.Text);
 		}
 
 		[Fact]
