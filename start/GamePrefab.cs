@@ -73,7 +73,7 @@ public static class GamePrefab
 		Scene.Set(dungeon, "mobPfb", mob);
 		Scene.Set(dungeon, "itemPfb", GamePrefab.Prefab("Item", typeof(ItemHero), typeof(ItemAITarget), typeof(AudioEmitter)).gameObject);
 		Scene.Set(dungeon, "npcPfb", GamePrefab.Character("NPC", 0, typeof(NPCMerchant), typeof(NPCCursorTarget)));
-		Scene.Set(dungeon, "offscreenMarkerPfb", GamePrefab.Prefab("OffscreenMarker", typeof(OffscreenMarker)).gameObject);
+		Scene.Set(dungeon, "offscreenMarkerPfb", GamePrefab.OffscreenMarker());
 		Scene.Singleton<Dungeon>(dungeonObject);
 
 		GameObject generatorObject = GamePrefab.Part(game, "DungeonGenerator");
@@ -153,6 +153,25 @@ public static class GamePrefab
 			GamePrefab.RoomContent(GamePrefab.Template(container, room, "Room", new TemplateTag(TemplateTagCategory.Room, room == "StartRoom" ? room : "Default")));
 		}
 		return container;
+	}
+
+	/// <summary>
+	/// The offscreen marker: its icon and the arrow that turns toward what it tracks, kept a little
+	/// inside the screen's edges, in front of the camera, on a collider that left clicks reach.
+	/// </summary>
+	private static GameObject OffscreenMarker()
+	{
+		Transform marker = Scene.Box(Scene.Child(Scene.Prefabs, "OffscreenMarker", Vector3.zero, typeof(OffscreenMarker)), 0, new Vector3(16f, 1f, 16f), false);
+		OffscreenMarker component = marker.GetComponent<OffscreenMarker>();
+		foreach (string margin in new[] { "topMargin", "bottomMargin", "leftMargin", "rightMargin" })
+		{
+			Scene.Set(component, margin, 16f);
+		}
+		Scene.Set(component, "camDist", 10f);
+		Transform arrow = Scene.Child(marker, "ArrowContainer", Vector3.zero);
+		Scene.Set(component, "arrowContainerTfm", arrow);
+		Scene.Set(component, "arrowRnd", Scene.Child(arrow, "Arrow", Vector3.zero, typeof(MeshRenderer)).GetComponent<MeshRenderer>());
+		return GamePrefab.Prefab(marker).gameObject;
 	}
 
 	private static Transform Template(Transform container, string name, string type, params TemplateTag[] tags)

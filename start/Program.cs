@@ -55,7 +55,11 @@ public static class Program
 	{
 		// The game's data folder: Path resolves "Public/..." against its parent, the build output.
 		Host.DataPath = System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
-		Host.RegisterScene(GuiScene.Name, GuiScene.Build);
+		Host.RegisterScene(GuiScene.Name, () =>
+		{
+			GuiScene.Build();
+			Program.CreateCameraDragSupport();
+		});
 		for (int index = 0; index < GamePrefab.LayerNames.Length; index++)
 		{
 			Host.SetLayerName(GamePrefab.FloorLayer + index, GamePrefab.LayerNames[index]);
@@ -76,22 +80,26 @@ public static class Program
 		application.GetComponent<GameManager>().GamePrefab = GamePrefab.Create();
 		// Clicks reach the dungeon's objects: slots, items and NPCs on the default layer, and the project's layers.
 		Scene.Set(application.GetComponent<InputManager>(), "mouseClickLayerMask", (LayerMask)(1 | (((1 << GamePrefab.LayerNames.Length) - 1) << GamePrefab.FloorLayer)));
+		// The mouse scrolls the camera within this many pixels of the screen's edges.
+		Scene.Set(application.GetComponent<InputManager>(), "edgeScrollingBordersWidth", 10f);
 		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameWidth", 1280);
 		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameHeight", 720);
 		Scene.Set(application.AddComponent<OutGameView>(), "mainMenuScreenName", "MainMenuScreen");
 		Scene.Set(application.AddComponent<GameView>(), "mainMenuScreenName", "MainGameScreen");
 		Scene.Set(application.AddComponent<GameLoadingView>(), "mainMenuScreenName", "GameLoadingScreen");
 
-		// The game camera, on a support that it moves, looking down on the dungeon.
+		// The game camera, on a support that it moves, looking down on the dungeon with -z at the top of
+		// the screen and -x at its right, the directions in which the code moves it.
 		GameObject support = new GameObject("CameraSupport");
 		support.transform.parent = application.transform;
 		GameObject camera = new GameObject("Camera");
 		camera.transform.parent = support.transform;
 		camera.transform.localPosition = new Vector3(0f, 100f, 0f);
-		camera.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+		camera.transform.localRotation = Quaternion.Euler(90f, 180f, 0f);
 		application.GetComponent<CameraManager>().DefaultCamera = camera.AddComponent<Camera>();
 		application.GetComponent<CameraManager>().DefaultCamera.orthographic = true;
-		camera.AddComponent<GameResolutionCamera>();
+		// The custom projection of a screen of another ratio follows the zoom.
+		Scene.Set(camera.AddComponent<GameResolutionCamera>(), "monitorOrthoSizeChanges", true);
 		GameCameraManager gameCamera = camera.AddComponent<GameCameraManager>();
 		foreach (string field in new[] { "controlsMoveSpeed", "focusMoveSpeed", "zoomSpeed" })
 		{
@@ -108,11 +116,20 @@ public static class Program
 		Scene.Set(gameCamera, "supportPositionUnit", new Vector3(0.01f, 0.01f, 0.01f));
 
 		new GameObject("MainMenuCamera").AddComponent<Camera>().gameObject.AddComponent<MainMenuCamera>();
-		// Under the dungeon, the ground that a drag of the camera starts from.
+		application.SetActive(true);
+		return application;
+	}
+
+	/// <summary>
+	/// Under the dungeon, the ground that a drag of the camera starts from, whose cursor target raises
+	/// the in-game click down event. It comes with the gui scene: its cursor target's Awake reads the
+	/// gui service, which is published before that scene loads.
+	/// </summary>
+	private static void CreateCameraDragSupport()
+	{
 		Transform drag = Scene.Box(new GameObject("CameraDragSupport").transform, GamePrefab.CamDragSupportLayer, new Vector3(1000f, 0.1f, 1000f), false);
 		drag.position = new Vector3(0f, -1f, 0f);
 		Scene.Set(drag.gameObject.AddComponent<CameraDragSupport>(), "minScreenPositionDelta", 5f);
-		application.SetActive(true);
-		return application;
+		drag.gameObject.AddComponent<CamDragSupportCursorTarget>();
 	}
 }
