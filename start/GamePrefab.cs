@@ -161,7 +161,7 @@ public static class GamePrefab
 	/// </summary>
 	private static GameObject OffscreenMarker()
 	{
-		Transform marker = Scene.Box(Scene.Child(Scene.Prefabs, "OffscreenMarker", Vector3.zero, typeof(OffscreenMarker)), 0, new Vector3(16f, 1f, 16f), false);
+		Transform marker = Scene.Box(Scene.Child(Scene.Prefabs, "OffscreenMarker", Vector3.zero, typeof(OffscreenMarker)), 0, new Vector3(2f, 1f, 2f), false);
 		OffscreenMarker component = marker.GetComponent<OffscreenMarker>();
 		foreach (string margin in new[] { "topMargin", "bottomMargin", "leftMargin", "rightMargin" })
 		{
