@@ -58,6 +58,7 @@ public static class Program
 		Host.RegisterScene(GuiScene.Name, () =>
 		{
 			GuiScene.Build();
+			Program.CreateMainMenuBackground();
 			Program.CreateCameraDragSupport();
 		});
 		for (int index = 0; index < GamePrefab.LayerNames.Length; index++)
@@ -118,6 +119,17 @@ public static class Program
 		new GameObject("MainMenuCamera").AddComponent<Camera>().gameObject.AddComponent<MainMenuCamera>();
 		application.SetActive(true);
 		return application;
+	}
+
+	/// <summary>
+	/// The main menu's background, behind its buttons: the mouse over the menu is covered by the gui,
+	/// so a click or a drag on it stays with the menu and reaches no ground of the dungeon's camera
+	/// (InputManager and CursorManager leave a covered mouse to the gui).
+	/// </summary>
+	private static void CreateMainMenuBackground()
+	{
+		Transform screen = Scene.Singletons[typeof(MainMenuScreen)].transform;
+		Scene.Element<AgeControl>("Background", screen, new Rect(0f, 0f, Screen.width, Screen.height)).GetComponent<AgeTransform>().Z = -1f;
 	}
 
 	/// <summary>
