@@ -82,7 +82,7 @@ public static class Program
 		// Clicks reach the dungeon's objects: slots, items and NPCs on the default layer, and the project's layers.
 		Scene.Set(application.GetComponent<InputManager>(), "mouseClickLayerMask", (LayerMask)(1 | (((1 << GamePrefab.LayerNames.Length) - 1) << GamePrefab.FloorLayer)));
 		// The mouse scrolls the camera within this many pixels of the screen's edges.
-		Scene.Set(application.GetComponent<InputManager>(), "edgeScrollingBordersWidth", 10f);
+		Scene.Set(application.GetComponent<InputManager>(), "edgeScrollingBordersWidth", 5f);
 		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameWidth", 1280);
 		Scene.Set(application.GetComponent<GameResolutionManager>(), "gameHeight", 720);
 		Scene.Set(application.AddComponent<OutGameView>(), "mainMenuScreenName", "MainMenuScreen");
