@@ -63,6 +63,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ARightClickOnTheGroundLeavesRoomPowerMode()
+		{
+			Dungeon dungeon = DungeonScene.Create(7);
+			IGameControlService control = Services.GetService<IGameControlService>();
+			control.SetRoomPowerToggleMode(true);
+
+			// The ground beside the rooms.
+			CursorTests.Aim(dungeon.StartRoom.CenterPosition + new Vector3(30f, 0f, 30f));
+			CursorTests.RightClick();
+
+			Assert.False(control.RoomPowerMode);
+		}
+
+		[Fact]
 		public void HoveringACursorTargetChangesTheCursorAndLeavingItRestoresIt()
 		{
 			Dungeon dungeon = DungeonScene.Create(7);

@@ -9,19 +9,20 @@ namespace Tests
 		[Fact]
 		public void TheKeyBindingsReadFromTheRegistryDriveInputManagerAndAnUnknownKeyNameIsReportedNotThrown()
 		{
-			DungeonScene.Create(1);
+			Dungeon dungeon = DungeonScene.Create(1);
 			((InputManager)Services.GetService<IInputService>()).EdgeScrollingEnabled = false;
 			Cyrotor.Unity.Framework.Application.Registry.SetValue("Options/Controls/GamePause", "NoSuchKey P");
-			Transform support = ((GameCameraManager)Services.GetService<IGameCameraService>()).transform.parent;
+			IGameCameraService camera = Services.GetService<IGameCameraService>();
 			Host.RunFrames(60);
-			Vector3 before = support.position;
+			Vector3 before = camera.WorldToScreenPoint(dungeon.StartRoom.CenterPosition);
 
 			// W is bound by default, P by the registry entry after the unknown name.
 			Host.SetKey(KeyCode.W, true);
 			Host.SetKey(KeyCode.P, true);
 			Host.RunFrames(3);
 
-			Assert.True(support.position.z < before.z);
+			// The view moves up: the rooms show lower on the screen.
+			Assert.True(camera.WorldToScreenPoint(dungeon.StartRoom.CenterPosition).y < before.y);
 			Assert.True(SingletonManager.Get<GamePausePanel>().IsVisible);
 		}
 	}
