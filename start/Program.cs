@@ -47,9 +47,10 @@ public static class Program
 
 	/// <summary>
 	/// Creates the boot scene: the application object inactive with its managers, its views, the game
-	/// camera on its support and the game prefab that the game manager instantiates, the main menu
-	/// camera and the camera drag support, with their serialised fields set as the scene sets them; then
-	/// activates it. The gui scene is registered for the gui manager to load.
+	/// camera on its support and the game prefab that the game manager instantiates, and the main menu
+	/// camera, with their serialised fields set as the scene sets them; then activates it. The gui scene
+	/// is registered for the gui manager to load, with the main menu's background and the camera drag
+	/// support.
 	/// </summary>
 	public static GameObject CreateBootScene()
 	{
