@@ -8,7 +8,7 @@ namespace Tests
 	public class CameraTests
 	{
 		[Fact]
-		public void TheGameCameraMovesByKeysAndByDragAndStaysWithinItsBoundsAndEachResolutionOptionSetsItsSizeAndCameraRect()
+		public void ADraggedGroundStaysUnderTheCursorAndTheCameraKeepsAPointInViewAndEachResolutionOptionSetsItsSizeAndCameraRect()
 		{
 			// A native screen larger than the game, of another ratio.
 			Screen.SetResolution(1600, 1000, false);

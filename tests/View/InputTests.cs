@@ -25,5 +25,22 @@ namespace Tests
 			Assert.True(camera.WorldToScreenPoint(dungeon.StartRoom.CenterPosition).y < before.y);
 			Assert.True(SingletonManager.Get<GamePausePanel>().IsVisible);
 		}
+
+		[Fact]
+		public void ADragOnTheMainMenuStaysWithTheMenuAndDragsNoCameraWithoutADungeon()
+		{
+			ViewScene.Boot();
+			Host.MousePosition = new Vector3(640f, 360f, 0f);
+			Host.RunFrames(2);
+
+			Host.SetMouseButton(0, true);
+			Host.RunFrame();
+			Host.MousePosition += new Vector3(50f, 0f, 0f);
+			Host.RunFrames(2);
+
+			Assert.False(SingletonManager.Get<CameraDragSupport>().IsDragging);
+			Host.SetMouseButton(0, false);
+			Host.RunFrame();
+		}
 	}
 }
