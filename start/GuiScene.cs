@@ -14,6 +14,27 @@ public static class GuiScene
 	public const string Name = "Gui";
 
 	/// <summary>
+	/// Buttons in a row: the rows leave a column on the right of the screen to the lists.
+	/// </summary>
+	private const int Columns = 28;
+
+	/// <summary>
+	/// Where the lists stand, one under another in the right column: each copy of a list's item in a
+	/// row of its own.
+	/// </summary>
+	private const float ListX = 40f * GuiScene.Columns;
+
+	private const float ListWidth = 160f;
+
+	/// <summary>
+	/// The controls that a handler's name does not lead to: "Panel.Handler" and the panel's field.
+	/// </summary>
+	private static readonly System.Collections.Generic.Dictionary<string, string> Controls = new System.Collections.Generic.Dictionary<string, string>
+	{
+		{ "HeroPanel.OnHeroesButtonClick", "togglePanel" },
+	};
+
+	/// <summary>
 	/// Next free place of a handler's button: the buttons stand in rows along the top of the screen.
 	/// </summary>
 	private static int buttonSlot;
@@ -29,15 +50,16 @@ public static class GuiScene
 		Cyrotor.Unity.Gui.GuiPanel[] panels = types.Select(type => GuiScene.Panel(root.transform, type)).ToArray();
 
 		// The references that the editor set by hand: prefabs, and panels referred to by a base type.
-		Scene.Set(Scene.Singletons[typeof(HeroListPanel)], "heroPanelPrefab", GuiScene.Prefab("HeroPanel", null, typeof(AgeControlToggle), typeof(HeroPanel)).transform);
+		Scene.Set(Scene.Singletons[typeof(HeroListPanel)], "heroPanelPrefab", GuiScene.Item("HeroPanel", null, typeof(AgeControlToggle), typeof(HeroPanel)).transform);
 		Scene.Set(Scene.Singletons[typeof(EndLevelScreen)], "endLevelPanel", Scene.Singletons[typeof(EndLevelPanel)]);
 		Scene.Set(Scene.Singletons[typeof(MainGameScreen)], "fidsLootFeedbackPfb", GuiScene.Prefab("FIDSLootFeedback", null, typeof(GamePositionSync), typeof(FIDSLootFeedbackPanel)));
 		Scene.Set(Scene.Singletons[typeof(OptionsPanel)], "displayedVolumeMultiplier", 100f);
 		Scene.Set(Scene.Singletons[typeof(DustBarPanel)], "roomEnergyPfb", GuiScene.Prefab("RoomEnergy", null, typeof(RoomEnergyPanel)).transform);
 		Scene.Singletons[typeof(DustBarPanel)].gameObject.AddComponent<AgeControlToggle>();
-		Scene.Set(Scene.Singletons[typeof(HeroStatsPanel)], "equipmentSlotPrefab", GuiScene.Prefab("EquipmentSlot", null, typeof(EquipmentSlotPanel)).transform);
-		Transform item = GuiScene.Prefab("InventoryItem", null, typeof(InventoryItemPanel)).transform;
+		Scene.Set(Scene.Singletons[typeof(HeroStatsPanel)], "equipmentSlotPrefab", GuiScene.Item("EquipmentSlot", null, typeof(EquipmentSlotPanel)).transform);
+		Transform item = GuiScene.Item("InventoryItem", null, typeof(InventoryItemPanel)).transform;
 		Transform list = GuiScene.Prefab("InventoryList", prefab => prefab.GetComponent<InventoryListPanel>().InventoryItemPrefab = item, typeof(InventoryListPanel)).transform;
+		GuiScene.List(list.GetComponent<InventoryListPanel>().InventoryTable, 0f, 0f);
 		((InventoryPanel)Scene.Singletons[typeof(InventoryPanel)]).InventoryListPrefab = list;
 		((InventoryPanel)Scene.Singletons[typeof(MerchantPanel)]).InventoryListPrefab = list;
 		ConstructionPanel construction = (ConstructionPanel)Scene.Singletons[typeof(ConstructionPanel)];
@@ -73,8 +95,17 @@ public static class GuiScene
 		GuiScene.Field<AgeTransform>(Scene.Singletons[typeof(EventPanel)], "notificationArea").gameObject.AddComponent<AgeModifierAlpha>();
 		foreach (Cyrotor.Unity.Gui.GuiPanel panel in root.GetComponentsInChildren<Cyrotor.Unity.Gui.GuiPanel>(true))
 		{
-			GuiScene.AddButtons(panel);
+			GuiScene.AddButtons(panel, ref GuiScene.buttonSlot);
 		}
+		// The lists in the right column: the heroes' entries (the hero list is their table); the
+		// selected hero's equipment slots, in the stats panel that the hero list moves down to the
+		// selected entry, below the entries; the inventory's or the merchant's rows.
+		GuiScene.List(Scene.Singletons[typeof(HeroListPanel)].GetComponent<AgeTransform>(), GuiScene.ListX, 80f);
+		AgeTransform equipment = GuiScene.Field<AgeTransform>(Scene.Singletons[typeof(HeroStatsPanel)], "equipmentTable");
+		equipment.transform.parent = Scene.Singletons[typeof(HeroStatsPanel)].transform;
+		GuiScene.List(equipment, GuiScene.ListX, 140f);
+		((InventoryPanel)Scene.Singletons[typeof(InventoryPanel)]).InventoryListContainer.Position = new Rect(GuiScene.ListX, 360f, GuiScene.ListWidth, 0f);
+		((InventoryPanel)Scene.Singletons[typeof(MerchantPanel)]).InventoryListContainer.Position = new Rect(GuiScene.ListX, 360f, GuiScene.ListWidth, 0f);
 		MoviePanel movie = (MoviePanel)Scene.Singletons[typeof(MoviePanel)];
 		GuiScene.Field<AgePrimitiveMovie_AVProWindowsMedia>(movie, "movieCpnt").PlaybackCompleteTarget = movie.gameObject;
 		GuiScene.Field<AgeControlButton>(Scene.Singletons[typeof(MainMenuPanel)], "continueButton").gameObject.AddComponent<AgeTooltip>();
@@ -84,13 +115,6 @@ public static class GuiScene
 		foreach (AgePrimitiveLabel label in root.GetComponentsInChildren<AgePrimitiveLabel>(true).Concat(Scene.Prefabs.GetComponentsInChildren<AgePrimitiveLabel>(true)))
 		{
 			label.Font = font;
-		}
-		foreach (AgeControlSlider slider in root.GetComponentsInChildren<AgeControlSlider>(true))
-		{
-			// A slider's knob moves along its track.
-			Transform track = Scene.Element<AgeTransform>(slider.name + "Track", slider.transform.parent, new Rect(0f, 0f, 100f, 0f)).transform;
-			slider.transform.parent = track;
-			slider.MaxValue = 100f;
 		}
 		root.SetActive(true);
 	}
@@ -145,6 +169,21 @@ public static class GuiScene
 	/// </summary>
 	private static GameObject Prefab(string name, Action<GameObject> preset, params Type[] types)
 	{
+		return GuiScene.Prefab(name, preset, ref GuiScene.buttonSlot, types);
+	}
+
+	/// <summary>
+	/// A list's item prefab: its controls side by side from its left, so that each copy's controls
+	/// lie in the copy's own row.
+	/// </summary>
+	private static GameObject Item(string name, Action<GameObject> preset, params Type[] types)
+	{
+		int slot = 0;
+		return GuiScene.Prefab(name, preset, ref slot, types);
+	}
+
+	private static GameObject Prefab(string name, Action<GameObject> preset, ref int slot, params Type[] types)
+	{
 		Transform prefab = Scene.Element<AgeTransform>(name, Scene.Prefabs, new Rect(0f, 0f, 0f, 0f)).transform;
 		foreach (Type type in types)
 		{
@@ -157,17 +196,31 @@ public static class GuiScene
 		foreach (Cyrotor.Unity.Gui.GuiPanel panel in prefab.GetComponents<Cyrotor.Unity.Gui.GuiPanel>())
 		{
 			Scene.Wire(panel, 2);
-			GuiScene.AddButtons(panel);
+			GuiScene.AddButtons(panel, ref slot);
 		}
 		return prefab.gameObject;
 	}
 
 	/// <summary>
+	/// A table that lays its copies out one under another, each in a row of a button's height.
+	/// </summary>
+	private static void List(AgeTransform table, float x, float y)
+	{
+		table.Position = new Rect(x, y, GuiScene.ListWidth, 0f);
+		table.TableArrangement = true;
+		table.ChildWidth = GuiScene.ListWidth;
+		table.ChildHeight = 16f;
+		table.VerticalSpacing = 4f;
+	}
+
+	/// <summary>
 	/// Gives each click handler of the panel (On...Click, On...Clicked, OnClick...) its control in the panel: the
 	/// button or toggle of the panel's field named after the handler, else a new button; a double
-	/// click handler goes to the button of its single click.
+	/// click handler goes to the button of its single click. A link's handler (Open...URL) gets a new
+	/// button; a slider's drag handler (On...SliderDrag) goes to the slider of its field, whose knob
+	/// moves along a track. The controls take the next places from slot on.
 	/// </summary>
-	private static void AddButtons(Cyrotor.Unity.Gui.GuiPanel panel)
+	private static void AddButtons(Cyrotor.Unity.Gui.GuiPanel panel, ref int slot)
 	{
 		System.Collections.Generic.HashSet<string> handled = new System.Collections.Generic.HashSet<string>();
 		AgeControl ownControl = panel.GetComponent<AgeControl>();
@@ -176,16 +229,36 @@ public static class GuiScene
 			foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				ParameterInfo[] parameters = method.GetParameters();
-				if (!handled.Add(method.Name) || !method.Name.StartsWith("On") || !method.Name.Contains("Click") || method.Name.StartsWith("OnInGame") || method.Name == "OnNotificationClick"
+				bool link = method.Name.StartsWith("Open") && method.Name.EndsWith("URL");
+				bool drag = method.Name.StartsWith("On") && method.Name.EndsWith("SliderDrag");
+				if (!handled.Add(method.Name) || !(link || drag || (method.Name.StartsWith("On") && method.Name.Contains("Click"))) || method.Name.StartsWith("OnInGame") || method.Name == "OnNotificationClick"
 					|| parameters.Length > 1 || (parameters.Length == 1 && parameters[0].ParameterType != typeof(GameObject)))
 				{
 					continue;
 				}
+				if (drag)
+				{
+					// A track of three places, in one row.
+					if (slot % GuiScene.Columns > GuiScene.Columns - 3)
+					{
+						slot += GuiScene.Columns - slot % GuiScene.Columns;
+					}
+					AgeControlSlider slider = GuiScene.Slider(panel, method.Name.Substring(2, method.Name.Length - "SliderDrag".Length - 2));
+					slider.OnDragObject = panel.gameObject;
+					slider.OnDragMethod = method.Name;
+					slider.transform.parent = Scene.Element<AgeTransform>(slider.name + "Track", panel.transform, GuiScene.Place(slot, 100f)).transform;
+					slider.GetComponent<AgeTransform>().Position = new Rect(0f, 0f, 10f, 16f);
+					slider.MaxValue = 100f;
+					slot += 3;
+					continue;
+				}
 				bool doubleClick = method.Name.EndsWith("DoubleClick");
-				string stem = method.Name.Substring(2, method.Name.LastIndexOf("Click") - 2).Replace("Double", string.Empty);
-				FieldInfo field = stem.Length == 0 ? null : GuiScene.FieldNamed(panel, stem) ?? GuiScene.FieldNamed(panel, stem.Replace("Button", string.Empty) + "Toggle");
+				string stem = link ? string.Empty : method.Name.Substring(2, method.Name.LastIndexOf("Click") - 2).Replace("Double", string.Empty);
+				string name;
+				FieldInfo field = GuiScene.Controls.TryGetValue(type.Name + "." + method.Name, out name) ? GuiScene.FieldNamed(panel, name)
+					: stem.Length == 0 ? null : GuiScene.FieldNamed(panel, stem) ?? GuiScene.FieldNamed(panel, stem.Replace("Button", string.Empty) + "Toggle");
 				AgeControl control = field != null ? field.GetValue(panel) as AgeControl : null;
-				if (control == null && ownControl != null)
+				if (control == null && ownControl != null && !link)
 				{
 					// A panel that is a control itself answers its first handler.
 					control = ownControl;
@@ -200,6 +273,7 @@ public static class GuiScene
 				}
 				else if (button != null && doubleClick)
 				{
+					button.OnDoubleClickObject = panel.gameObject;
 					button.OnDoubleClickMethod = method.Name;
 					continue;
 				}
@@ -214,10 +288,26 @@ public static class GuiScene
 				{
 					control.transform.parent = panel.transform;
 				}
-				control.GetComponent<AgeTransform>().Position = new Rect(40f * (GuiScene.buttonSlot % 32), 20f * (GuiScene.buttonSlot / 32), 36f, 16f);
-				GuiScene.buttonSlot++;
+				control.GetComponent<AgeTransform>().Position = GuiScene.Place(slot, 36f);
+				slot++;
 			}
 		}
+	}
+
+	/// <summary>
+	/// The place of that number in the rows of buttons, of the width.
+	/// </summary>
+	private static Rect Place(int slot, float width)
+	{
+		return new Rect(40f * (slot % GuiScene.Columns), 20f * (slot / GuiScene.Columns), width, 16f);
+	}
+
+	/// <summary>
+	/// The slider of the panel's field that the stem starts with the name of ("MasterVolume": masterVolSlider).
+	/// </summary>
+	private static AgeControlSlider Slider(Cyrotor.Unity.Gui.GuiPanel panel, string stem)
+	{
+		return (AgeControlSlider)Scene.Fields(panel).First(field => field.FieldType == typeof(AgeControlSlider) && stem.StartsWith(field.Name.Replace("Slider", string.Empty), StringComparison.OrdinalIgnoreCase)).GetValue(panel);
 	}
 
 	private static FieldInfo FieldNamed(Cyrotor.Unity.Gui.GuiPanel panel, string name)

@@ -73,6 +73,8 @@ public static class Program
 		application.GetComponent<RuntimeManager>().Configuration = new string[] { "Dungeons" };
 		application.GetComponent<GuiManager>().GuiScene = GuiScene.Name;
 		application.GetComponent<GuiTooltipManager>().GuiTooltipPanelPrefab = GuiScene.TooltipPanelPrefab();
+		// The tooltips also show over the paused game (the game menu): their delay runs in real time.
+		application.GetComponent<GuiTooltipManager>().TimeScaleDependant = false;
 		application.GetComponent<GameManager>().GamePrefab = GamePrefab.Create();
 		// Clicks reach the dungeon's objects: slots, items and NPCs on the default layer, and the project's layers.
 		Scene.Set(application.GetComponent<InputManager>(), "mouseClickLayerMask", (LayerMask)(1 | (((1 << GamePrefab.LayerNames.Length) - 1) << GamePrefab.FloorLayer)));

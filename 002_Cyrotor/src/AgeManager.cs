@@ -164,21 +164,24 @@ public class AgeManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Visits the visible, enabled subtree; a later or deeper element wins over an earlier one at
-	/// the same depth (Z summed down the hierarchy), a higher depth wins over both.
+	/// Visits the visible subtree; a later or deeper element wins over an earlier one at the same
+	/// depth (Z summed down the hierarchy), a higher depth wins over both. A disabled element, and
+	/// all below it, takes no input, but shows its tooltip.
 	/// </summary>
-	private void HitTest(AgeTransform ageTransform, Vector2 origin, float depth, ref AgeControl control, ref float controlDepth, ref AgeTransform overrolled, ref float overrolledDepth)
+	private void HitTest(AgeTransform ageTransform, Vector2 origin, float depth, bool enabled, ref AgeControl control, ref float controlDepth, ref AgeTransform overrolled, ref float overrolledDepth)
 	{
-		if (!ageTransform.Visible || !ageTransform.Enable)
+		if (!ageTransform.Visible)
 		{
 			return;
 		}
+
+		enabled = enabled && ageTransform.Enable;
 
 		Vector2 local = this.Cursor - origin;
 		Rect position = ageTransform.Position;
 		float elementDepth = depth + ageTransform.Z;
 		AgeControl candidate = ageTransform.AgeControl;
-		bool controlHit = candidate != null && candidate.enabled && candidate.Contains(local);
+		bool controlHit = enabled && candidate != null && candidate.enabled && candidate.Contains(local);
 		if (controlHit && elementDepth >= controlDepth)
 		{
 			control = candidate;
@@ -194,7 +197,7 @@ public class AgeManager : MonoBehaviour
 		List<AgeTransform> children = new List<AgeTransform>(ageTransform.GetChildren());
 		for (int i = 0; i < children.Count; i++)
 		{
-			this.HitTest(children[i], origin + position.position, elementDepth, ref control, ref controlDepth, ref overrolled, ref overrolledDepth);
+			this.HitTest(children[i], origin + position.position, elementDepth, enabled, ref control, ref controlDepth, ref overrolled, ref overrolledDepth);
 		}
 	}
 
@@ -229,7 +232,7 @@ public class AgeManager : MonoBehaviour
 		List<AgeTransform> roots = this.FindRoots();
 		for (int i = 0; i < roots.Count; i++)
 		{
-			this.HitTest(roots[i], Vector2.zero, 0f, ref control, ref controlDepth, ref overrolled, ref overrolledDepth);
+			this.HitTest(roots[i], Vector2.zero, 0f, true, ref control, ref controlDepth, ref overrolled, ref overrolledDepth);
 		}
 
 		this.OverrolledTransform = overrolled;

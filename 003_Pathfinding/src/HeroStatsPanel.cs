@@ -380,9 +380,9 @@ public class HeroStatsPanel : SingletonGuiPanel {
 
     private void OnDismissConfirmResult(RequesterPanel.Result result) {
         if (result == RequesterPanel.Result.Yes) {
-            // Closes only on Yes; the hero stays bound after dismissal until Unbind runs.
-            hero.Dismiss();
+            // Closes only on Yes, before the dismissal, which unbinds the last hero.
             ClosePanel();
+            hero.Dismiss();
         }
     }
 

@@ -51,12 +51,12 @@ public class MainMenuPanel : SingletonGuiPanel
 	private void OpenForumURL()
 	{
 		// Process.Start with a URL opens it in the system's default handler.
-		Process.Start("http://forums.studio.example/forumdisplay.php?29-Dungeon-of-the-Endless");
+		Process.Start(new ProcessStartInfo("http://forums.studio.example/forumdisplay.php?29-Dungeon-of-the-Endless") { UseShellExecute = true });
 	}
 
 	private void OpenWebsiteURL()
 	{
-		Process.Start("http://www.studio.example/");
+		Process.Start(new ProcessStartInfo("http://www.studio.example/") { UseShellExecute = true });
 	}
 
 	// Called by other OnClick functions to trigger global behaviors

@@ -50,19 +50,13 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ATooltipDescribedInTheDatabaseAppearsOverAControlThatHasOneAndGoesWhenTheMouseLeaves()
+		public void ATooltipAppearsOverAControlThatHasOneEvenDisabledWhichTakesNoClickAndGoesWhenTheMouseLeaves()
 		{
-			// The main menu's continue button, enabled by a save.
+			// The main menu's continue button, disabled with no save.
 			ViewScene.Boot();
-			PlayerPrefs.SetString("SaveValidationKey", "Tooltip");
-			string save = (string)typeof(Dungeon).GetMethod("GetGameSaveFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
-			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(save));
-			System.IO.File.WriteAllText(save, string.Empty);
-			SingletonManager.Get<MainMenuPanel>().Hide(true);
-			SingletonManager.Get<MainMenuPanel>().Show();
 			GuiTooltipManager tooltips = (GuiTooltipManager)Services.GetService<IGuiTooltipService>();
 			AgeControlButton button = GuiScene.Field<AgeControlButton>(SingletonManager.Get<MainMenuPanel>(), "continueButton");
-			Assert.Equal("%ContinueOKTooltip", button.GetComponent<AgeTooltip>().Content);
+			Assert.False(button.AgeTransform.Enable);
 			GuiTooltipPanel panel;
 			Assert.True(tooltips.TryGetGuiTooltipByClass(tooltips.DefaultClass, out panel));
 			Assert.False(panel.IsVisible);
@@ -73,10 +67,33 @@ namespace Tests
 			Host.RunFrames(15);
 			Assert.True(panel.IsVisible);
 			Assert.Equal(position.x + 15f, panel.GetComponent<AgeTransform>().X);
+			MenuScene.Click(SingletonManager.Get<MainMenuPanel>(), "OnContinueButtonClick");
+			Assert.True(SingletonManager.Get<MainMenuPanel>().IsVisible);
+			Assert.False(Dungeon.LoadSavedGame);
 
 			Host.MousePosition = new Vector3(640f, 360f, 0f);
 			Host.RunFrames(5);
 			Assert.False(panel.IsVisible);
+		}
+
+		[Fact]
+		public void ATooltipAppearsOverTheGameMenuThatPausesTheGame()
+		{
+			DungeonScene.Create(1);
+			SingletonManager.Get<TutorialPanel>().Hide(true);
+			GameMenuPanel menu = SingletonManager.Get<GameMenuPanel>();
+			menu.Show();
+			Host.RunFrames(3);
+			Assert.Equal(0f, Time.timeScale);
+			GuiTooltipManager tooltips = (GuiTooltipManager)Services.GetService<IGuiTooltipService>();
+			GuiTooltipPanel panel;
+			Assert.True(tooltips.TryGetGuiTooltipByClass(tooltips.DefaultClass, out panel));
+
+			Rect position;
+			GuiScene.Field<AgeControlButton>(menu, "saveQuitButton").AgeTransform.ComputeGlobalPosition(out position);
+			Host.MousePosition = new Vector3(position.x + 5f, Screen.height - position.y - 5f, 0f);
+			Host.RunFrames(15);
+			Assert.True(panel.IsVisible);
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Cyrotor.Unity.Framework;
 using Cyrotor.Unity.View;
@@ -96,6 +97,56 @@ namespace Tests
 			press(KeyCode.F6);
 			press(KeyCode.F6);
 			Assert.Equal(0.5f, Time.timeScale);
+		}
+
+		[Fact]
+		public void EachHerosEntrySelectsHimAndItsHeroesButtonOpensHisStatsFromWhichTheLastHeroIsDismissed()
+		{
+			DungeonScene.Create(1);
+			SingletonManager.Get<TutorialPanel>().Hide(true);
+			HeroStatsPanel stats = SingletonManager.Get<HeroStatsPanel>();
+			HeroPanel[] entries = UnityEngine.Object.FindObjectsOfType<HeroPanel>().Where(entry => entry.Hero != null).ToArray();
+			Assert.Equal(2, entries.Length);
+			foreach (HeroPanel entry in entries.Reverse())
+			{
+				MenuScene.Click(entry, "OnClick");
+				Assert.Same(entry.Hero, Hero.SelectedHero);
+			}
+
+			// The first hero goes; the last, dismissed from the stats that his entry opens, leaves the dungeon.
+			entries[1].Hero.Dismiss();
+			Host.RunFrames(3);
+			Hero last = entries[0].Hero;
+			MenuScene.Click(entries[0], "OnHeroesButtonClick");
+			Assert.True(stats.IsVisible);
+			MenuScene.Click(stats, "OnDismissButtonClick");
+			MenuScene.Click(SingletonManager.Get<RequesterPanel>(), "OnYesButtonClicked");
+			Assert.False(stats.IsVisible);
+			Assert.Empty(Hero.ActiveRecruitedHeroes);
+			DungeonScene.RunUntil(() => last == null);
+		}
+
+		[Fact]
+		public void AnInventoryItemIsEquippedByADoubleClickOrBySelectingItAndClickingTheSlotAndTakenOffByTheUnequipButton()
+		{
+			DungeonScene.Create(1);
+			SingletonManager.Get<TutorialPanel>().Hide(true);
+			MenuScene.Click(GuiScene.Field<HeroGroupPanel>(SingletonManager.Get<MainGameScreen>(), "heroGroupPanel"), "OnHeroesButtonClick");
+			InventoryItemPanel row = SingletonManager.Get<MainGameScreen>().GeneralInventoryPanel.transform.parent.GetComponentsInChildren<InventoryItemPanel>().Single(item => item.CurrentItem != null);
+			InventoryItem sword = row.CurrentItem;
+			EquipmentSlotPanel weapon = SingletonManager.Get<HeroStatsPanel>().GetComponentsInChildren<EquipmentSlotPanel>().Single(slot => slot.CurrentEquipmentSlot.CanEquipItem(sword));
+
+			MenuScene.Click(row, "OnItemButtonClick");
+			MenuScene.Click(row, "OnItemButtonClick");
+			Assert.Same(sword, weapon.CurrentEquipmentSlot.EquippedItem);
+			MenuScene.Click(weapon, "OnUnequipButtonClick");
+			Assert.Null(weapon.CurrentEquipmentSlot.EquippedItem);
+			Assert.Same(SingletonManager.Get<Dungeon>().GeneralInventory, sword.CurrentInventory);
+
+			MenuScene.Click(row, "OnItemButtonClick");
+			Assert.Same(row, InventoryListPanel.SelectedItem);
+			MenuScene.Click(weapon, "OnSlotButtonClick");
+			Assert.Same(sword, weapon.CurrentEquipmentSlot.EquippedItem);
 		}
 	}
 }

@@ -92,16 +92,23 @@ namespace Tests
 			Assert.Equal(GameResolutionType.FullStreched, resolution.CurrentResolution.Type);
 		}
 
+		/// <summary>
+		/// Drags the master volume's knob with the mouse along its track to the value.
+		/// </summary>
 		private static void DragMasterVolume(OptionsPanel options, float value)
 		{
 			AgeControlSlider slider = GuiScene.Field<AgeControlSlider>(options, "masterVolSlider");
-			slider.OnDragObject = options.gameObject;
-			slider.OnDragMethod = "OnMasterVolumeSliderDrag";
-			slider.CurrentValue = value;
-			slider.MouseEnter(Vector2.zero);
-			slider.MouseDown(Vector2.zero);
-			slider.MouseDrag(Vector2.zero);
-			slider.MouseUp(Vector2.zero);
+			AgeTransform knob = slider.GetComponent<AgeTransform>();
+			Rect position;
+			knob.ComputeGlobalPosition(out position);
+			Host.MousePosition = new Vector3(position.x + position.width / 2f, Screen.height - position.y - position.height / 2f, 0f);
+			Host.RunFrame();
+			Host.SetMouseButton(0, true);
+			Host.RunFrame();
+			Host.MousePosition += new Vector3((value - slider.CurrentValue) / (slider.MaxValue - slider.MinValue) * knob.GetParent().Width, 0f, 0f);
+			Host.RunFrame();
+			Host.SetMouseButton(0, false);
+			Host.RunFrame();
 		}
 
 		[Fact]
