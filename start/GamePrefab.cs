@@ -25,6 +25,7 @@ public static class GamePrefab
 	public const float RoomSize = 10f;
 
 	private static readonly string[] AnimNames = { "Idle", "Run", "Action", "Hurt", "Death" };
+	private static readonly string[] NPCAnimNames = { "Interact", "InteractStart", "InteractEnd1", "InteractEnd2" };
 	private static readonly string[] ModuleAnimNames = { "Base", "BaseAppear", "BaseBroken", "Module", "ModuleAppear", "ModuleBroken", "Building", "ModuleOpen", "ModuleClose" };
 
 	/// <summary>
@@ -42,6 +43,7 @@ public static class GamePrefab
 		{
 			GamePrefab.RegisterAnims("SpriteAnimations/" + path, GamePrefab.AnimNames);
 		}
+		GamePrefab.RegisterAnims("SpriteAnimations/NPC/Merchant", GamePrefab.NPCAnimNames);
 		GamePrefab.RegisterAnims("SpriteAnimations/MajorModule/Default", GamePrefab.ModuleAnimNames);
 		GamePrefab.RegisterAnims("SpriteAnimations/MinorModule/Default", GamePrefab.ModuleAnimNames);
 
@@ -69,10 +71,11 @@ public static class GamePrefab
 		Scene.Set(dungeon, "powerPulsePeriod", 1000f);
 		Scene.Set(dungeon, "heroPfb", GamePrefab.Character("Hero", GamePrefab.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget), typeof(HeroCursorTarget)));
 		GameObject mob = GamePrefab.Character("Mob", 0, typeof(Mob), typeof(MobAI), typeof(MovableAITarget));
-		Scene.Set(mob.GetComponent<Mob>(), "dustLootPfb", GamePrefab.Prefab("DustLoot", typeof(AudioEmitter), typeof(MobDustLoot)).gameObject);
+		Scene.Set(mob.GetComponent<Mob>(), "dustLootPfb", GamePrefab.DustLoot());
 		Scene.Set(dungeon, "mobPfb", mob);
-		Scene.Set(dungeon, "itemPfb", GamePrefab.Prefab("Item", typeof(ItemHero), typeof(ItemAITarget), typeof(AudioEmitter)).gameObject);
-		Scene.Set(dungeon, "npcPfb", GamePrefab.Character("NPC", 0, typeof(NPCMerchant), typeof(NPCCursorTarget)));
+		Scene.Set(dungeon, "itemPfb", GamePrefab.Loot("Item", typeof(ItemHero)));
+		Scene.Set(dungeon, "itemsPfb", new[] { new ItemConfig.ItemConfigPrefab { Type = ItemType.FIDS, Prefab = GamePrefab.Loot("FIDSItem", typeof(Item)) } });
+		Scene.Set(dungeon, "npcPfb", GamePrefab.Merchant());
 		Scene.Set(dungeon, "offscreenMarkerPfb", GamePrefab.Prefab("OffscreenMarker", typeof(OffscreenMarker)).gameObject);
 		Scene.Singleton<Dungeon>(dungeonObject);
 
@@ -88,6 +91,42 @@ public static class GamePrefab
 		Scene.Set(generator, "lightBlockerPfb", GamePrefab.Prefab("LightBlocker").gameObject);
 		Scene.Singleton<DungeonGenerator2>(generatorObject);
 		return game;
+	}
+
+	/// <summary>
+	/// Dust that a dead mob drops: it flies to a hero of its room, who takes it from close by.
+	/// </summary>
+	private static GameObject DustLoot()
+	{
+		MobDustLoot loot = GamePrefab.Prefab("DustLoot", typeof(AudioEmitter), typeof(MobDustLoot)).GetComponent<MobDustLoot>();
+		Scene.Set(loot, "moveSpeed", 4f);
+		Scene.Set(loot, "captureDist", 0.5f);
+		Scene.Set(loot, "destroyDelay", 0.5f);
+		return loot.gameObject;
+	}
+
+	/// <summary>
+	/// Loot lying in a room (a chest of hero gear, or resources): a hero loots it from close by.
+	/// </summary>
+	private static GameObject Loot(string name, Type item)
+	{
+		Transform loot = GamePrefab.Prefab(name, item, typeof(ItemAITarget), typeof(AudioEmitter));
+		Scene.Set(loot.GetComponent<Item>(), "gatheringDist", 1.5f);
+		ItemAITarget target = loot.GetComponent<ItemAITarget>();
+		Scene.Set(target, "type", AITargetType.Item);
+		Scene.Set(target, "interaction", AIInteraction.Loot);
+		return loot.gameObject;
+	}
+
+	/// <summary>
+	/// The merchant: a character with its NPC target, whose intro dialog stays a few seconds.
+	/// </summary>
+	private static GameObject Merchant()
+	{
+		GameObject merchant = GamePrefab.Character("NPC", 0, typeof(NPCMerchant), typeof(MovableAITarget), typeof(NPCCursorTarget));
+		Scene.Set(merchant.GetComponent<MovableAITarget>(), "type", AITargetType.NPC);
+		Scene.Set(merchant.GetComponent<NPCMerchant>(), "introDialogDuration", 3f);
+		return merchant;
 	}
 
 	/// <summary>

@@ -230,6 +230,7 @@ public class Hero : SimMonoBehaviour
 	{
 		this.IsDismissing = true;
 		Dungeon.AddToHeroConfigPool(this.Config.Name);
+		this.aiCpnt.IsActive = false;
 		this.HealthCpnt.Suicide();
 	}
 

@@ -83,19 +83,61 @@ namespace Tests
 			return chest;
 		}
 
+		/// <summary>
+		/// Whether the notification panel holds (shown or queued) a message with the text.
+		/// </summary>
+		private static bool Notified(string text)
+		{
+			NotificationPanel panel = SingletonManager.Get<NotificationPanel>();
+			var queue = (System.Collections.Generic.Queue<NotificationData>)typeof(NotificationPanel).GetField("notificationsQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+			var current = (NotificationData)typeof(NotificationPanel).GetField("currentNotification", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+			return queue.Concat(new[] { current }).Any(n => n != null && n.MessageType == NotificationType.Message && n.Message.Contains(text));
+		}
+
 		[Fact]
 		public void ItemGathering()
 		{
 			Dungeon dungeon = DungeonScene.Create(8);
-			Hero hero = Hero.ActiveRecruitedHeroes[0];
 			int count = dungeon.GeneralInventory.AvailableItems.Count;
-			ItemHero chest = ItemsTests.SpawnChest(dungeon, dungeon.StartRoom, hero.transform.position, "Mail");
+			ItemHero chest = ItemsTests.SpawnChest(dungeon, dungeon.StartRoom, dungeon.StartRoom.CenterPosition + new Vector3(3f, 0f, -3f), "Mail");
 
-			hero.LootItem(chest);
+			// A hero of the room walks to the chest and gathers it.
 			DungeonScene.RunUntil(() => dungeon.GeneralInventory.AvailableItems.Count > count);
 			Assert.Equal("Mail", (string)dungeon.GeneralInventory.AvailableItems.Last().ItemConfig.Name);
+			Assert.True(ItemsTests.Notified(AgeLocalizer.Instance.LocalizeString("%Item_Mail")));
 			Host.RunFrames(2);
 			Assert.True(chest == null);
+		}
+
+		[Fact]
+		public void ADismissedHerosGearIsGatheredByAnotherHero()
+		{
+			Dungeon dungeon = DungeonScene.Create(8);
+			Hero carrier = Hero.ActiveRecruitedHeroes[0];
+			InventoryItem sword = dungeon.GeneralInventory.AvailableItems.First();
+			carrier.EquipmentSlots.First(slot => slot.CanEquipItem(sword)).EquipItem(sword, dungeon.GeneralInventory);
+			Assert.Empty(dungeon.GeneralInventory.AvailableItems);
+
+			carrier.Dismiss();
+			DungeonScene.RunUntil(() => dungeon.GeneralInventory.AvailableItems.Count == 1);
+			Assert.Equal(sword.ItemConfig.Name, dungeon.GeneralInventory.AvailableItems[0].ItemConfig.Name);
+		}
+
+		[Fact]
+		public void DustLootOfAKilledMobFliesToAHeroOfItsRoomAndAddsItsDust()
+		{
+			Dungeon dungeon = DungeonScene.Create(7);
+			typeof(Dungeon).GetMethod("SpawnMobs", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dungeon, new object[] { dungeon.StartRoom, 1, true, null, null });
+			Mob mob = Mob.ActiveMobs.Last();
+			mob.SetSimPropertyBaseValue(SimulationProperties.DustLootProbability, 1f);
+			mob.transform.position = dungeon.StartRoom.CenterPosition + new Vector3(3f, 0f, -3f);
+			DungeonScene.RunUntil(() => mob.MoverCpnt.CurrentRoom != null);
+			mob.HealthCpnt.Hit(new AttackInfo(100f, Hero.ActiveRecruitedHeroes[0].transform.position));
+
+			MobDustLoot loot = UnityEngine.Object.FindObjectsOfType<MobDustLoot>().Single();
+			float dust = dungeon.DustStock, amount = loot.DustAmount;
+			DungeonScene.RunUntil(() => loot == null);
+			Assert.Equal(dust + amount, dungeon.DustStock);
 		}
 	}
 }
