@@ -26,6 +26,7 @@ public static class GamePrefab
 
 	private static readonly string[] AnimNames = { "Idle", "Run", "Action", "Hurt", "Death" };
 	private static readonly string[] NPCAnimNames = { "Interact", "InteractStart", "InteractEnd1", "InteractEnd2" };
+	private static readonly string[] ChestAnimNames = { "Item", "ItemStartGathering", "ItemGathering", "ItemStopGathering", "ItemDisappear" };
 	private static readonly string[] ModuleAnimNames = { "Base", "BaseAppear", "BaseBroken", "Module", "ModuleAppear", "ModuleBroken", "Building", "ModuleOpen", "ModuleClose" };
 
 	/// <summary>
@@ -44,6 +45,7 @@ public static class GamePrefab
 			GamePrefab.RegisterAnims("SpriteAnimations/" + path, GamePrefab.AnimNames);
 		}
 		GamePrefab.RegisterAnims("SpriteAnimations/NPC/Merchant", GamePrefab.NPCAnimNames);
+		GamePrefab.RegisterAnims("SpriteAnimations/Items/Chest", GamePrefab.ChestAnimNames);
 		GamePrefab.RegisterAnims("SpriteAnimations/MajorModule/Default", GamePrefab.ModuleAnimNames);
 		GamePrefab.RegisterAnims("SpriteAnimations/MinorModule/Default", GamePrefab.ModuleAnimNames);
 

@@ -105,8 +105,7 @@ namespace Tests
 			DungeonScene.RunUntil(() => dungeon.GeneralInventory.AvailableItems.Count > count);
 			Assert.Equal("Mail", (string)dungeon.GeneralInventory.AvailableItems.Last().ItemConfig.Name);
 			Assert.True(ItemsTests.Notified(AgeLocalizer.Instance.LocalizeString("%Item_Mail")));
-			Host.RunFrames(2);
-			Assert.True(chest == null);
+			DungeonScene.RunUntil(() => chest == null);
 		}
 
 		[Fact]
