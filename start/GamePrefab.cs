@@ -7,7 +7,7 @@ using UnityEngine;
 /// player controller repository, the dungeon with its hero, mob, item and marker prefabs, the
 /// generator with its room templates (a 3x3 pack of rooms joined by doors, the middle one the start
 /// room) and its door, door step, slot and light blocker prefabs, and the pathfinding object; plus
-/// the sprite animations that characters and modules load, as the project's resources.
+/// the sprite animations that characters, chests and modules load, as the project's resources.
 /// </summary>
 public static class GamePrefab
 {
