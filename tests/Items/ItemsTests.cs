@@ -117,6 +117,7 @@ namespace Tests
 			carrier.EquipmentSlots.First(slot => slot.CanEquipItem(sword)).EquipItem(sword, dungeon.GeneralInventory);
 			Assert.Empty(dungeon.GeneralInventory.AvailableItems);
 
+			// His gear drops in a chest where he stood; the other hero of the room gathers it.
 			carrier.Dismiss();
 			DungeonScene.RunUntil(() => dungeon.GeneralInventory.AvailableItems.Count == 1);
 			Assert.Equal(sword.ItemConfig.Name, dungeon.GeneralInventory.AvailableItems[0].ItemConfig.Name);
