@@ -340,7 +340,7 @@ public class AgeControlButton : AgeControl
     {
         if (Hovered)
         {
-            DateTime timeMouseDown = DateTime.Now;
+            DateTime timeMouseDown = DateTime.MinValue.AddSeconds(Time.realtimeSinceStartup);
             TimeSpan timeInterval = timeMouseDown - timeSinceLastClick;
             float intervalSeconds = (float)timeInterval.TotalSeconds;
 

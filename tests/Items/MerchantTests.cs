@@ -51,9 +51,11 @@ namespace Tests
 			Assert.Same(merchant.CurrentInventory, item.CurrentInventory);
 
 			// Buying lowers the dust; selling raises it. The action button follows the dust when a row is
-			// selected: the row is clicked off and on.
+			// selected: the row is clicked off and on, slower than a double click.
 			dungeon.AddDust(100f, false);
+			Host.RunFrames(30);
 			MenuScene.Click(MerchantTests.LastRow(panel), "OnItemButtonClick");
+			Host.RunFrames(30);
 			MenuScene.Click(MerchantTests.LastRow(panel), "OnItemButtonClick");
 			float dust = dungeon.DustStock;
 			MenuScene.Click(panel, "OnItemActionButtonClick");
