@@ -361,7 +361,7 @@ public static class GamePrefab
 			Scene.Set(health, "healthBarContainer", bar);
 			Scene.Set(health, "healthBarScaler", Scene.Child(bar, "Scaler", Vector3.zero));
 			// Outside fights, heroes heal and repaired modules mend at this many hp a second.
-			Scene.Set(health, "instantHealSpeed", 10f);
+			Scene.Set(health, "instantHealSpeed", 1f);
 		}
 		if (prefab.GetComponent<CursorTarget>() != null)
 		{
