@@ -75,7 +75,7 @@ public static class GamePrefab
 		Scene.Set(dungeon, "mobKilledScoreBonus", 5f);
 		Scene.Set(dungeon, "waveMarkerDisplayDuration", 5f);
 		// The ambient light's animation: its crystal phase clip, and the default one it goes back to.
-		Animation ambiantLight = Scene.Child(dungeonObject.transform, "AmbiantLight", Vector3.zero, typeof(Light), typeof(Animation)).GetComponent<Animation>();
+		Animation ambiantLight = Scene.Child(dungeonObject.transform, "AmbiantLight", Vector3.zero, typeof(Animation)).GetComponent<Animation>();
 		foreach (string clip in new[] { "CrystalPhase", "Default" })
 		{
 			ambiantLight.AddClip(new AnimationClip { name = clip, length = 1f }, clip);
