@@ -318,6 +318,13 @@ public class AgeTransform : MonoBehaviour
 			{
 				this.visible = value;
 				this.dirtyPosition = true;
+				AgeTransform parent = this.GetParent();
+				if (parent != null && parent.tableArrangement)
+				{
+					// A table places its visible children only: it places them anew.
+					parent.dirtyPosition = true;
+				}
+
 				if (Application.isPlaying)
 				{
 					this.SendMessage("OnVisible", value, SendMessageOptions.DontRequireReceiver);
@@ -573,6 +580,7 @@ public class AgeTransform : MonoBehaviour
 			Transform item = (Transform)Object.Instantiate(prefab);
 			item.parent = this.transform;
 			item.name = name + index;
+			this.dirtyPosition = true;
 			AgeTransform itemTransform = item.GetComponent<AgeTransform>();
 			if (itemTransform != null)
 			{

@@ -626,6 +626,11 @@ public class Hero : SimMonoBehaviour
 			Hero.ActiveRecruitedHeroes.Remove(this);
 			if (Hero.SelectedHero == this)
 			{
+				// The last hero's stats panel closes while it still shows him, as a dismissal's does.
+				if (Hero.ActiveRecruitedHeroes.Count == 0 && SingletonManager.Get<HeroStatsPanel>().IsVisible)
+				{
+					Services.GetService<IGameControlService>().SetHeroStatsPanel(false);
+				}
 				Hero.SelectedHero = null;
 				Hero.SwitchHero(0);
 			}

@@ -127,6 +127,45 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ARecruitedHerosEntryTakesARowOfItsOwnThatSelectsHim()
+		{
+			Dungeon dungeon = DungeonScene.Create(1);
+			SingletonManager.Get<TutorialPanel>().Hide(true);
+			typeof(Dungeon).GetMethod("SpawnHero", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dungeon, new object[] { dungeon.StartRoom, (Cyrotor.StaticString)"Hero" });
+			UnityEngine.Object.FindObjectsOfType<Hero>().Single(hero => !hero.IsRecruited).Recruit(false);
+			Host.RunFrames(3);
+
+			HeroPanel[] entries = UnityEngine.Object.FindObjectsOfType<HeroPanel>().Where(entry => entry.Hero != null).ToArray();
+			Assert.Equal(3, entries.Length);
+			Assert.Equal(3, entries.Select(entry => { Rect position; entry.GetComponent<AgeTransform>().ComputeGlobalPosition(out position); return position.y; }).Distinct().Count());
+			foreach (HeroPanel entry in entries)
+			{
+				MenuScene.Click(entry, "OnClick");
+				Assert.Same(entry.Hero, Hero.SelectedHero);
+			}
+		}
+
+		[Fact]
+		public void TheLastHeroKilledWithHisStatsOpenDropsHisGearAndLeavesTheDungeon()
+		{
+			Dungeon dungeon = DungeonScene.Create(1);
+			SingletonManager.Get<TutorialPanel>().Hide(true);
+			Hero.ActiveRecruitedHeroes[1].Dismiss();
+			Host.RunFrames(3);
+			Hero last = Hero.ActiveRecruitedHeroes[0];
+			InventoryItem sword = dungeon.GeneralInventory.AvailableItems.First();
+			last.EquipmentSlots.First(slot => slot.CanEquipItem(sword)).EquipItem(sword, dungeon.GeneralInventory);
+			MenuScene.Click(UnityEngine.Object.FindObjectsOfType<HeroPanel>().Single(entry => entry.Hero == last), "OnHeroesButtonClick");
+			Assert.True(SingletonManager.Get<HeroStatsPanel>().IsVisible);
+
+			last.HealthCpnt.Hit(new AttackInfo(1000f, last.transform.position));
+			Assert.False(SingletonManager.Get<HeroStatsPanel>().IsVisible);
+			Assert.Equal(0, dungeon.StartRoom.RecruitedHeroCount);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<ItemHero>());
+			DungeonScene.RunUntil(() => last == null);
+		}
+
+		[Fact]
 		public void AnInventoryItemIsEquippedByADoubleClickOrBySelectingItAndClickingTheSlotAndTakenOffByTheUnequipButton()
 		{
 			DungeonScene.Create(1);
