@@ -38,8 +38,12 @@ public static class GamePrefab
 
 	private static GameObject slotHighlight;
 
+	private static Material spriteMaterial;
+
 	public static GameObject Create()
 	{
+		// Art: a blank placeholder.
+		GamePrefab.spriteMaterial = new Material(new Shader()) { name = "Sprite", mainTexture = new Texture2D(32, 32) };
 		foreach (string path in GamePrefab.CharacterAnims)
 		{
 			GamePrefab.RegisterAnims("SpriteAnimations/" + path, GamePrefab.AnimNames);
@@ -81,8 +85,15 @@ public static class GamePrefab
 			ambiantLight.AddClip(new AnimationClip { name = clip, length = 1f }, clip);
 		}
 		Scene.Set(dungeon, "ambiantLightCrystalPhaseAnim", ambiantLight);
-		Scene.Set(dungeon, "heroPfb", GamePrefab.Character("Hero", GamePrefab.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget), typeof(HeroCursorTarget)));
+		GameObject hero = GamePrefab.Character("Hero", GamePrefab.HeroLayer, typeof(Hero), typeof(HeroAI), typeof(MovableAITarget), typeof(HeroCursorTarget));
+		Scene.Set(hero.GetComponent<Hero>(), "gatheringDuration", 1f);
+		Scene.Set(dungeon, "heroPfb", hero);
 		GameObject mob = GamePrefab.Character("Mob", 0, typeof(Mob), typeof(MobAI), typeof(MovableAITarget));
+		// The runtime that Mob requires on its root is the one its attacker plays the attack on. It stays
+		// disabled: a playing sprite puts its object back in place each frame, and the mob's sprite is its child.
+		SpriteAnimationRuntime attack = mob.GetComponent<SpriteAnimationRuntime>();
+		Scene.Set(attack, "anims", new[] { GamePrefab.Anim("Action") });
+		attack.enabled = false;
 		Scene.Set(mob.GetComponent<Mob>(), "dustLootPfb", GamePrefab.DustLoot());
 		Scene.Set(dungeon, "mobPfb", mob);
 		Scene.Set(dungeon, "itemPfb", GamePrefab.Loot("Item", typeof(ItemHero)));
@@ -104,6 +115,14 @@ public static class GamePrefab
 		Scene.Set(generator, "doorStepPfb", Scene.Box(GamePrefab.Prefab("DoorStep", typeof(DoorStep)), GamePrefab.FloorLayer, new Vector3(3f, 0.2f, 3f), false).gameObject);
 		Scene.Set(generator, "lightBlockerPfb", GamePrefab.Prefab("LightBlocker").gameObject);
 		Scene.Singleton<DungeonGenerator2>(generatorObject);
+
+		// Sprites draw a quad with the blank material.
+		Mesh quad = new Mesh { name = "Quad", vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f), new Vector3(0.5f, 0.5f, 0f) } };
+		foreach (SpriteController sprite in Scene.Prefabs.GetComponentsInChildren<SpriteController>(true))
+		{
+			sprite.gameObject.AddComponent<MeshFilter>().sharedMesh = quad;
+			sprite.renderer.sharedMaterial = GamePrefab.spriteMaterial;
+		}
 		return game;
 	}
 
@@ -158,11 +177,19 @@ public static class GamePrefab
 	{
 		foreach (string name in names)
 		{
-			SpriteAnimation anim = ScriptableObject.CreateInstance<SpriteAnimation>();
-			anim.name = name;
-			anim.Config = new SpriteAnimationConfig { FrameRate = 10f, FrameCount = 1, TileWidth = 32, TileHeight = 32, FrameTimings = new FrameTiming[0], FrameEvents = GamePrefab.FrameEvents(name) };
-			Host.RegisterResource(path + "/" + name, anim);
+			Host.RegisterResource(path + "/" + name, GamePrefab.Anim(name));
 		}
+	}
+
+	/// <summary>
+	/// A sprite animation of one blank frame.
+	/// </summary>
+	private static SpriteAnimation Anim(string name)
+	{
+		SpriteAnimation anim = ScriptableObject.CreateInstance<SpriteAnimation>();
+		anim.name = name;
+		anim.Config = new SpriteAnimationConfig { Mat = GamePrefab.spriteMaterial, FrameRate = 10f, FrameCount = 1, TileWidth = 32, TileHeight = 32, FrameTimings = new FrameTiming[0], FrameEvents = GamePrefab.FrameEvents(name) };
+		return anim;
 	}
 
 	/// <summary>
@@ -273,6 +300,11 @@ public static class GamePrefab
 		{
 			Scene.Wire(behaviour, 1);
 		}
+		// An empty slot loops its one clip.
+		foreach (ModuleSlot slot in content.GetComponentsInChildren<ModuleSlot>(true))
+		{
+			Scene.Set(slot.GetComponentsInChildren<SpriteAnimationRuntime>(true)[0], "anims", new[] { GamePrefab.Anim("Slot") });
+		}
 	}
 
 	private static GameObject RoomPrefab()
@@ -282,6 +314,7 @@ public static class GamePrefab
 		Scene.Set(component, "requestUniqueIDOnAwake", true);
 		Transform crystalSlot = Scene.Box(GamePrefab.Prefab("CrystalSlot", typeof(CrystalModuleSlot)), 0, Vector3.one, false);
 		Scene.Set(crystalSlot.GetComponent<CrystalModuleSlot>(), "highlightPanelPfb", GamePrefab.slotHighlight);
+		Scene.Set(crystalSlot.GetComponentsInChildren<SpriteAnimationRuntime>(true)[0], "anims", new[] { GamePrefab.Anim("Open"), GamePrefab.Anim("Close") });
 		Scene.Set(component, "crystalModuleSlotPfb", crystalSlot.gameObject);
 		Scene.Set(component, "majorModulePfb", Scene.Box(GamePrefab.Prefab("MajorModule", typeof(MajorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter), typeof(ModuleCursorTarget)), GamePrefab.MajorModuleLayer, Vector3.one, false).gameObject);
 		Scene.Set(component, "minorModulePfb", Scene.Box(GamePrefab.Prefab("MinorModule", typeof(MinorModule), typeof(Health), typeof(Attacker), typeof(ModuleAI), typeof(AudioEmitter), typeof(ModuleCursorTarget)), GamePrefab.MinorModuleLayer, Vector3.one, false).gameObject);

@@ -582,6 +582,11 @@ public class Hero : SimMonoBehaviour
 		this.gatheredItem = null;
 		item.SendGatheringNotifications();
 		item.Acquire();
+		if (item.Type == ItemType.FIDS)
+		{
+			// A found resource joins the dungeon, which adds its amounts to the stocks.
+			this.dungeon.AddSimChild(item);
+		}
 		this.spriteAnim.Play(ActionType.Idle);
 	}
 

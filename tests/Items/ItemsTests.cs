@@ -109,6 +109,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AFoundResourceGatheredByAHeroAddsItsAmountToTheStockOnce()
+		{
+			Dungeon dungeon = DungeonScene.Create(8);
+			GameObject prefab = (GameObject)typeof(Dungeon).GetMethod("GetItemPrefab", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dungeon, new object[] { ItemType.FIDS });
+			Item food = ((GameObject)UnityEngine.Object.Instantiate(prefab, dungeon.StartRoom.CenterPosition + new Vector3(3f, 0f, -3f), Quaternion.identity)).GetComponent<Item>();
+			dungeon.AddDynamicElementForScaling(food.transform);
+			food.Init("Food", dungeon.StartRoom, ItemType.FIDS);
+			Cyrotor.StaticString type;
+			float stock = dungeon.FoodStock, amount = food.GetFIDSAmount(out type);
+			Assert.True(amount > 0f);
+
+			DungeonScene.RunUntil(() => food == null);
+			Host.RunFrames(30);
+			Assert.Equal(stock + amount, dungeon.FoodStock);
+		}
+
+		[Fact]
 		public void ADismissedHerosGearIsGatheredByAnotherHero()
 		{
 			Dungeon dungeon = DungeonScene.Create(8);
