@@ -13,7 +13,7 @@ namespace Tests
 		/// <summary>
 		/// A free hero in the room, as the room event "Hero" spawns him.
 		/// </summary>
-		private static Hero SpawnFreeHero(Dungeon dungeon, Room room)
+		internal static Hero SpawnFreeHero(Dungeon dungeon, Room room)
 		{
 			typeof(Dungeon).GetMethod("SpawnHero", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dungeon, new object[] { room, (StaticString)"Hero" });
 			return Object.FindObjectsOfType<Hero>().Single(hero => !hero.IsRecruited && !hero.IsDismissing);

@@ -131,8 +131,7 @@ namespace Tests
 		{
 			Dungeon dungeon = DungeonScene.Create(1);
 			SingletonManager.Get<TutorialPanel>().Hide(true);
-			typeof(Dungeon).GetMethod("SpawnHero", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dungeon, new object[] { dungeon.StartRoom, (Cyrotor.StaticString)"Hero" });
-			UnityEngine.Object.FindObjectsOfType<Hero>().Single(hero => !hero.IsRecruited).Recruit(false);
+			HeroTests.SpawnFreeHero(dungeon, dungeon.StartRoom).Recruit(false);
 			Host.RunFrames(3);
 
 			HeroPanel[] entries = UnityEngine.Object.FindObjectsOfType<HeroPanel>().Where(entry => entry.Hero != null).ToArray();
