@@ -30,6 +30,24 @@ namespace Tests
 			Assert.Equal(1f, dungeon.Statistics.GetStat(DungeonStatistics.Stat_OpenedDoorCount));
 		}
 
+		[Theory]
+		[InlineData(1)]
+		[InlineData(3)]
+		[InlineData(6)]
+		public void ALevelOpenedRoomByRoomHoldsItsExitOnceItsLastRoomIsOpen(int seed)
+		{
+			Dungeon dungeon = DungeonScene.Create(seed);
+			Door door;
+			while ((door = Object.FindObjectsOfType<Door>().FirstOrDefault(d => d.Room1.IsVisible != d.Room2.IsVisible)) != null)
+			{
+				door.Open(door.Room1.IsVisible ? door.Room1 : door.Room2, true, true);
+				DungeonScene.RunUntil(() => dungeon.EventTriggeringCount == 0, 900);
+			}
+
+			Assert.Equal(4, dungeon.OpenRoomsCount);
+			Assert.Single(Object.FindObjectsOfType<CrystalModuleSlot>(), slot => slot.IsExitSlot);
+		}
+
 		[Fact]
 		public void ARightClickOnANorthDoorOfTheStartRoomOpensIt()
 		{
