@@ -54,6 +54,7 @@ public class AgeAtlas : MonoBehaviour {
     public void Init() {
         textureList.Clear();
         TextureMap.Clear();
+        TextureOwner.Clear();
         fontList.Clear();
 
         if (!string.IsNullOrEmpty(ForceAtlasedPath)) {
