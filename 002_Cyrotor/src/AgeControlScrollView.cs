@@ -180,7 +180,7 @@ public class AgeControlScrollView : AgeControl
         if (this.VirtualArea != null)
         {
             this.Configure();
-            if (this.VirtualArea.Height > this.Viewport.Height)
+            if (this.Viewport != null && this.VirtualArea.Height > this.Viewport.Height)
             {
                 this.VirtualArea.Y = this.Viewport.Height - this.VirtualArea.Height;
             }
@@ -205,15 +205,14 @@ public class AgeControlScrollView : AgeControl
         // Make some angle values to create the virtual movement
         if (this.VerticalScrollBar != null)
         {
-            // The non-table branches below read VirtualArea without a null check, so a scroll bar
-            // without a virtual area fails here.
+            // A scroll bar without a virtual area moves nothing.
             if (this.VirtualArea != null && this.VirtualArea.TableArrangement)
             {
                 // A bit crapy, but usefull: if the virtual area is a table (containing a list menu for
                 // example), we move of one table line at a time by simulating upon an offset
                 this.VirtualArea.Y += ScrollWheelIncrement * increment * (this.VirtualArea.ChildHeight + this.VirtualArea.VerticalSpacing);
             }
-            else
+            else if (this.VirtualArea != null)
             {
                 // Arbitraty value
                 this.VirtualArea.Y += 30.0f * increment * ScrollWheelIncrement;
@@ -227,7 +226,7 @@ public class AgeControlScrollView : AgeControl
                 // Like for the vertical if the table contains a unique line
                 this.VirtualArea.X += ScrollWheelIncrement * increment * (this.VirtualArea.ChildWidth + this.VirtualArea.HorizontalSpacing);
             }
-            else
+            else if (this.VirtualArea != null)
             {
                 // Arbitraty value
                 this.VirtualArea.X += 5.0f * increment * ScrollWheelIncrement;
@@ -399,13 +398,13 @@ public class AgeControlScrollView : AgeControl
         float configuredWidth = viewportWidthAdaptation;
         // Thumb length is proportional to the visible fraction. For example, a 400 px track, a 200
         // px viewport and 800 px of content give a 100 px thumb.
-        if (horizontalScrollbarVisible && this.HorizontalScrollBar != null && this.VirtualArea.Width > this.Viewport.Width)
+        if (horizontalScrollbarVisible && this.HorizontalScrollBar != null && this.VirtualArea != null && this.Viewport != null && this.VirtualArea.Width > this.Viewport.Width)
         {
             configuredWidth = Mathf.Round(configuredWidth * (this.Viewport.Width / this.VirtualArea.Width));
         }
 
         float configuredHeight = viewportHeightAdaptation;
-        if (verticalScrollbarVisible && this.VerticalScrollBar != null && this.VirtualArea.Height > this.Viewport.Height)
+        if (verticalScrollbarVisible && this.VerticalScrollBar != null && this.VirtualArea != null && this.Viewport != null && this.VirtualArea.Height > this.Viewport.Height)
         {
             configuredHeight = Mathf.Round(configuredHeight * (this.Viewport.Height / this.VirtualArea.Height));
         }
