@@ -118,10 +118,10 @@ public class AgeControlSlider : AgeControl
                 // OnApplyText, we need to do just the same here
                 float displayValue = this.CurrentValue;
                 // The displayed value snaps to Increment measured from MinValue. For example, Min
-                // 3, Inc 5, value 14 gives 5 * round(2.2) = 10, which does not add MinValue back.
+                // 3, Inc 5, value 14 gives 3 + 5 * round(2.2) = 13.
                 if (this.Increment > 0.0f)
                 {
-                    displayValue = this.Increment * Mathf.Round((this.CurrentValue - this.MinValue) / this.Increment);
+                    displayValue = this.MinValue + this.Increment * Mathf.Round((this.CurrentValue - this.MinValue) / this.Increment);
                 }
 
                 // A bit duplicated but fastest way to do it since we have no globals tagging in the menu system
@@ -277,7 +277,7 @@ public class AgeControlSlider : AgeControl
         // Make sure we are snaped on an increment if such is setup
         if (this.increment > 0.0f)
         {
-            this.CurrentValue = this.Increment * Mathf.Round((this.CurrentValue - this.MinValue) / this.Increment);
+            this.CurrentValue = this.MinValue + this.Increment * Mathf.Round((this.CurrentValue - this.MinValue) / this.Increment);
         }
 
          // Call the optional OnRelease method if needed
