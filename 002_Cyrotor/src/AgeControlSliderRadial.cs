@@ -79,7 +79,7 @@ public class AgeControlSliderRadial : AgeControlSlider
                 float displayValue = this.CurrentValue;
                 if (this.Increment > 0.0f)
                 {
-                    displayValue = this.Increment * Mathf.Round((this.CurrentValue - this.MinValue) / this.Increment);
+                    displayValue = this.MinValue + this.Increment * Mathf.Round((this.CurrentValue - this.MinValue) / this.Increment);
                 }
 
                 // A bit duplicated but fastest way to do it since we have no globals tagging in the menu system
