@@ -98,13 +98,13 @@ public class AgeControlTextArea : AgeControl
             newText += Input.inputString;
             // Delete
             bool loop = true;
-            // Each '\b' erases itself and the character before it, working from the last one back;
+            // Each '\b' erases itself and the character before it, working from the first one forward;
             // a '\b' at index 0 has nothing before it and is dropped alone. Example: "ab\b\bc"
             // becomes "a\bc" and then "c".
             while (loop)
             {
                 loop = false;
-                int index = newText.LastIndexOf('\b');
+                int index = newText.IndexOf('\b');
                 if (index > 0)
                 {
                     newText = newText.Remove(index - 1, 2);
