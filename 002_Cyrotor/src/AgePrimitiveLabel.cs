@@ -370,8 +370,8 @@ public class AgePrimitiveLabel : AgePrimitive
         base.Awake();
 
         // Only swaps to the high-definition font at runtime and for transforms that are not
-        // fixed-size. This reads Font without a null check.
-        if (AgeUtils.HighDefinition && Font.HighdefAlternate != null && Application.isPlaying && !AgeTransform.FixedSize)
+        // fixed-size. A null Font is left as is.
+        if (AgeUtils.HighDefinition && Font != null && Font.HighdefAlternate != null && Application.isPlaying && !AgeTransform.FixedSize)
         {
             Font = Font.HighdefAlternate;
         }
