@@ -81,8 +81,8 @@ namespace Cyrotor.Interop
         [DllImport("user32", EntryPoint="LoadCursorFromFile")]
         public static extern IntPtr LoadCursorFromFile(string lpFileName);
 
-        [DllImport("user32", CharSet=CharSet.Auto, EntryPoint="SetClassLong", ExactSpelling=true)]
-        public static extern IntPtr SetClassLong(HandleRef hWnd, int nIndex, long dwNewLong);
+        [DllImport("user32", CharSet=CharSet.Auto, EntryPoint="SetClassLong")]
+        public static extern IntPtr SetClassLong(HandleRef hWnd, int nIndex, int dwNewLong);
 
         [DllImport("user32", EntryPoint="SetClassLong")]
         public static extern uint SetClassLongPtr32(HandleRef hWnd, int nIndex, uint dwNewLong);
