@@ -10,6 +10,7 @@ namespace Cyrotor.Path {
 		PathTokens[] tokens;
 		public Path(string path) {
 			this.ValidateString(path);
+			path = path.Replace(" ", string.Empty).Replace("\n", string.Empty).Replace("\t", string.Empty);
 			// Split keeps empty entries, so "a//b" yields three groups, one of them empty.
 			string[] stringTokens = path.Split(new char[] { '/' });
 			this.tokens = new PathTokens[stringTokens.Length];
