@@ -69,6 +69,10 @@ namespace Cyrotor.Path
 				this.BeforeMoveToParent(current, pathIndex);
 				if (current.Parent != null)
 				{
+					if (pathIndex == this.path.Length)
+					{
+						return this.Found(current.Parent);
+					}
 					return this.Traverse(current.Parent, pathIndex);
 				}
 			}
