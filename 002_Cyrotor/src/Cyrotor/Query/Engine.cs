@@ -359,6 +359,7 @@ namespace Cyrotor.Query
 					return false;
 				}
 			}
+			this.temporaryEnumarableKeyword.Clear();
 			return true;
 		}
 
