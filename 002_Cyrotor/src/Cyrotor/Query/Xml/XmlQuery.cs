@@ -323,10 +323,10 @@ namespace Cyrotor.Query.Xml
 						if (min < 0) min = 0;
 						if (max < 0) max = results.Count - 1;
 					}
-					else if (this.StartBy == Extremities.First)
+					else if (this.StartBy == Extremities.Last)
 					{
-						if (min < 0) min = 0; else min = results.Count - max - 1;
-						if (max < 0) max = results.Count - 1; else max = results.Count - min - 1;
+						min = (this.LimitMax < 0) ? 0 : results.Count - this.LimitMax - 1;
+						max = (this.LimitMin < 0) ? results.Count - 1 : results.Count - this.LimitMin - 1;
 					}
 
 					// Both bounds are clamped into 0 .. Count - 1.
