@@ -58,7 +58,10 @@ namespace Cyrotor.Unity.AI.BehaviourTree
 				}
 
 				this.Index = 0;
-				this.Children[0].Reset();
+				foreach (var child in this.Children)
+				{
+					child.Reset();
+				}
 				// Restarts within the same tick by recursion, without the caller's parameters.
 				return Execute(behaviourTree, null);
 			}
