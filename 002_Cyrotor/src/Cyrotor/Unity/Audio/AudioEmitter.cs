@@ -294,6 +294,9 @@ namespace Cyrotor.Unity.Audio
             {
                 return null;
             }
+            // The event must be added before parameters are set through SetEventParameter, which
+            // only accepts events held in this list.
+            this.fmodEvents.Add(item);
             if (parameters != null)
             {
                 Diagnostics.Assert(
@@ -312,9 +315,6 @@ namespace Cyrotor.Unity.Audio
             }
             Diagnostics.Assert((this.eventService != null) && (this.fmodEvents != null));
             this.eventService.PlayEvent(item);
-            // The event must be added before parameters could be set through SetEventParameter by
-            // callers, which only accepts events held in this list.
-            this.fmodEvents.Add(item);
             return item;
         }
 
@@ -487,7 +487,7 @@ namespace Cyrotor.Unity.Audio
                 this.Position = this.parentTransform.position;
                 // Velocity is the distance moved since the previous frame divided by its duration,
                 // e.g. 0.5 units in 0.02 s gives 25 units per second.
-                this.Velocity = (this.Position - this.lastPosition) / Time.deltaTime;
+                this.Velocity = (Time.deltaTime > 0f) ? ((this.Position - this.lastPosition) / Time.deltaTime) : Vector3.zero;
                 this.Orientation = this.parentTransform.forward;
                 this.UpdateNormalEvents();
                 this.UpdatePersistantEvents();
