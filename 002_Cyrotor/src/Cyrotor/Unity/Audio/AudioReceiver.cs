@@ -127,7 +127,7 @@ namespace Cyrotor.Unity.Audio
             var parentPosition = this.ParentTransform.position;
             // Speed in units per second from the move since the last accepted frame; 5 units in a
             // 0.05 s frame gives 100.
-            var velocity = (parentPosition - this.lastPosition) / Time.deltaTime;
+            var velocity = (Time.deltaTime > 0f) ? ((parentPosition - this.lastPosition) / Time.deltaTime) : Vector3.zero;
             var velocityMagnitude = velocity.magnitude;
             // The teleport event is tested on the raw speed, before ComputePosition limits it.
             if (this.TeleportEventName != string.Empty && velocityMagnitude > this.MaximumVelocityMagnitude)
@@ -177,19 +177,18 @@ namespace Cyrotor.Unity.Audio
                 // Example: last speed 10, limit 16, measured 52 gives scale 26/52 = 0.5, so the
                 // step is cut by half.
                 var scale = (this.lastVelocityMagnitude + this.MaximumAccelerationMagnitude) / (velocityMagnitude);
-                position = this.lastPosition + velocity * scale;
-                // The new velocity is a position difference with no division by deltaTime, so it
-                // is smaller than the measured per-second value.
-                velocity = position - this.lastPosition;
+                position = this.lastPosition + velocity * scale * Time.deltaTime;
+                // The new velocity stays a per-second value, scaled like the step.
+                velocity = velocity * scale;
                 velocityMagnitude = velocity.magnitude;
             }
             else if (velocityMagnitude < this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude)
             {
-                var scale = (this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude) / (velocityMagnitude);
+                var scale = velocityMagnitude > 0f ? (this.lastVelocityMagnitude - this.MaximumAccelerationMagnitude) / (velocityMagnitude) : 0f;
                 // A negative scale would turn the step backwards, so it is floored at zero.
                 scale = scale > 0f ? scale : 0f;
-                position = this.lastPosition + velocity * scale;
-                velocity = position - this.lastPosition;
+                position = this.lastPosition + velocity * scale * Time.deltaTime;
+                velocity = velocity * scale;
                 velocityMagnitude = velocity.magnitude;
             }
 
