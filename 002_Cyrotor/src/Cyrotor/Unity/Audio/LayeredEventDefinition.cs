@@ -2,6 +2,7 @@ namespace Cyrotor.Unity.Audio
 {
     using Cyrotor.Unity.Framework;
     using System;
+    using System.Globalization;
     using System.Xml.Serialization;
 
     /// <summary>
@@ -19,7 +20,7 @@ namespace Cyrotor.Unity.Audio
             // {Min},{Max}
             get
             {
-                return string.Format("{0},{1}", this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
+                return string.Format(CultureInfo.InvariantCulture, "{0},{1}", this.MinimumEventIntervalDuration, this.MaximumEventIntervalDuration);
             }
 
             private set
@@ -33,7 +34,7 @@ namespace Cyrotor.Unity.Audio
                 }
 
                 // Example: "2.5,8" gives a minimum of 2.5 and a maximum of 8. The parse uses the
-                // current culture.
+                // invariant culture.
                 var separated = value.Split(',');
                 if (separated.Length != 2)
                 {
@@ -42,12 +43,12 @@ namespace Cyrotor.Unity.Audio
                 }
 
                 var parsedValue = 0f;
-                if (float.TryParse(separated[0], out parsedValue))
+                if (float.TryParse(separated[0], NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
                 {
                     this.MinimumEventIntervalDuration = parsedValue;
                 }
 
-                if (float.TryParse(separated[1], out parsedValue))
+                if (float.TryParse(separated[1], NumberStyles.Float, CultureInfo.InvariantCulture, out parsedValue))
                 {
                     this.MaximumEventIntervalDuration = parsedValue;
                 }
