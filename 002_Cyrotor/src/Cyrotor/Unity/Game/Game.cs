@@ -191,6 +191,10 @@ namespace Cyrotor.Unity.Game
 					}
 					yield return null;
 				}
+				if (coroutines[j].LastException != null)
+				{
+					throw new GameException("The game has encountered an error while igniting one of its ancillaries.", coroutines[j].LastException);
+				}
 				Diagnostics.Log("The ancillary {0} has been ignited.", new object[]
 				{
 					this.ancillaries[j].GetType().ToString()
