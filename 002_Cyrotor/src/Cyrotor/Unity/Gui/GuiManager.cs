@@ -474,7 +474,9 @@ namespace Cyrotor.Unity.Gui {
                 // Every panel starts hidden. Panels become visible only through the operation
                 // queue.
                 panel.IsVisible = false;
-                this.panels.Add(panel.name, panel);
+                if (!this.panels.ContainsKey(panel.name)) {
+                    this.panels.Add(panel.name, panel);
+                }
             }
 
             this.SetLastError(0, "The scene has been loaded.");
