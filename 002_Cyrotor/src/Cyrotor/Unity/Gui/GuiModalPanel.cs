@@ -26,7 +26,7 @@ namespace Cyrotor.Unity.Gui {
 
 		protected override IEnumerator OnShow(params object[] parameters) {
 			// The panel registers only after the base show has finished.
-			yield return base.OnShow();
+			yield return base.OnShow(parameters);
 
 			if (GuiModalPanel.GuiModalManager != null) {
 				GuiModalPanel.GuiModalManager.OnModalShow(this);
