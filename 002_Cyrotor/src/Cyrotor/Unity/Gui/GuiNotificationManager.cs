@@ -81,7 +81,7 @@ namespace Cyrotor.Unity.Gui {
 
         protected virtual void GameService_GameChange(object sender, Cyrotor.Unity.Game.GameChangeEventArgs e) {
             // Any game action other than creation discards all notifications.
-            if (e.Action != Cyrotor.Unity.Runtime.RuntimeAction.Created) {
+            if (e.Action != Cyrotor.Unity.Game.GameChangeAction.Created) {
                 this.Clear();
             }
         }
