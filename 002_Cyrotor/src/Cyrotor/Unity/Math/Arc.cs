@@ -116,8 +116,8 @@ namespace Cyrotor.Unity.Math
         #region Methods
 
         /// <summary>
-        /// The distance test includes the border. The angle test assumes start &lt;= end, so an arc
-        /// that crosses angle 0 contains no point outside its centre.
+        /// The distance test includes the border. The angle test wraps around angle 0 when the start
+        /// angle is above the end angle.
         /// </summary>
         public bool Contains(Vector2 point)
         {
@@ -128,6 +128,11 @@ namespace Cyrotor.Unity.Math
             }
 
             var angle = Helper.GetPositiveAngle(Mathf.Atan2(centerToPoint.y, centerToPoint.x));
+            if (this.StartAngleInRad > this.EndAngleInRad)
+            {
+                return angle >= this.StartAngleInRad || angle <= this.EndAngleInRad;
+            }
+
             return angle >= this.StartAngleInRad && angle <= this.EndAngleInRad;
         }
 
