@@ -104,7 +104,7 @@ namespace Cyrotor.Unity.Messaging
                 SteamID remote = steamIDRemotes[i];
                 if (this.pipes.TryGetValue((ulong)remote, out messagePipe))
                 {
-                    messagePipe.SendMessage(ref message, remote);
+                    messagePipe.SendMessage(ref message, this.SteamIDUser);
                     continue;
                 }
                 if (this.SteamNetworkingProxy != null)
@@ -147,7 +147,7 @@ namespace Cyrotor.Unity.Messaging
 
         private void MessagePipe_SendMessageCallback(ref Message message, Cyrotor.Interop.Steamworks.SteamID steamIDRemote)
         {
-            // The stored id is the remote the sender addressed, as passed to SendMessage.
+            // The stored id is the sending box's user id, as passed by its SendMessage.
             this.queue.Enqueue(new KeyValuePair<Message, Cyrotor.Interop.Steamworks.SteamID>(message, steamIDRemote));
         }
     }
