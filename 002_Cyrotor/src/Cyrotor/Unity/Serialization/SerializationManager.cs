@@ -10,7 +10,7 @@ namespace Cyrotor.Unity.Serialization
     public class SerializationManager : Manager, IService, ISerializationService
     {
         private Dictionary<Type, XmlSerializer> cache = new Dictionary<Type, XmlSerializer>();
-        private Dictionary<Type, XmlSerializer> cacheWithExtraTypes = new Dictionary<System.Type, XmlSerializer>();
+        private Dictionary<string, XmlSerializer> cacheWithExtraTypes = new Dictionary<string, XmlSerializer>();
 
         public override IEnumerator BindServices()
         {
@@ -46,14 +46,24 @@ namespace Cyrotor.Unity.Serialization
                 return this.GetXmlSerializerForType(type);
             }
             XmlSerializer serializer = null;
-            // Keyed by type alone. The first extraTypes given for a type win, and later calls with
-            // different extras get that same serializer.
-            if (!this.cacheWithExtraTypes.TryGetValue(type, out serializer))
+            // Keyed by type and the exact list of extraTypes.
+            string key = GetExtraTypesKey(type, extraTypes);
+            if (!this.cacheWithExtraTypes.TryGetValue(key, out serializer))
             {
                 serializer = new XmlSerializer(type, extraTypes);
-                this.cacheWithExtraTypes.Add(type, serializer);
+                this.cacheWithExtraTypes.Add(key, serializer);
             }
             return serializer;
+        }
+
+        private static string GetExtraTypesKey(Type type, Type[] extraTypes)
+        {
+            string key = type.AssemblyQualifiedName;
+            for (int i = 0; i < extraTypes.Length; i++)
+            {
+                key += "|" + (extraTypes[i] == null ? string.Empty : extraTypes[i].AssemblyQualifiedName);
+            }
+            return key;
         }
     }
 }
