@@ -132,7 +132,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
 					{
 						simulationObject = this.simulationPath.GetFirstValidatedObject(simulationObject);
 					}
-					SimulationDescriptor descriptorFromType = simulationObject.GetDescriptorFromType(this.descriptorType);
+					SimulationDescriptor descriptorFromType = (simulationObject != null) ? simulationObject.GetDescriptorFromType(this.descriptorType) : null;
 					if (descriptorFromType != null)
 					{
 						string text = (string)descriptorFromType.Name;
@@ -262,7 +262,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
 					{
 						context = this.SimulationPath.GetFirstValidatedObject(context);
 					}
-					return context.GetPropertyValue(this.PropertyName);
+					return (context != null) ? context.GetPropertyValue(this.PropertyName) : 0f;
 				}
 			}
 
@@ -287,7 +287,7 @@ namespace Cyrotor.Unity.Simulation.Advanced
 				}
 				this.comparisonOperator = Interpreter.operators[(StaticString)array[1]];
 				float num = 0f;
-				if (float.TryParse(array[2], out num))
+				if (float.TryParse(array[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num))
 				{
 					this.value = num;
 				}
