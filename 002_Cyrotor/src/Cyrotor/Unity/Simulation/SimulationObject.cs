@@ -1002,7 +1002,7 @@ namespace Cyrotor.Unity.Simulation
 					provider = DescendantProviders[i];
 					for (int j = 0; j < Children.Count; j++)
 					{
-						pathNavigator.Traverse(this, provider.ModifierDescriptor.Path, provider.PathIndex);
+						pathNavigator.Traverse(Children[j], provider.ModifierDescriptor.Path, provider.PathIndex);
 					}
 					DescendantProviders.RemoveAt(i);
 					i--;
@@ -1019,7 +1019,7 @@ namespace Cyrotor.Unity.Simulation
 					if (Parent != null)
 					{
 						provider = AscendantProviders[i];
-						pathNavigator.Traverse(this, provider.ModifierDescriptor.Path, provider.PathIndex);
+						pathNavigator.Traverse(Parent, provider.ModifierDescriptor.Path, provider.PathIndex);
 					}
 					AscendantProviders.RemoveAt(i);
 					i--;
