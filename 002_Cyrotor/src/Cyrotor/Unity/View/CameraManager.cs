@@ -161,6 +161,12 @@ namespace Cyrotor.Unity.View
         {
             if (this.CameraController != null)
             {
+                if (this.Camera.aspect != this.aspectRatio)
+                {
+                    this.aspectRatio = this.Camera.aspect;
+                    this.OnCameraAspectRatioChanged();
+                }
+
                 this.CameraController.OnUpdateCamera();
             }
         }
