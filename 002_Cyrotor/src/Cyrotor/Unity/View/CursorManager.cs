@@ -208,7 +208,7 @@ namespace Cyrotor.Unity.View
                         {
                             // The stack is modified only just before the break, so the enumerator
                             // is never advanced after the change.
-                            while (this.stack.Count > count + 1)
+                            for (int i = 0; i < count; i++)
                             {
                                 this.stack.Pop();
                             }
