@@ -62,8 +62,8 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
                             materials[i] = new Material(shader);
 
                             // Keeps the part after "-base" or after the last '-': "rock-base_02
-                            // (instance)" becomes "_02", and "wall-b" becomes "b".
-                            materialName = materialName.Replace("(instance)", string.Empty).Trim();
+                            // (Instance)" becomes "_02", and "wall-b" becomes "b".
+                            materialName = materialName.Replace("(Instance)", string.Empty).Replace("(instance)", string.Empty).Trim();
                             if (materialName.Contains("-base"))
                             {
                                 materialName = materialName.Substring(materialName.IndexOf("-base") + "-base".Length);
