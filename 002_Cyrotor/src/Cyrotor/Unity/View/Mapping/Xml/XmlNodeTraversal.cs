@@ -97,9 +97,13 @@ namespace Cyrotor.Unity.View.Mapping.Xml
                 {
                     foreach (XmlNode child in node.Nodes)
                     {
-                        // Children go through the public Traverse overload, which calls Reset
-                        // before each child.
-                        this.Traverse(child);
+                        // Children go through the protected overload, so Reset is not called
+                        // between children.
+                        XmlNode current = child;
+                        if (current != null)
+                        {
+                            this.Traverse(ref current);
+                        }
                     }
                 }
 
@@ -111,7 +115,11 @@ namespace Cyrotor.Unity.View.Mapping.Xml
                 {
                     foreach (XmlNode child in node.Nodes)
                     {
-                        this.Traverse(child);
+                        XmlNode current = child;
+                        if (current != null)
+                        {
+                            this.Traverse(ref current);
+                        }
                     }
                 }
             }
