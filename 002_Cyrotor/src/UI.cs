@@ -501,7 +501,7 @@ public class AgeControlButtonRadial : AgeControlButton
         localCursorPos.x -= ReferenceSector.AgeTransform.Width * 0.5f;
 
         localCursorPos.y -= AgeTransform.Position.y;
-        localCursorPos.y = ReferenceSector.AgeTransform.Height - localCursorPos.y - ReferenceSector.AgeTransform.Width * 0.5f;
+        localCursorPos.y = ReferenceSector.AgeTransform.Height - localCursorPos.y - ReferenceSector.AgeTransform.Height * 0.5f;
 
 
         localCursorPos.x /= ReferenceSector.AgeTransform.Width * 0.5f;
