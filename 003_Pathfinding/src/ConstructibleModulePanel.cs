@@ -74,7 +74,7 @@ public class ConstructibleModulePanel : GuiPanel
     }
 
     /// <summary>
-    /// Subscribes on every show without unsubscribing, so each show adds another handler.
+    /// Subscribes on every show, replacing any handler added by an earlier show.
     /// </summary>
     protected override System.Collections.IEnumerator OnShow(params object[] parameters)
     {
@@ -82,7 +82,17 @@ public class ConstructibleModulePanel : GuiPanel
         yield return base.OnShow(new object[0]);
 
         IGameEventService gameEventManager = Services.GetService<IGameEventService>();
+        gameEventManager.OnDungeonFIDSChanged -= new DungeonFIDSChangedEventHandler(this.OnDungeonFIDSChanged);
         gameEventManager.OnDungeonFIDSChanged += new DungeonFIDSChangedEventHandler(this.OnDungeonFIDSChanged);
+    }
+
+    private void OnDestroy()
+    {
+        IGameEventService gameEventManager = Services.GetService<IGameEventService>();
+        if (gameEventManager != null)
+        {
+            gameEventManager.OnDungeonFIDSChanged -= new DungeonFIDSChangedEventHandler(this.OnDungeonFIDSChanged);
+        }
     }
 
     private void OnDungeonFIDSChanged()
