@@ -89,7 +89,7 @@ public class ControllerManagePanel : SingletonGuiPanel
 
 	protected override IEnumerator OnLoad()
 	{
-		base.OnLoad();
+		yield return base.OnLoad();
 		IGameEventService gameEventManager = Services.GetService<IGameEventService>();
 		gameEventManager.OnRoomSelectionChanged += new RoomSelectionEventHandler(this.OnRoomSelectionChanged);
 		gameEventManager.OnDungeonFIDSChanged += new DungeonFIDSChangedEventHandler(this.OnDungeonFIDSChanged);
