@@ -687,6 +687,7 @@ public class Dungeon : SingletonSimMonoBehaviour
 	{
 		float bestComparisonValue = float.NegativeInfinity;
 		Room nextRoom = null;
+		Vector3 fromPos = Room.SelectedRoom != null ? Room.SelectedRoom.transform.position : Services.GetService<IGameCameraService>().GetCamSupportPosition();
 		foreach (Room room in openedRooms)
 		{
 			if (room == Room.SelectedRoom)
@@ -700,7 +701,7 @@ public class Dungeon : SingletonSimMonoBehaviour
 				continue;
 			}
 
-			Vector3 diffPos = room.transform.position - Room.SelectedRoom.transform.position;
+			Vector3 diffPos = room.transform.position - fromPos;
 			Vector2 diffPos2D = new Vector2(diffPos.x, diffPos.z);
 			float alignment = Vector2.Dot(diffPos2D.normalized, dir);
 			// An alignment above 0.7 keeps rooms within about 45 degrees of dir, since the cosine
