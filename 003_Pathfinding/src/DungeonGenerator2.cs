@@ -158,6 +158,7 @@ public class DungeonGenerator2 : SingletonMonoBehaviour
 		TemplateSlot currentSlot;
 		Dictionary<float,List<Vector2>> blockersOrdinate=new Dictionary<float,List<Vector2>>();
 		Dictionary<float,List<Vector2>> blockersAbscissa=new Dictionary<float,List<Vector2>>();
+		Dictionary<Room,Vector3> roomSizes=new Dictionary<Room,Vector3>();
 		while (currentSlots.Count>0)
 		{
 			// Pick a slot
@@ -234,6 +235,7 @@ public class DungeonGenerator2 : SingletonMonoBehaviour
 						// does not reach are reported as holes. The start room is set to 0 below.
 						if (!Application.isPlaying) { specificRoom.Depth=-1; }
 						this.dungeonRooms.Add(specificRoom);
+						roomSizes[specificRoom]=templateData.Size;
 						if (randomTemplate.Tags.Any((TemplateTag tag)=>tag.Value=="StartRoom"))
 						{
 							if (this.dungeonStartRoom!=null) { Diagnostics.LogError("Several start room detected!"); }
@@ -309,10 +311,6 @@ public class DungeonGenerator2 : SingletonMonoBehaviour
 			}
 		}
 
-        // Instantiate new blockers
-		Dictionary<float,List<Vector2>> mergedBlockersAbscissa=GetMergedLightBlockers(blockersOrdinate);
-		Dictionary<float,List<Vector2>> mergedBlockersOrdinate=GetMergedLightBlockers(blockersAbscissa);
-
 		// Add adjacent rooms to doors
 		foreach (Vector3 hotSpotPos in doorHotSpots.Keys)
 		{
@@ -370,9 +368,19 @@ public class DungeonGenerator2 : SingletonMonoBehaviour
             // Kept neighbours drop links to rooms about to be destroyed, so later traversals never
             // reach a destroyed room.
             foreach (Room adjacentRoom in room.AdjacentRooms) { adjacentRoom.AdjacentRooms.Remove(room); }
+            Vector3 roomSize=roomSizes[room];
+            Vector3 roomPos=room.transform.position;
+            RemoveLightBlocker(blockersAbscissa,roomPos.x-roomSize.x/2,new Vector2(roomPos.z-roomSize.z/2,roomPos.z+roomSize.z/2));
+            RemoveLightBlocker(blockersAbscissa,roomPos.x+roomSize.x/2,new Vector2(roomPos.z-roomSize.z/2,roomPos.z+roomSize.z/2));
+            RemoveLightBlocker(blockersOrdinate,roomPos.z-roomSize.z/2,new Vector2(roomPos.x-roomSize.x/2,roomPos.x+roomSize.x/2));
+            RemoveLightBlocker(blockersOrdinate,roomPos.z+roomSize.z/2,new Vector2(roomPos.x-roomSize.x/2,roomPos.x+roomSize.x/2));
             DestroyImmediate(room.gameObject);
         }
         dungeonRooms=finalDungeonRooms;
+
+        // Instantiate new blockers
+		Dictionary<float,List<Vector2>> mergedBlockersAbscissa=GetMergedLightBlockers(blockersOrdinate);
+		Dictionary<float,List<Vector2>> mergedBlockersOrdinate=GetMergedLightBlockers(blockersAbscissa);
 
 		// Instantiate new doors
 		foreach (Vector3 hotSpotPos in doorHotSpots.Keys)
@@ -485,12 +493,13 @@ public class DungeonGenerator2 : SingletonMonoBehaviour
 
     private void GenerateDungeonPostPathfindingScan(AstarPath script)
     {
+        // This handler removes itself on entry, so it runs once per generation.
+        AstarPath.OnLatePostScan-=GenerateDungeonPostPathfindingScan;
 		Transform staticContainerTfm=(Application.isPlaying?SingletonManager.Get<Dungeon>().StaticContainer:testGenerationContainerTfm);
     	
         // Because of grid graph system, we need to asert rooms bounds to hide
         foreach (Room dungeonRoom in this.dungeonRooms)
         {
-            // Each scan adds this handler again, and it is never removed in the shown code.
             dungeonRoom.AssertIsLoaded();
             dungeonRoom.Hide();
 			dungeonRoom.TurnCleanLights(false);
@@ -518,6 +527,13 @@ public class DungeonGenerator2 : SingletonMonoBehaviour
 	{
 		if (Application.isPlaying) { dungeon.AddDynamicElementForScaling(tfm,null); }
 		else { tfm.parent=testGenerationContainerTfm; }
+	}
+
+	private void RemoveLightBlocker(Dictionary<float,List<Vector2>> sections,float key,Vector2 section)
+	{
+		if (!sections.ContainsKey(key)) { return; }
+		sections[key].Remove(section);
+		if (sections[key].Count<1) { sections.Remove(key); }
 	}
 
 	private Dictionary<float,List<Vector2>> GetMergedLightBlockers(Dictionary<float,List<Vector2>> lightBlockerSections)
