@@ -47,7 +47,8 @@ public class DungeonStatisticsElement : MonoBehaviour
             }
             else if (guiElement.Description.StartsWith("FORMAT/TIME"))
             {
-                this.statisticsValue.Text = string.Format("{0:HH:mm:ss}", TimeSpan.FromSeconds(Mathf.RoundToInt(value)));
+                TimeSpan time = TimeSpan.FromSeconds(Mathf.RoundToInt(value));
+                this.statisticsValue.Text = string.Format("{0:00}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds);
             }
         }
     }
