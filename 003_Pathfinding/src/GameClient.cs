@@ -129,9 +129,6 @@ public class GameClient : GameInterface, IGameClient
 
     internal void Connect()
     {
-        // Reset first, so a failed or skipped connect never leaves an old server id.
-        this.SteamIDServer = SteamID.Zero;
-
         switch (this.GameClientConnectionState)
         {
             // Already connected or connecting: nothing is sent again.
@@ -142,6 +139,9 @@ public class GameClient : GameInterface, IGameClient
             case GameClientConnectionState.ConnectionToServerHasTimedOut:
             case GameClientConnectionState.DisconnectedFromServer:
             {
+                // Reset first, so a failed connect never leaves an old server id.
+                this.SteamIDServer = SteamID.Zero;
+
                 // When hosting, the server is this user and the client box is wired to the local
                 // server's pipe instead of a remote peer.
                 if (this.Session.IsHosting)
