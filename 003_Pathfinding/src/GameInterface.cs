@@ -158,6 +158,11 @@ public abstract class GameInterface: IGameInterface
                     this.GameService.CreateGameComplete -= new EventHandler<CreateGameCompleteEventArgs>(GameService_CreateGameComplete);
                 }
 
+                if (this.Session != null)
+                {
+                    this.Session.SessionChange -= new EventHandler<SessionChangeEventArgs>(Session_SessionChange);
+                }
+
                 if (this.MessageBox != null)
                 {
                     this.MessageBox.Dispose();
@@ -195,7 +200,7 @@ public abstract class GameInterface: IGameInterface
             case SessionChangeAction.ExitSession:
                 {
                     Diagnostics.Assert(e.Session == this.Session);
-                    // The session handler is detached only when the session exits, not on Dispose.
+                    // The session handler is detached when the session exits, or earlier on Dispose.
                     this.Session.SessionChange -= new EventHandler<SessionChangeEventArgs>(Session_SessionChange);
                     break;
                 }
