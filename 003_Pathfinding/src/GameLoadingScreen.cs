@@ -21,7 +21,7 @@ public class GameLoadingScreen : SingletonGuiScreen
 
     protected override IEnumerator OnLoad()
     {
-        base.OnLoad();
+        yield return base.OnLoad();
 
         loadingPanel.Show();
         loadingBarTfm.Width = 150;
