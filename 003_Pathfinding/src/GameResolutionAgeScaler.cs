@@ -37,6 +37,15 @@ public class GameResolutionAgeScaler : MonoBehaviour
         manager.OnGameResolutionChanged += OnGameResolutionChanged;
 	}
 
+    private void OnDestroy()
+    {
+        IGameResolutionService manager = Services.GetService<IGameResolutionService>();
+        if (manager != null)
+        {
+            manager.OnGameResolutionChanged -= OnGameResolutionChanged;
+        }
+    }
+
     #endregion
 
     #region Private methods
