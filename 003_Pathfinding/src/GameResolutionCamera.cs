@@ -46,6 +46,15 @@ public class GameResolutionCamera : MonoBehaviour
         manager.OnGameResolutionChanged += OnGameResolutionChanged;
 	}
 
+    private void OnDestroy()
+    {
+        IGameResolutionService manager = Services.GetService<IGameResolutionService>();
+        if (manager!=null)
+        {
+            manager.OnGameResolutionChanged -= OnGameResolutionChanged;
+        }
+    }
+
     #endregion
 
     #region Private methods
@@ -103,9 +112,9 @@ public class GameResolutionCamera : MonoBehaviour
 
 	private void UpdateCamProjectionMatrix()
 	{
-		// Horizontal extent taken from the current resolution ratio, so an orthographic size of 5
+		// Horizontal extent taken from the game ratio, so an orthographic size of 5
 		// at 16:9 spans about -8.9 to 8.9.
-		float left = -cam.orthographicSize*currentRatio;
+		float left = -cam.orthographicSize*Services.GetService<IGameResolutionService>().GameRatio;
 		float right = -left;
 		float botom = -cam.orthographicSize;
         float top = -botom;
