@@ -220,7 +220,7 @@ public class GameServer : GameInterface, IDisposable, IGameInterface, IGameServe
 
 				// Preprocess.
 				bool canBeProcessed = true;
-				if (!(order is Order))
+				if (order is Order)
 				{
 					OrderProcessorInfo orderProcessorInfo;
 					// An order type with no registered processor passes preprocessing.
