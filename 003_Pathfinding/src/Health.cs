@@ -245,7 +245,8 @@ public class Health : MonoBehaviour
 				}
 			}
 
-			if (healthRegen > 0 && !IsFullLive())
+			bool healing = healthRegen > 0 && !IsFullLive();
+			if (healing)
 			{
 				AddHealth(healthRegen * Time.deltaTime);
 				// OnHealStart fires only when healing begins after a frame without it.
@@ -254,7 +255,7 @@ public class Health : MonoBehaviour
 					OnHealStart();	
 				}
 			}
-			previousHeal = healthRegen > 0;
+			previousHeal = healing;
 		
 			healthBarScaler.localScale = new Vector3(GetHealth() / GetMaxHealth(), 1, 1);
 		}
