@@ -78,10 +78,10 @@ public class LevelRangeConfig
         {
             return this.IsMatching(dungeonLevelFrom);
         }
-        // In the span test the bounds are strict, unlike the single-level overload. Only the two
-        // ends are tested, never the inside of the span.
-        if ((this.LevelMin < 0 || this.LevelMin < dungeonLevelFrom) &&
-            (this.LevelMax < 0 || dungeonLevelFrom < this.LevelMax))
+        // In the span test the bounds are inclusive, like the single-level overload. The span
+        // matches when any part of it overlaps the range.
+        if ((this.LevelMin < 0 || this.LevelMin <= dungeonLevelTo) &&
+            (this.LevelMax < 0 || dungeonLevelFrom <= this.LevelMax))
         {
             return true;
         }
