@@ -39,16 +39,16 @@ public class MaterialConfigHelper : MonoBehaviour
         // modulo below divides by zero.
         int numTilesX           = baseTex.width / this.tileWidth;
         int numTilesY           = baseTex.height / this.tileHeight;
-        // Wraps negative indices down to minus the tile count: -1 with 4 tiles gives 3. The
-        // wrapped value is written back.
-        this.tileX              = (this.tileX + numTilesX) % numTilesX;
-        this.tileY              = (this.tileY + numTilesY) % numTilesY;
+        // Wraps any index into the tile range: -1 with 4 tiles gives 3. The wrapped value is
+        // written back.
+        this.tileX              = ((this.tileX % numTilesX) + numTilesX) % numTilesX;
+        this.tileY              = ((this.tileY % numTilesY) + numTilesY) % numTilesY;
 
         // One tile's share of the texture: a 32 px tile in a 128 px texture gives 0.25.
         material.SetTextureScale(textureName, new Vector2((float)this.tileWidth / (float)baseTex.width, (float)this.tileHeight / (float)baseTex.height));
-        // Tile 2 of 32 px in 128 px starts at 0.5; the offset fields are added as texture-space
-        // units.
-        material.SetTextureOffset(textureName, new Vector2(this.xOffset + (float)this.tileX * this.tileWidth / baseTex.width, this.yOffset + (float)this.tileY * this.tileHeight / baseTex.height));
+        // Tile 2 of 32 px in 128 px starts at 0.5; the offset fields are added in pixels before
+        // scaling to texture space.
+        material.SetTextureOffset(textureName, new Vector2((this.xOffset + (float)this.tileX * this.tileWidth) / baseTex.width, (this.yOffset + (float)this.tileY * this.tileHeight) / baseTex.height));
     }
 
     private void OnGUI()
