@@ -205,6 +205,7 @@ public class Mover : MonoBehaviour
             this.repulsiveCollider.enabled = true;
         this.isRequestingPath = false;
         this.isNewPathRequestNeeded = false;
+        AstarPath.OnGraphsUpdated -= OnGraphsUpdated;
 
         if (this.OnMoveStopped != null)
             this.OnMoveStopped();
@@ -259,6 +260,7 @@ public class Mover : MonoBehaviour
         if (path.vectorPath.Count < 1)
         {
             Diagnostics.LogError(this.name + " > Empty path returned!");
+            this.StopMove();
             return;
         }
 
