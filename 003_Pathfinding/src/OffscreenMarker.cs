@@ -86,7 +86,9 @@ public class OffscreenMarker : MonoBehaviour
 	{
 		// A tracked transform takes precedence; if it is destroyed, the last stored position is
 		// used instead.
-		return trackedTfm != null ? trackedTfm.position : trackedPos;
+		if (trackedTfm != null)
+			trackedPos = trackedTfm.position;
+		return trackedPos;
 	}
 	
 	// Update is called once per frame
