@@ -223,6 +223,7 @@ public class Room : SimMonoBehaviour
             else if ( adjacentRoom.Depth > this.Depth + 1 )
             {
                 adjacentRoom.Depth = this.Depth + 1;
+                adjacentRoom.PropagateDepth();
             }
         }
     }
@@ -784,7 +785,7 @@ public class Room : SimMonoBehaviour
     /// </summary>
     public void OnAdjacentRoomPowerChanged( bool isAdjacentRoomPowered )
     {
-        if ( this.IsPowered == isAdjacentRoomPowered )
+        if ( !this.IsPowered && !isAdjacentRoomPowered )
         {
             return;
         }
@@ -913,16 +914,20 @@ public class Room : SimMonoBehaviour
     {
         // Module type names starting with "MajorModule_" go to the major slot; all others go to a
         // minor slot.
+        bool isBuilt;
         if ( moduleTypeName.ToString().StartsWith( "MajorModule_" ) )
         {
-            this.BuildMajorModule( moduleTypeName, checkRoomPower, consumeIndustry, instantBuild );
+            isBuilt = this.BuildMajorModule( moduleTypeName, checkRoomPower, consumeIndustry, instantBuild );
         }
         else
         {
-            this.BuildMinorModule( moduleTypeName, clickWorldPos, checkRoomPower, consumeIndustry, instantBuild );
+            isBuilt = this.BuildMinorModule( moduleTypeName, clickWorldPos, checkRoomPower, consumeIndustry, instantBuild );
         }
 
-        this.gameEventManager.TriggerModuleBuiltEvent( moduleTypeName );
+        if ( isBuilt )
+        {
+            this.gameEventManager.TriggerModuleBuiltEvent( moduleTypeName );
+        }
     }
 
     public void BuildCrystal()

@@ -29,6 +29,10 @@ namespace Tests
 			Assert.All(Hero.ActiveRecruitedHeroes, hero => Assert.Same(start, hero.MoverCpnt.CurrentRoom));
 
 			Assert.Equal(layout, Layout(DungeonScene.Create(7)));
+
+			// A room's depth counts the rooms from the start room by the shortest way, so neighbours differ by one at most.
+			Room[] rooms = DungeonScene.Create(1).StaticContainer.GetComponentsInChildren<Room>(true);
+			Assert.All(rooms, room => Assert.All(room.AdjacentRooms, adjacent => Assert.InRange(adjacent.Depth - room.Depth, -1, 1)));
 		}
 	}
 }
