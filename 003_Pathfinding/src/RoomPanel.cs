@@ -94,7 +94,7 @@ public class RoomPanel : SingletonGuiPanel
     }
     protected override System.Collections.IEnumerator OnLoad()
     {
-        base.OnLoad();
+        yield return base.OnLoad();
 
         IGameEventService gameEventManager = Services.GetService<IGameEventService>();
         gameEventManager.OnRoomSelectionChanged += new RoomSelectionEventHandler(OnRoomSelectionChanged);
