@@ -296,7 +296,7 @@ public partial class SpriteAnimationRuntime : MonoBehaviour
         this.transform.localPosition = this.initLocalPos;
         // Pixel offsets become local units by scaling with object size over tile size, e.g. 8 px
         // on a 32 px tile at scale 2 moves 0.5 units.
-        this.transform.localPosition += this.CurrentAnim.Config.XPixelOffset * this.transform.lossyScale.x / this.CurrentAnim.Config.TileWidth * Vector3.right;
+        this.transform.localPosition += this.CurrentAnim.Config.XPixelOffset * this.transform.localScale.x / this.CurrentAnim.Config.TileWidth * Vector3.right;
         this.transform.localPosition += this.CurrentAnim.Config.YPixelOffset * this.transform.localScale.y / this.CurrentAnim.Config.TileHeight * Vector3.up;
     }
 
