@@ -13,7 +13,7 @@ public class TriggerDebug :  MonoBehaviour {
 
   private void OnCollisionEnter(Collision collision)
   {
-    // Reads collision.rigidbody, which is null when the other object has no Rigidbody.
-    Diagnostics.Log("OnCollisionEnter other=" + collision.rigidbody.name, this.gameObject);
+    // Reads collision.rigidbody, which is null when the other object has no Rigidbody; the collider name is used then.
+    Diagnostics.Log("OnCollisionEnter other=" + (collision.rigidbody != null ? collision.rigidbody.name : collision.collider.name), this.gameObject);
   }
 }
