@@ -43,8 +43,8 @@ public class WallTile : MonoBehaviour
         // Derives a column from the tile's local x in tiles. With 4 columns and x of 3 tiles:
         // round(2) - 3 = -1.
         int xVariance   = Mathf.RoundToInt((float)textureVariance.XVarianceCount * 0.5f) - Mathf.CeilToInt(this.transform.localPosition.x / dungeon.GetTileSize().x);
-        // Adding the count once wraps values down to minus the count: -1 becomes 3.
-        xVariance       = (xVariance + textureVariance.XVarianceCount) % textureVariance.XVarianceCount; // clamp to base 0
+        // Wrapping the remainder keeps any value within the column range: -1 becomes 3.
+        xVariance       = ((xVariance % textureVariance.XVarianceCount) + textureVariance.XVarianceCount) % textureVariance.XVarianceCount; // clamp to base 0
 
         // Apply variance
         this.textureVariance.ApplyVariance(xVariance, yVariance);
