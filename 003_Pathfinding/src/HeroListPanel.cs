@@ -65,7 +65,7 @@ public class HeroListPanel : SingletonGuiPanel
     protected override IEnumerator OnLoad()
     {
         // Subscribes to game events once on load; there is no matching unsubscribe here.
-        base.OnLoad();
+        yield return base.OnLoad();
         IGameEventService gameEventManager = Cyrotor.Unity.Framework.Services.GetService<IGameEventService>();
         gameEventManager.OnInGameClickDown += new InGameClickDownEventHandler(OnInGameClickDown);
         gameEventManager.OnHeroSelectionChanged += new HeroSelectionEventHandler(OnHeroSelectionChanged);
