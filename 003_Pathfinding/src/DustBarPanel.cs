@@ -73,7 +73,7 @@ public class DustBarPanel : SingletonGuiPanel
 
 	protected override IEnumerator OnLoad()
 	{
-		base.OnLoad();
+		yield return base.OnLoad();
 		this.gameControlManager = Services.GetService<IGameControlService>();
 		this.audioEventService = Services.GetService<IAudioEventService>();
 		IGameEventService gameEventManager = Services.GetService<IGameEventService>();
