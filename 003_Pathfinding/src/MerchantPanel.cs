@@ -137,7 +137,7 @@ public class MerchantPanel : InventoryPanel
 
 	protected override IEnumerator OnLoadGame()
 	{
-		base.OnLoadGame();
+		yield return base.OnLoadGame();
 		// An open merchant screen is closed instantly when a game is loaded.
 		this.Hide(true);
 
