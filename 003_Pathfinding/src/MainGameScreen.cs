@@ -311,8 +311,9 @@ public class MainGameScreen : SingletonGuiScreen
 
         gameOverPanel.Hide();
 
-        // Each show adds another handler, so repeated shows refresh several times per change.
+        // The handler added by an earlier show is replaced, so each change refreshes once.
         IGameEventService gameEventManager = Services.GetService<IGameEventService>();
+        gameEventManager.OnDungeonFIDSChanged -= new DungeonFIDSChangedEventHandler(OnDungeonFIDSChanged);
         gameEventManager.OnDungeonFIDSChanged += new DungeonFIDSChangedEventHandler(OnDungeonFIDSChanged);
 
         RefreshContent();
