@@ -71,8 +71,8 @@ public class AgeControlSliderRadial : AgeControlSlider
                 // Separate horizontal and vertical half-sizes let the track follow an ellipse in a
                 // non-square parent. Y is subtracted because screen Y grows downward.
                 float sY = 0.5f * this.AgeTransform.GetParent().Height;
-                this.AgeTransform.X = parentRadius + (parentRadius * relativeRadius * Mathf.Cos(0.017453292f * (90.0f - this.Angle))) - 0.5f * this.AgeTransform.Width;
-                this.AgeTransform.Y = sY - (sY * relativeRadius * Mathf.Sin(0.017453292f * (90.0f - this.Angle))) - 0.5f * this.AgeTransform.Height;
+                this.AgeTransform.X = parentRadius + (parentRadius * relativeRadius * Mathf.Cos(Mathf.Deg2Rad * (90.0f - this.Angle))) - 0.5f * this.AgeTransform.Width;
+                this.AgeTransform.Y = sY - (sY * relativeRadius * Mathf.Sin(Mathf.Deg2Rad * (90.0f - this.Angle))) - 0.5f * this.AgeTransform.Height;
 
                 // Because this outside controller does class the underlying structure (the container is rounding the value)
                 // OnApplyText, we need to do just the same here
@@ -169,7 +169,7 @@ public class AgeControlSliderRadial : AgeControlSlider
             offset.y /= sY;
             // Only the drag component along the slider axis counts. Y is negated to match the
             // downward screen Y.
-            float projectedIndicatorOffset = offset.x * Mathf.Cos(0.017453292f * (90.0f - this.Angle)) - offset.y * Mathf.Sin(0.017453292f * (90.0f - this.Angle));
+            float projectedIndicatorOffset = offset.x * Mathf.Cos(Mathf.Deg2Rad * (90.0f - this.Angle)) - offset.y * Mathf.Sin(Mathf.Deg2Rad * (90.0f - this.Angle));
 
             relativeRadius += projectedIndicatorOffset;
 

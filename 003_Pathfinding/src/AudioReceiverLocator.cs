@@ -21,9 +21,9 @@ public class AudioReceiverLocator : Cyrotor.Unity.Framework.Behaviour
         // Distance along the parent's view line down to y = 0 is height / cos(90° - pitch),
         // converted to radians. For example, height 10 at pitch 30° gives 10 / cos 60° = 20. A
         // pitch of 0 divides by zero.
-        float num = this.parentTransform.position.y / Mathf.Cos((90f - this.parentTransform.eulerAngles.x) * 0.017453292f);
+        float groundDistance = this.parentTransform.position.y / Mathf.Cos((90f - this.parentTransform.eulerAngles.x) * Mathf.Deg2Rad);
         // Only local z moves, which places the receiver that fraction of the way toward the
         // ground.
-        base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, num * this.GroundDistancePercent);
+        base.transform.localPosition = new Vector3(base.transform.localPosition.x, base.transform.localPosition.y, groundDistance * this.GroundDistancePercent);
     }
 }
