@@ -80,18 +80,18 @@ namespace Cyrotor.Unity.Audio
             {
                 return this.persistentEvents[eventName].FmodEvent;
             }
-            Event event2 = this.LoadEvent(eventName);
-            if (event2 == null)
+            Event persistentEvent = this.LoadEvent(eventName);
+            if (persistentEvent == null)
             {
                 return null;
             }
             if (this.persistentEvents.ContainsKey(eventName))
             {
-                this.persistentEvents[eventName] = new PersistantEvent(eventName, event2, PersistantEvent.PersistantEventState.Playing);
+                this.persistentEvents[eventName] = new PersistantEvent(eventName, persistentEvent, PersistantEvent.PersistantEventState.Playing);
             }
             else
             {
-                this.persistentEvents.Add(eventName, new PersistantEvent(eventName, event2, PersistantEvent.PersistantEventState.Playing));
+                this.persistentEvents.Add(eventName, new PersistantEvent(eventName, persistentEvent, PersistantEvent.PersistantEventState.Playing));
             }
             // Parameters alternate name and value, e.g. ("speed", 2f, "pitch", 0.5f). Each value
             // must be a boxed float: an int such as 2 makes the unboxing cast throw.
@@ -102,15 +102,15 @@ namespace Cyrotor.Unity.Audio
                     "Invalid argument format: Play(eventName, mode, parmeterName1, parameterValue1, ...");
                 for (int i = 0; i < parameters.Length; i += 2)
                 {
-                    string str = parameters[i] as string;
-                    float num2 = (float)parameters[i + 1];
+                    string parameterName = parameters[i] as string;
+                    float parameterValue = (float)parameters[i + 1];
                     // This runs after the entry is stored, because SetPersistentEventParameter
                     // looks the event up by name and refuses names that are not loaded.
-                    this.SetPersistentEventParameter(eventName, (StaticString)str, num2);
+                    this.SetPersistentEventParameter(eventName, (StaticString)parameterName, parameterValue);
                 }
             }
-            this.eventService.PlayEvent(event2);
-            return event2;
+            this.eventService.PlayEvent(persistentEvent);
+            return persistentEvent;
         }
 
         public void SetPersistentEventParameter(StaticString eventName, StaticString parameterName, float value)
@@ -193,35 +193,35 @@ namespace Cyrotor.Unity.Audio
                 while (enumerator.MoveNext())
                 {
                     StaticString current = enumerator.Current;
-                    PersistantEvent event3 = this.persistentEvents[current];
+                    PersistantEvent persistentEvent = this.persistentEvents[current];
                     // Paused entries keep their key with a null event, so they are neither moved
                     // nor restarted until played again.
-                    if (event3.State == PersistantEvent.PersistantEventState.Pause)
+                    if (persistentEvent.State == PersistantEvent.PersistantEventState.Pause)
                     {
                         continue;
                     }
-                    if (event3.FmodEvent == null)
+                    if (persistentEvent.FmodEvent == null)
                     {
                         Diagnostics.LogWarning("The persistent event '" + current + "' is null.", new object[0]);
                         continue;
                     }
                     EVENT_STATE event_state = EVENT_STATE.ERROR;
-                    RESULT result = event3.FmodEvent.getState(ref event_state);
-                    bool flag = false;
+                    RESULT result = persistentEvent.FmodEvent.getState(ref event_state);
+                    bool isPlaying = false;
                     if (result == RESULT.OK)
                     {
                         if ((event_state & EVENT_STATE.CHANNELSACTIVE) != 0)
                         {
-                            flag = true;
+                            isPlaying = true;
                         }
                         else
                         {
-                            flag = false;
+                            isPlaying = false;
                         }
                     }
                     else if (result == RESULT.ERR_INVALID_HANDLE)
                     {
-                        flag = false;
+                        isPlaying = false;
                     }
                     else
                     {
@@ -230,26 +230,26 @@ namespace Cyrotor.Unity.Audio
                         Diagnostics.LogWarning(string.Concat(new object[] { "Fmod error reported: ", result, " - ", Error.String(result), "." }), new object[0]);
                         continue;
                     }
-                    if (flag)
+                    if (isPlaying)
                     {
-                        event3.FmodEvent.set3DAttributes(ref position, ref velocity, ref orientation);
+                        persistentEvent.FmodEvent.set3DAttributes(ref position, ref velocity, ref orientation);
                         continue;
                     }
                     // The previous handle has stopped or become invalid, so a fresh 3D event is
                     // fetched at the current position and started. This is how a looping
                     // persistent event is kept alive without the caller re-playing it.
-                    event3.FmodEvent = this.eventService.Get3DEvent(current, EventMode, position, velocity, orientation);
-                    if (event3.FmodEvent != null)
+                    persistentEvent.FmodEvent = this.eventService.Get3DEvent(current, EventMode, position, velocity, orientation);
+                    if (persistentEvent.FmodEvent != null)
                     {
                         // PersistantEvent is a struct, so assigning FmodEvent on the local copy
                         // does not reach the dictionary; the copy is queued and stored after
                         // enumeration ends.
                         this.persistantEventChanges.Add(new PersistantEvent {
                             Name = current,
-                            FmodEvent = event3.FmodEvent,
-                            State = event3.State
+                            FmodEvent = persistentEvent.FmodEvent,
+                            State = persistentEvent.State
                         });
-                        this.eventService.PlayEvent(event3.FmodEvent);
+                        this.eventService.PlayEvent(persistentEvent.FmodEvent);
                     }
                 }
             }
@@ -308,9 +308,9 @@ namespace Cyrotor.Unity.Audio
                     // throws on any other boxed type.
                     Diagnostics.Assert(parameters[i] is string);
                     Diagnostics.Assert(parameters[i + 1] is float);
-                    string str = parameters[i] as string;
-                    float num2 = (float)parameters[i + 1];
-                    this.SetEventParameter(item, (StaticString)str, num2);
+                    string parameterName = parameters[i] as string;
+                    float parameterValue = (float)parameters[i + 1];
+                    this.SetEventParameter(item, (StaticString)parameterName, parameterValue);
                 }
             }
             Diagnostics.Assert((this.eventService != null) && (this.fmodEvents != null));
@@ -387,13 +387,13 @@ namespace Cyrotor.Unity.Audio
             }
             // The event is created at the emitter's current position, velocity and facing so it
             // does not start at the origin before the first update.
-            Event event2 = this.eventService.Get3DEvent(eventName, EventMode, this.Position, this.Velocity, this.Orientation);
-            if (event2 == null)
+            Event fmodEvent = this.eventService.Get3DEvent(eventName, EventMode, this.Position, this.Velocity, this.Orientation);
+            if (fmodEvent == null)
             {
                 return null;
             }
             EVENT_STATE out_state = EVENT_STATE.ERROR;
-            event2.getState(ref out_state);
+            fmodEvent.getState(ref out_state);
             // ERROR is tested before READY so an event reporting both is still refused.
             if ((out_state & EVENT_STATE.ERROR) != 0)
             {
@@ -402,7 +402,7 @@ namespace Cyrotor.Unity.Audio
             }
             if ((out_state & EVENT_STATE.READY) != 0)
             {
-                return event2;
+                return fmodEvent;
             }
             Diagnostics.LogWarning("Fmod event <" + eventName + "> is not ready to play.", new object[0]);
             return null;
@@ -426,16 +426,16 @@ namespace Cyrotor.Unity.Audio
                 {
                     for (int i = 0; i < this.PersistentEventsPlayedAtStart.Length; i++)
                     {
-                        string str = this.PersistentEventsPlayedAtStart[i];
-                        this.PlayPersistantEvent((StaticString)str, new object[0]);
+                        string persistentEventName = this.PersistentEventsPlayedAtStart[i];
+                        this.PlayPersistantEvent((StaticString)persistentEventName, new object[0]);
                     }
                 }
                 if (this.NormalEventsPlayedAtStart != null)
                 {
                     for (int j = 0; j < this.NormalEventsPlayedAtStart.Length; j++)
                     {
-                        string str2 = this.NormalEventsPlayedAtStart[j];
-                        this.PlayEvent((StaticString)str2, new object[0]);
+                        string normalEventName = this.NormalEventsPlayedAtStart[j];
+                        this.PlayEvent((StaticString)normalEventName, new object[0]);
                     }
                 }
             }
@@ -472,8 +472,8 @@ namespace Cyrotor.Unity.Audio
                 {
                     for (int i = 0; i < this.PersistentEventsPlayedAtStart.Length; i++)
                     {
-                        string str = this.PersistentEventsPlayedAtStart[i];
-                        this.StopPersistentEvent((StaticString)str, false);
+                        string persistentEventName = this.PersistentEventsPlayedAtStart[i];
+                        this.StopPersistentEvent((StaticString)persistentEventName, false);
                     }
                 }
             }
@@ -511,32 +511,32 @@ namespace Cyrotor.Unity.Audio
             // one.
             for (int i = this.fmodEvents.Count - 1; i >= 0; i--)
             {
-                Event event3 = this.fmodEvents[i];
-                if (event3 != null)
+                Event fmodEvent = this.fmodEvents[i];
+                if (fmodEvent != null)
                 {
                     EVENT_STATE event_state = EVENT_STATE.ERROR;
-                    event3.getState(ref event_state);
+                    fmodEvent.getState(ref event_state);
                     if ((event_state & EVENT_STATE.CHANNELSACTIVE) != 0)
                     {
                         // A zero facing vector is not passed to FMOD; only position and velocity
                         // are updated in that case.
                         if (this.Orientation == Vector3.zero)
                         {
-                            event3.set3DAttributes(ref position, ref velocity);
+                            fmodEvent.set3DAttributes(ref position, ref velocity);
                         }
                         else
                         {
-                            event3.set3DAttributes(ref position, ref velocity, ref orientation);
+                            fmodEvent.set3DAttributes(ref position, ref velocity, ref orientation);
                         }
                     }
                     else if ((event_state & EVENT_STATE.ERROR) != 0)
                     {
-                        this.fmodEvents.Remove(event3);
+                        this.fmodEvents.Remove(fmodEvent);
                     }
                     else if ((event_state & EVENT_STATE.STARVING) != 0)
                     {
                         Diagnostics.LogWarning("Event is starving, maybe there is too much events played.", new object[0]);
-                        this.fmodEvents.Remove(event3);
+                        this.fmodEvents.Remove(fmodEvent);
                     }
                 }
             }
