@@ -829,14 +829,14 @@ namespace Cyrotor.Unity.Simulation
 				return;
 			}
 
-			int propertyIndex1 = GetPropertyIndex(provider.ModifierDescriptor.TargetPropertyName);
-			if (propertyIndex1 < 0 || propertyIndex1 >= properties.Count)
+			int targetPropertyIndex = GetPropertyIndex(provider.ModifierDescriptor.TargetPropertyName);
+			if (targetPropertyIndex < 0 || targetPropertyIndex >= properties.Count)
 			{
 				return;
 			}
 
-			SimulationProperty property1 = properties[propertyIndex1];
-			if (property1.PropertyDescriptor.IsSealed)
+			SimulationProperty targetProperty = properties[targetPropertyIndex];
+			if (targetProperty.PropertyDescriptor.IsSealed)
 			{
 				return;
 			}
@@ -851,12 +851,12 @@ namespace Cyrotor.Unity.Simulation
 			{
 				// The check returns false when the target appears in the order before one of its
 				// operands. In that case the stored order is stale and must be rebuilt.
-				SimulationModifierDescriptor.ForEachPropertyOperandFunction forEachPropertyOperation1 = dependancy =>
+				SimulationModifierDescriptor.ForEachPropertyOperandFunction isOrderedAfterOperand = dependancy =>
 				{
 					int dependentIndex = GetPropertyIndex(dependancy);
 					for (int i = 0; i < orderedProperties.Length; i++)
 					{
-						if (orderedProperties[i] == propertyIndex1)
+						if (orderedProperties[i] == targetPropertyIndex)
 						{
 							return false;
 						}
@@ -867,14 +867,14 @@ namespace Cyrotor.Unity.Simulation
 					}
 					return true;
 				};
-				if (orderedProperties != null && !provider.ModifierDescriptor.ForEachPropertyOperand(forEachPropertyOperation1))
+				if (orderedProperties != null && !provider.ModifierDescriptor.ForEachPropertyOperand(isOrderedAfterOperand))
 				{
 					this.SetDirtyFlags((uint)DirtyFlags.ModifierOrders);
 				}
 			}
 			// Modifiers are kept sorted by priority, then operation, then source object name. With
 			// equal keys the provider is inserted at the matching position.
-			int num4 = property1.ModifierProviders.BinarySearch(match =>
+			int index = targetProperty.ModifierProviders.BinarySearch(match =>
 			{
 				int result = match.ModifierDescriptor.Priority.CompareTo(provider.ModifierDescriptor.Priority);
 				if (result == 0)
@@ -887,12 +887,12 @@ namespace Cyrotor.Unity.Simulation
 				}
 				return result;
 			});
-			if (num4 < 0)
+			if (index < 0)
 			{
-				num4 = ~num4;
+				index = ~index;
 			}
-			property1.ModifierProviders.Insert(num4, provider);
-			SetPropertyDirty(propertyIndex1);
+			targetProperty.ModifierProviders.Insert(index, provider);
+			SetPropertyDirty(targetPropertyIndex);
 		}
 
 		/// <summary>
