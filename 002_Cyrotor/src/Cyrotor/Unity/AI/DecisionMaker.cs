@@ -147,7 +147,7 @@ namespace Cyrotor.Unity.AI
 				return float.MinValue;
 			}
 
-			float num = 0f;
+			float score = 0f;
 			if (parameters != null)
 			{
 				for (int i = 0; i < parameters.Length; i++)
@@ -155,17 +155,17 @@ namespace Cyrotor.Unity.AI
 					IAIParameter iAIParameter = parameters[i];
 					Diagnostics.Assert(iAIParameter != null);
 					float value = iAIParameter.GetValue(this.interpreterContext);
-					float num2 = (ParameterContextModifier != null) ? ParameterContextModifier(element, iAIParameter) : 1f;
-					num += value * num2;
+					float contextModifier = (ParameterContextModifier != null) ? ParameterContextModifier(element, iAIParameter) : 1f;
+					score += value * contextModifier;
 				}
 			}
 
 			if (this.ScoreTransferFunction != null)
 			{
-				num = this.ScoreTransferFunction(element, num);
+				score = this.ScoreTransferFunction(element, score);
 			}
 
-			return num;
+			return score;
 		}
 	}
 }
