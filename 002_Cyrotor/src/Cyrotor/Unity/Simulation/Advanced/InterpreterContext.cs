@@ -41,48 +41,48 @@ namespace Cyrotor.Unity.Simulation.Advanced
 			{
 				return token;
 			}
-			object obj = false;
-			if (this.registers.TryGetValue((StaticString)token, out obj))
+			object value = false;
+			if (this.registers.TryGetValue((StaticString)token, out value))
 			{
-				return obj;
+				return value;
 			}
-			int i = 0;
-			int num = 0;
-			while (Interpreter.HasEscapeSequence(token, i))
+			int start = 0;
+			int end = 0;
+			while (Interpreter.HasEscapeSequence(token, start))
 			{
-				object obj2 = this.FindEscapeSequence(token, ref i, ref num);
-				object obj3 = null;
-				if (obj2 is Interpreter.Function)
+				object escapeSequence = this.FindEscapeSequence(token, ref start, ref end);
+				object sequenceValue = null;
+				if (escapeSequence is Interpreter.Function)
 				{
-					Interpreter.Function function = obj2 as Interpreter.Function;
-					obj3 = function.Evaluate(this);
+					Interpreter.Function function = escapeSequence as Interpreter.Function;
+					sequenceValue = function.Evaluate(this);
 				}
-				else if (obj2 is Interpreter.Variable)
+				else if (escapeSequence is Interpreter.Variable)
 				{
-					Interpreter.Variable variable = obj2 as Interpreter.Variable;
+					Interpreter.Variable variable = escapeSequence as Interpreter.Variable;
 					if (this.registers.ContainsKey((StaticString)variable.Key))
 					{
-						obj3 = this.registers[(StaticString)variable.Key];
+						sequenceValue = this.registers[(StaticString)variable.Key];
 					}
 				}
-				if (num >= token.Length && i == 0)
+				if (end >= token.Length && start == 0)
 				{
-					if (obj3 == null)
+					if (sequenceValue == null)
 					{
 						return false;
 					}
-					return obj3;
+					return sequenceValue;
 				}
-				else if (obj3 != null)
+				else if (sequenceValue != null)
 				{
-					string oldValue = token.Substring(i, num - i);
-					string newValue = obj3.ToString();
+					string oldValue = token.Substring(start, end - start);
+					string newValue = sequenceValue.ToString();
 					token = token.Replace(oldValue, newValue);
 					// The string changed length, so scanning restarts from the front; unresolved
 					// sequences are stepped over and stay as written.
-					num = 0;
+					end = 0;
 				}
-				i = num;
+				start = end;
 			}
 			return token;
 		}
@@ -92,10 +92,10 @@ namespace Cyrotor.Unity.Simulation.Advanced
 		/// </summary>
 		public object Evaluate(string token, object defaultValue)
 		{
-			object obj = this.Evaluate(token);
-			if (obj != null)
+			object value = this.Evaluate(token);
+			if (value != null)
 			{
-				return obj;
+				return value;
 			}
 			return defaultValue;
 		}
