@@ -286,10 +286,10 @@ namespace Cyrotor.Unity.Simulation.Advanced
 					throw new System.InvalidOperationException("The operator does not exists. Operator = " + array[1]);
 				}
 				this.comparisonOperator = Interpreter.operators[(StaticString)array[1]];
-				float num = 0f;
-				if (float.TryParse(array[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out num))
+				float constant = 0f;
+				if (float.TryParse(array[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out constant))
 				{
-					this.value = num;
+					this.value = constant;
 				}
 				else
 				{
@@ -316,20 +316,20 @@ namespace Cyrotor.Unity.Simulation.Advanced
 				if (propertyIndex >= 0)
 				{
 					float propertyValue = simObject.GetPropertyValue(this.pathWithProperty.PropertyName);
-					float num = 0f;
+					float comparedValue = 0f;
 					if (this.value is float)
 					{
-						num = (float)this.value;
+						comparedValue = (float)this.value;
 					}
 					else if (this.value is Interpreter.FunctionPropertyFilteredCount.PathWithProperty)
 					{
 						Interpreter.FunctionPropertyFilteredCount.PathWithProperty pathWithProperty = this.value as Interpreter.FunctionPropertyFilteredCount.PathWithProperty;
-						num = pathWithProperty.GetValue(simObject);
+						comparedValue = pathWithProperty.GetValue(simObject);
 					}
-					object obj = this.comparisonOperator(propertyValue, num);
+					object comparison = this.comparisonOperator(propertyValue, comparedValue);
 					// Only a boolean true counts; an arithmetic op such as "+" yields a float and
 					// never counts.
-					if (obj is bool && (bool)obj)
+					if (comparison is bool && (bool)comparison)
 					{
 						this.count++;
 					}
@@ -650,11 +650,11 @@ namespace Cyrotor.Unity.Simulation.Advanced
 					queue.Enqueue(stack.Pop());
 				}
 				object[] array = new object[queue.Count];
-				int num = 0;
+				int index = 0;
 				while (queue.Count > 0)
 				{
-					array[num] = queue.Dequeue();
-					num++;
+					array[index] = queue.Dequeue();
+					index++;
 				}
 				return array;
 			}
@@ -670,16 +670,16 @@ namespace Cyrotor.Unity.Simulation.Advanced
 		/// </summary>
 		public static object ParseEscapeSequence(string expression, ref int index)
 		{
-			int num = expression.IndexOf('(', index);
-			int num2 = expression.IndexOf(')', num);
-			string text = expression.Substring(num + 1, num2 - num - 1);
-			StaticString key = (StaticString)expression.Substring(index + 1, num - index - 1);
-			index = num2 + 1;
+			int openIndex = expression.IndexOf('(', index);
+			int closeIndex = expression.IndexOf(')', openIndex);
+			string argument = expression.Substring(openIndex + 1, closeIndex - openIndex - 1);
+			StaticString key = (StaticString)expression.Substring(index + 1, openIndex - index - 1);
+			index = closeIndex + 1;
 			if (Interpreter.Functions.ContainsKey(key))
 			{
-				return Interpreter.Functions[key](text);
+				return Interpreter.Functions[key](argument);
 			}
-			return new Interpreter.Variable(text);
+			return new Interpreter.Variable(argument);
 		}
 
 		public static object[] Tokenize(string expression)
@@ -710,15 +710,15 @@ namespace Cyrotor.Unity.Simulation.Advanced
 					{
 						if (expression[i] == '\'')
 						{
-							int num = expression.IndexOf('\'', i + 1);
-							if (num == -1)
+							int closingQuote = expression.IndexOf('\'', i + 1);
+							if (closingQuote == -1)
 							{
 								// An unclosed quote ends tokenizing; the tokens read so far are
 								// returned.
 								break;
 							}
-							list.Add(expression.Substring(i + 1, num - i - 1));
-							i = num + 1;
+							list.Add(expression.Substring(i + 1, closingQuote - i - 1));
+							i = closingQuote + 1;
 						}
 						else
 						{
@@ -729,28 +729,24 @@ namespace Cyrotor.Unity.Simulation.Advanced
 							}
 							else
 							{
-								int num2 = i;
+								int start = i;
 								if (Interpreter.IsNumber(expression[i]))
 								{
-									int num3;
 									do
 									{
-										num3 = i + 1;
-										i = num3;
+										i++;
 									}
-									while (num3 < expression.Length && (Interpreter.IsNumber(expression[i]) || (i != num2 && expression[i] == '.')));
-									list.Add(expression.Substring(num2, i - num2));
+									while (i < expression.Length && (Interpreter.IsNumber(expression[i]) || (i != start && expression[i] == '.')));
+									list.Add(expression.Substring(start, i - start));
 								}
 								else
 								{
-									int num4;
 									do
 									{
-										num4 = i + 1;
-										i = num4;
+										i++;
 									}
-									while (num4 < expression.Length && (!Interpreter.IsNumber(expression[i]) && "$()'!".IndexOf(expression[i]) == -1));
-									list.Add(new StaticString(expression.Substring(num2, i - num2)));
+									while (i < expression.Length && (!Interpreter.IsNumber(expression[i]) && "$()'!".IndexOf(expression[i]) == -1));
+									list.Add(new StaticString(expression.Substring(start, i - start)));
 								}
 							}
 						}
