@@ -38,10 +38,10 @@ namespace Cyrotor.Unity.AI
 
 			this.nextMessageId = reader.ReadElementString<ulong>("NextMessageId");
 
-			int num = reader.GetAttribute<int>("Count");
+			int count = reader.GetAttribute<int>("Count");
 			reader.ReadStartElement("Messages");
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				Type type = Type.GetType(reader.GetAttribute("AssemblyQualifiedName"));
 

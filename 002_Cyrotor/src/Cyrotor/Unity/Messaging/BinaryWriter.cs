@@ -83,11 +83,11 @@ namespace Cyrotor.Unity.Messaging
         /// </summary>
         public override void Write(string value)
         {
-            int num = 0;
+            int length = 0;
             if (!string.IsNullOrEmpty(value))
-                num = value.Length;
-            this.Write(num);
-            for (int i = 0; i < num; i++)
+                length = value.Length;
+            this.Write(length);
+            for (int i = 0; i < length; i++)
             {
                 this.Write(value[i]);
             }

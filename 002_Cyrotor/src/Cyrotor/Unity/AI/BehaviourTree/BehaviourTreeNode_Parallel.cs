@@ -31,9 +31,9 @@ namespace Cyrotor.Unity.AI.BehaviourTree
 
 			// Succeeded children are skipped. With none left the node succeeds, so under All,
 			// Success comes the tick after the last child succeeds.
-			int num = RunningNodes.Count((bool match) => match == true);
+			int runningCount = RunningNodes.Count((bool match) => match == true);
 
-			if (num == 0)
+			if (runningCount == 0)
 			{
 				state = State.Success;
 			}

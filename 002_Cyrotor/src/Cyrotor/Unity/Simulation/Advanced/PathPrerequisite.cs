@@ -36,12 +36,12 @@ namespace Cyrotor.Unity.Simulation.Advanced
 				throw new System.ArgumentNullException("simulationObject");
 			}
 			Diagnostics.Assert(this.simulationPath != null, "The simulationPath is null.", new object[0]);
-			bool flag = this.simulationPath.IsSimulationObjectValid(simulationObject);
+			bool isValid = this.simulationPath.IsSimulationObjectValid(simulationObject);
 			if (base.Inverted)
 			{
-				return !flag;
+				return !isValid;
 			}
-			return flag;
+			return isValid;
 		}
 
 		public override bool Check(InterpreterContext context)

@@ -39,17 +39,17 @@ namespace Cyrotor.Unity.Simulation.Advanced
 
 		public void Execute(SimulationObject simulationObject)
 		{
-			bool flag = true;
+			bool prerequisitesMet = true;
 			if (this.Prerequisites != null)
 			{
 				for (int i = 0; i < this.Prerequisites.Length; i++)
 				{
 					// Every prerequisite runs, with no short-circuit; with none, the effect
 					// applies.
-					flag &= this.Prerequisites[i].Check(simulationObject);
+					prerequisitesMet &= this.Prerequisites[i].Check(simulationObject);
 				}
 			}
-			if (flag)
+			if (prerequisitesMet)
 			{
 				this.ApplyEffects(simulationObject);
 			}

@@ -59,12 +59,12 @@ namespace Cyrotor.Unity.View.Mapping.AddIns
         /// </summary>
         public static string ToVariation(int value)
         {
-            string str = string.Empty + (char)((value % 26) + 65);
+            string variation = string.Empty + (char)((value % 26) + 65);
             if (26 <= value)
             {
-                str = str.Insert(0, VariationAddIn.ToVariation(value / 26));
+                variation = variation.Insert(0, VariationAddIn.ToVariation(value / 26));
             }
-            return str;
+            return variation;
         }
     }
 }
