@@ -127,14 +127,13 @@ public class ConstructionPanel : SingletonGuiPanel
 	private void RefreshCategoriesNewIcons()
 	{
 		Dungeon dungeon = SingletonManager.Get<Dungeon>(true);
-		int num = 0;
 		AgeControlToggle[] array = this.constructionCategories;
 		for (int i = 0; i < array.Length; i++)
 		{
 			AgeControlToggle ageControlToggle = array[i];
 			// A category shows the "new" icon if any of its constructible modules has never been
 			// highlighted. A category with no modules shows none.
-			List<ConstructibleModuleInfos> constructibleModules = dungeon.GetConstructibleModules(this.categoryNames[num]);
+			List<ConstructibleModuleInfos> constructibleModules = dungeon.GetConstructibleModules(this.categoryNames[i]);
 			ConstructionCategoryPanel component = ageControlToggle.GetComponent<ConstructionCategoryPanel>();
 			bool newIconShowed = false;
 			foreach (ConstructibleModuleInfos current in constructibleModules)
@@ -146,7 +145,6 @@ public class ConstructionPanel : SingletonGuiPanel
 				}
 			}
 			component.SetNewIcon(newIconShowed);
-			num++;
 		}
 	}
 
@@ -167,10 +165,10 @@ public class ConstructionPanel : SingletonGuiPanel
 			this.constructionOptionsTable.ReserveChildren(constructibleModules.Count, this.constructionOptionPrefab, "Module");
 			this.constructionOptionsTable.RefreshChildrenIList(constructibleModules.AsReadOnly(), new AgeTransform.RefreshTableItem<ConstructibleModuleInfos>(this.RefreshConstructibleItem), true, false);
 			this.constructionOptionsTable.ArrangeChildren();
-			int num = this.constructionOptionsTable.ComputeVisibleChildren();
-			this.constructionOptionsTable.Visible = (num > 0);
-			this.constructionInfos.Visible = (num > 0);
-			if (num > 0)
+			int visibleOptionCount = this.constructionOptionsTable.ComputeVisibleChildren();
+			this.constructionOptionsTable.Visible = (visibleOptionCount > 0);
+			this.constructionInfos.Visible = (visibleOptionCount > 0);
+			if (visibleOptionCount > 0)
 			{
 				Rect rect = default(Rect);
 				base.AgeTransform.ComputeGlobalPosition(out rect);
@@ -218,18 +216,18 @@ public class ConstructionPanel : SingletonGuiPanel
 
 	public void ConstructionNext()
 	{
-		int num = this.constructionOptionsTable.ComputeVisibleChildren();
-		if (num > 0)
+		int visibleOptionCount = this.constructionOptionsTable.ComputeVisibleChildren();
+		if (visibleOptionCount > 0)
 		{
-			this.currentModuleIndex = Mathf.Min(this.currentModuleIndex + 1, num - 1);
+			this.currentModuleIndex = Mathf.Min(this.currentModuleIndex + 1, visibleOptionCount - 1);
 			this.UpdateSelectedModule();
 		}
 	}
 
 	public void ConstructionPrevious()
 	{
-		int num = this.constructionOptionsTable.ComputeVisibleChildren();
-		if (num > 0)
+		int visibleOptionCount = this.constructionOptionsTable.ComputeVisibleChildren();
+		if (visibleOptionCount > 0)
 		{
 			this.currentModuleIndex = Mathf.Max(this.currentModuleIndex - 1, 0);
 			this.UpdateSelectedModule();
@@ -338,8 +336,8 @@ public class ConstructionPanel : SingletonGuiPanel
 	/// </summary>
 	private void OnModuleSelected(ConstructibleModulePanel selectedModulePanel)
 	{
-		int num = this.constructionOptionsTable.ComputeVisibleChildren();
-		for (int i = 0; i < num; i++)
+		int visibleOptionCount = this.constructionOptionsTable.ComputeVisibleChildren();
+		for (int i = 0; i < visibleOptionCount; i++)
 		{
 			if (this.constructionOptionsTable.GetChildren()[i].GetComponent<ConstructibleModulePanel>() == selectedModulePanel)
 			{
@@ -395,8 +393,8 @@ public class ConstructionPanel : SingletonGuiPanel
 			this.constructionInfos.Y += (float)this.currentModuleIndex * this.constructionOptionsTable.VerticalSpacing;
 		}
 		this.constructionInfos.Y += this.constructionOptionsTable.ChildHeight * 0.5f - this.constructionInfos.Height * 0.5f;
-		int num = this.constructionOptionsTable.ComputeVisibleChildren();
-		for (int i = 0; i < num; i++)
+		int visibleOptionCount = this.constructionOptionsTable.ComputeVisibleChildren();
+		for (int i = 0; i < visibleOptionCount; i++)
 		{
 			this.constructionOptionsTable.GetChildren()[i].GetComponent<AgeControlToggle>().State = (i == this.currentModuleIndex);
 		}
