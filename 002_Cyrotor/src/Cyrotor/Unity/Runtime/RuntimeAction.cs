@@ -1,10 +1,7 @@
-using Cyrotor.Unity.Game;
-
 namespace Cyrotor.Unity.Runtime
 {
     /// <summary>
-    /// A change action compared with both runtime and game changes: it converts to
-    /// RuntimeChangeAction and to the GameChangeAction of the same value.
+    /// A change action compared with runtime changes: it converts to RuntimeChangeAction.
     /// </summary>
     public struct RuntimeAction
     {
@@ -20,11 +17,6 @@ namespace Cyrotor.Unity.Runtime
         public static implicit operator RuntimeChangeAction(RuntimeAction runtimeAction)
         {
             return runtimeAction.action;
-        }
-
-        public static implicit operator GameChangeAction(RuntimeAction runtimeAction)
-        {
-            return (GameChangeAction)runtimeAction.action;
         }
     }
 }
