@@ -117,6 +117,8 @@ namespace Tests
 				Assert.True(hasHero.Check(room));
 			}
 			Assert.True(twoHeroes.Check(new InterpreterContext(room)));
+			// Equal levels group left to right.
+			Assert.True(Read<InterpreterPrerequisite>("<InterpreterPrerequisite>8 - 3 - 2 eq 3 and !!(12 / 3 / 2 eq 2)</InterpreterPrerequisite>").Check(room));
 			Assert.False(hasHero.Check(room.Children[0]));
 		}
 	}

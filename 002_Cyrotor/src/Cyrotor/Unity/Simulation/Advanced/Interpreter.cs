@@ -612,10 +612,12 @@ namespace Cyrotor.Unity.Simulation.Advanced
 						{
 							while (stack.Count != 0 && Interpreter.operatorsByPrecedence.ContainsKey(stack.Peek()))
 							{
-								// Only strictly higher precedence on the stack is popped, so equal
-								// levels group right to left: "8-3-2" gives 8-(3-2) = 7, while
-								// "2+3*4" gives 14.
-								if (stack.Count <= 0 || Interpreter.operatorsByPrecedence[staticString] >= Interpreter.operatorsByPrecedence[stack.Peek()])
+								// Equal levels group left to right: "8-3-2" gives (8-3)-2 = 3, and
+								// "2+3*4" gives 14. "^" and the prefix "not" pop only strictly
+								// higher levels, so "2^3^2" is 2^(3^2) and "not not a" keeps its
+								// operand.
+								bool rightToLeft = staticString == (StaticString)"^" || staticString == (StaticString)"not";
+								if (stack.Count <= 0 || Interpreter.operatorsByPrecedence[staticString] > Interpreter.operatorsByPrecedence[stack.Peek()] || (rightToLeft && Interpreter.operatorsByPrecedence[staticString] == Interpreter.operatorsByPrecedence[stack.Peek()]))
 								{
 									break;
 								}
