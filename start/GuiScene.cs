@@ -65,6 +65,7 @@ public static class GuiScene
 		ConstructionPanel construction = (ConstructionPanel)Scene.Singletons[typeof(ConstructionPanel)];
 		GameObject option = GuiScene.Prefab("ConstructionOption", prefab => Scene.Set(prefab.GetComponent<ConstructibleModulePanel>(), "toggle", prefab.GetComponent<AgeControlToggle>()), typeof(AgeControlToggle), typeof(ConstructibleModulePanel));
 		Scene.Set(construction, "constructionOptionPrefab", option.transform);
+		Scene.Set(construction, "moduleDestructionCursorTexture", new Texture2D(32, 32));
 		Scene.Set(construction, "constructionCategories", Enumerable.Range(0, 4).Select(index => GuiScene.Panel(construction.transform.parent, typeof(ConstructionCategoryPanel), "Category" + index).gameObject.AddComponent<AgeControlToggle>()).ToArray());
 		foreach (AgeControlToggle category in GuiScene.Field<AgeControlToggle[]>(construction, "constructionCategories"))
 		{

@@ -466,9 +466,10 @@ public class ConstructionPanel : SingletonGuiPanel
 		this.moduleDestructionToggle.State = on;
 		if (on)
 		{
+			// The category closes first, as closing it resets the cursor to the default.
+			this.UnselectCurrentCategory();
 			this.guiManager.SetDefaultCursor(this.moduleDestructionCursorTexture);
 			this.guiManager.ChangeCursor(this.moduleDestructionCursorTexture, CursorMode.Auto);
-			this.UnselectCurrentCategory();
 		}
 		else
 		{
