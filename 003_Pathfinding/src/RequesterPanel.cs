@@ -70,21 +70,21 @@ public class RequesterPanel : SingletonGuiModalPanel
 
     private void OnOkButtonClicked()
     {
-		// The handler runs before hiding, so it can open another requester before this one closes.
-		this.onResult(Result.OK);
+		// Hidden before the handler runs, so a requester that the handler opens stays shown.
         this.Hide();
+		this.onResult(Result.OK);
     }
 
     private void OnYesButtonClicked()
     {
-        this.onResult(Result.Yes);
         this.Hide();
+        this.onResult(Result.Yes);
     }
 
     private void OnNoButtonClicked()
     {
-        this.onResult(Result.No);
         this.Hide();
+        this.onResult(Result.No);
     }
 
     #endregion

@@ -133,6 +133,12 @@ namespace Tests
 			Assert.False(requester.IsVisible);
 			Assert.False(Host.QuitRequested);
 
+			// A requester that the result handler opens stays shown.
+			requester.SetContentAndShow("%RequesterPanelTitle", result => requester.SetContentAndShow("%QuitGameConfirm", none => { }));
+			MenuScene.Click(requester, "OnOkButtonClicked");
+			Assert.True(requester.IsVisible);
+			MenuScene.Click(requester, "OnOkButtonClicked");
+
 			MenuScene.Click(menu, "OnQuitButtonClick");
 			MenuScene.Click(requester, "OnYesButtonClicked");
 			Assert.True(Host.QuitRequested);
