@@ -47,9 +47,7 @@ public partial class SpriteAnimationRuntime : MonoBehaviour
         {
             Diagnostics.LogError(string.Format("{0} > Play animBaseName={1} loop={2} nextAnimName={3} forceRestart={4} animSpeedModifier={5}", this.name, animBaseName, loop, nextAnimName, forceRestart, animSpeedModifier));
         }
-        // With a single animation a null name falls back to it; with several, a null name resolves
-        // to a plain empty-string lookup.
-        if (animBaseName == null && this.anims.Length == 1)
+        if (animBaseName == null)
         {
             animBaseName = this.anims[0].name;
         }
