@@ -262,16 +262,19 @@ namespace Cyrotor
 		{
 			// Interns the read text the same way the string constructor does.
 			string value = reader.ReadElementContentAsString();
-			int handle;
-			if (StaticString.handles.TryGetValue(value, out handle))
+			lock (StaticString.handles)
 			{
-				this.handle = handle;
-			}
-			else
-			{
-				this.handle = StaticString.strings.Count;
-				StaticString.strings.Add(value);
-				StaticString.handles.Add(value, this.handle);
+				int handle;
+				if (StaticString.handles.TryGetValue(value, out handle))
+				{
+					this.handle = handle;
+				}
+				else
+				{
+					this.handle = StaticString.strings.Count;
+					StaticString.strings.Add(value);
+					StaticString.handles.Add(value, this.handle);
+				}
 			}
 		}
 
